@@ -369,7 +369,7 @@ public class ChallengeManager : InitialisationObject {
 			root.Add(subData);
 		}
 		
-		SavePref(CHALLENGE_SAVE_KEY, root.ToJson(false,false));
+		SavePref(CHALLENGE_SAVE_KEY, root.ToJson());
 	}
 	
 	public void LoadChallengeData() {
