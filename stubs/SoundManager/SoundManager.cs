@@ -1,23 +1,25 @@
-// Stands in for the SoundManager audio asset: silent. It keeps the current music connection and the SFX
-// sources it plays (blank clips named after what was asked for), so callers can poll them.
+// Stands in for the SoundManager audio asset: silent. Its session object keeps the current music connection
+// and the SFX sources it plays (blank clips named after what was asked for), so callers can poll them.
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class SoundManager
+public class SoundManager : MonoBehaviour
 {
-	static string _currentConnection;
-	static List<AudioSource> _pooledSources = new List<AudioSource>();
-	static List<AudioSource> _objectSources = new List<AudioSource>();
+	static SoundManager _instance;
 
-	// The music connection (playlist) last asked for.
+	string _currentConnection;
+	List<AudioSource> _pooledSources = new List<AudioSource>();
+	List<AudioSource> _objectSources = new List<AudioSource>();
+
+	// The music connection (playlist) last asked for in this session.
 	public static string _pCurrentConnection
 	{
-		get { return _currentConnection; }
+		get { return _instance != null ? _instance._currentConnection : null; }
 	}
 
 	public static void PlayConnection(string connectionName, bool flag, int index)
 	{
-		_currentConnection = connectionName;
+		Instance()._currentConnection = connectionName;
 	}
 
 	public static AudioClip Load(string clipName)
@@ -30,16 +32,17 @@ public static class SoundManager
 		return new AudioClip(groupName, 0f);
 	}
 
-	// Plays on a pooled SFX object placed at the location.
+	// Plays on a pooled SFX object, a child of the session object, placed at the location.
 	public static AudioSource PlaySFX(AudioClip clip, bool loop, float delay, float volume, float pitch, Vector3 location)
 	{
-		AudioSource source = FindIdle(_pooledSources, null);
+		List<AudioSource> sources = Instance()._pooledSources;
+		AudioSource source = FindIdle(sources, null);
 		if (source == null)
 		{
 			GameObject sfx = new GameObject("SFX");
-			Object.DontDestroyOnLoad(sfx);
+			sfx.transform.parent = _instance.transform;
 			source = sfx.AddComponent<AudioSource>();
-			_pooledSources.Add(source);
+			sources.Add(source);
 		}
 		source.transform.position = location;
 		return Play(source, clip, loop, volume, pitch);
@@ -48,19 +51,31 @@ public static class SoundManager
 	// Plays on a source on the given object itself.
 	public static AudioSource PlaySFX(GameObject target, AudioClip clip, bool loop, float delay, float volume, float pitch)
 	{
-		AudioSource source = FindIdle(_objectSources, target);
+		List<AudioSource> sources = Instance()._objectSources;
+		AudioSource source = FindIdle(sources, target);
 		if (source == null)
 		{
 			source = target.AddComponent<AudioSource>();
-			_objectSources.Add(source);
+			sources.Add(source);
 		}
 		return Play(source, clip, loop, volume, pitch);
 	}
 
 	public static void StopSFXObject(GameObject obj)
 	{
-		Stop(_pooledSources, obj);
-		Stop(_objectSources, obj);
+		Stop(Instance()._pooledSources, obj);
+		Stop(_instance._objectSources, obj);
+	}
+
+	static SoundManager Instance()
+	{
+		if (_instance == null)
+		{
+			GameObject go = new GameObject("SoundManager");
+			DontDestroyOnLoad(go);
+			_instance = go.AddComponent<SoundManager>();
+		}
+		return _instance;
 	}
 
 	static AudioSource Play(AudioSource source, AudioClip clip, bool loop, float volume, float pitch)

@@ -2,6 +2,7 @@
 // as not paid (onPurchaseFailed) on the next engine frame. Only a test's own call to AllowNextPurchaseForTest
 // lets the next purchase complete.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public enum UnibillState
@@ -57,7 +58,7 @@ public static class Unibiller
 		new PurchasableItem("gems5", "$12.99")
 	};
 
-	static bool _initialised;
+	static UnibillStore _store;
 	static bool _allowNextPurchase;
 
 	public static event Action<UnibillState> onBillerReady;
@@ -65,9 +66,10 @@ public static class Unibiller
 	public static event Action<PurchasableItem> onPurchaseFailed;
 	public static event Action<PurchasableItem> onPurchaseCancelled;
 
+	// The biller lives for the app session: an engine reset ends it.
 	public static bool Initialised
 	{
-		get { return _initialised; }
+		get { return _store != null && _store._initialised; }
 	}
 
 	public static PurchasableItem[] AllPurchasableItems
@@ -77,11 +79,8 @@ public static class Unibiller
 
 	public static void Initialise()
 	{
-		_initialised = true;
-		if (onBillerReady != null)
-		{
-			onBillerReady(UnibillState.SUCCESS);
-		}
+		Store()._initialised = true;
+		Raise(onBillerReady, UnibillState.SUCCESS);
 	}
 
 	// Test-only: the next purchase is paid. Nothing in the game, the host or its settings calls this.
@@ -92,46 +91,72 @@ public static class Unibiller
 
 	public static void initiatePurchase(PurchasableItem item, string developerPayload)
 	{
-		bool paid = _allowNextPurchase;
+		Store()._pending.Add(new PurchaseEvent(item));
+		Store()._pendingPaid.Add(_allowNextPurchase);
 		_allowNextPurchase = false;
-		UnibillStoreAnswer.Post(item, paid);
 	}
 
-	internal static void Answer(PurchasableItem item, bool paid)
+	internal static void Answer(PurchaseEvent purchase, bool paid)
 	{
-		Debug.Log("Unibill: purchase of " + item.Id + (paid ? " completed" : " failed (not paid)"));
+		Debug.Log("Unibill: purchase of " + purchase.PurchasedItem.Id + (paid ? " completed" : " failed (not paid)"));
 		if (paid)
 		{
-			if (onPurchaseCompleteEvent != null)
-			{
-				onPurchaseCompleteEvent(new PurchaseEvent(item));
-			}
+			Raise(onPurchaseCompleteEvent, purchase);
 		}
-		else if (onPurchaseFailed != null)
+		else
 		{
-			onPurchaseFailed(item);
+			Raise(onPurchaseFailed, purchase.PurchasedItem);
+		}
+	}
+
+	static UnibillStore Store()
+	{
+		if (_store == null)
+		{
+			GameObject go = new GameObject("Unibiller");
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			_store = go.AddComponent<UnibillStore>();
+		}
+		return _store;
+	}
+
+	// Handlers on objects destroyed since they subscribed are skipped.
+	static void Raise<T>(Action<T> handlers, T argument)
+	{
+		if (handlers == null)
+		{
+			return;
+		}
+		Delegate[] list = handlers.GetInvocationList();
+		for (int i = 0; i < list.Length; i++)
+		{
+			object target = list[i].Target;
+			if (target is UnityEngine.Object && (UnityEngine.Object)target == null)
+			{
+				continue;
+			}
+			((Action<T>)list[i])(argument);
 		}
 	}
 }
 
-// The store's answer arrives on the next frame, as a store's would after its own dialog.
-class UnibillStoreAnswer : MonoBehaviour
+// The biller's session object: it answers the purchases asked for in one frame on the next frame, as a store
+// answers after its own dialog.
+class UnibillStore : MonoBehaviour
 {
-	PurchasableItem _item;
-	bool _paid;
-
-	internal static void Post(PurchasableItem item, bool paid)
-	{
-		GameObject go = new GameObject("UnibillStoreAnswer");
-		DontDestroyOnLoad(go);
-		UnibillStoreAnswer answer = go.AddComponent<UnibillStoreAnswer>();
-		answer._item = item;
-		answer._paid = paid;
-	}
+	internal bool _initialised;
+	internal List<PurchaseEvent> _pending = new List<PurchaseEvent>();
+	internal List<bool> _pendingPaid = new List<bool>();
 
 	void Update()
 	{
-		Destroy(gameObject);
-		Unibiller.Answer(_item, _paid);
+		PurchaseEvent[] pending = _pending.ToArray();
+		bool[] paid = _pendingPaid.ToArray();
+		_pending.Clear();
+		_pendingPaid.Clear();
+		for (int i = 0; i < pending.Length; i++)
+		{
+			Unibiller.Answer(pending[i], paid[i]);
+		}
 	}
 }
