@@ -86,7 +86,7 @@ namespace UnityEngine
 
 		public static bool Approximately(float a, float b)
 		{
-			return Math.Abs(b - a) < Max(1E-06f * Max(Math.Abs(a), Math.Abs(b)), 1.1920929E-07f * 8f);
+			return Math.Abs(b - a) < Max(1E-06f * Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
 		}
 	}
 }
