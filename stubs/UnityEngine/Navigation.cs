@@ -167,7 +167,7 @@ namespace UnityEngine
 			{
 				Vector3 toCorner = _corners[_nextCorner] - position;
 				float distance = Mathf.Sqrt(toCorner.sqrMagnitude);
-				if (distance > 0f)
+				if (distance > 0.001f)
 				{
 					heading = toCorner * (1f / distance);
 				}
