@@ -1,0 +1,71 @@
+using UnityEngine;
+using Xunit;
+
+public class LeafTests : GameTest
+{
+	[Fact]
+	public void GridSpreadsCellsBetweenCornersAndMeasuresRallySpace()
+	{
+		GridManager grid = Make<GridManager>("Grid");
+		grid.topLeft = new GameObject("TopLeft").transform;
+		grid.bottomRight = new GameObject("BottomRight").transform;
+		grid.topLeft.position = new Vector3(-8f, 0f, 4f);
+		grid.bottomRight.position = new Vector3(8f, 0f, -4f);
+		Frames(1);
+
+		Assert.Equal(new Vector3(-8f, 0f, -4f), grid.getGridPosition(0, 0));
+		Assert.Equal(new Vector3(8f, 0f, 4f), grid.getGridPosition(8, 4));
+		Assert.Equal(new Vector2(4f, 2f), grid.getNearestGridIndiciesToWorldPos(new Vector3(0.4f, 0f, 0.3f)));
+		Assert.True(grid.IsWalkable(3, 2));
+		// The downward scan stops before row 0, and the backward scan before column 0.
+		Assert.Equal(4, grid.GetMaxRallySize(3, 2));
+		Assert.Equal(2, grid.GetBackwardsSpaceSize(3, 2));
+		Assert.False(grid.Exists(9, 0));
+	}
+
+	[Fact]
+	public void UnlockRowShowsTheIconFromItsAtlas()
+	{
+		IconManager icons = Make<IconManager>("Icons");
+		icons._atlasUnits = Make<UIAtlas>("Units");
+		icons._atlasHUD = Make<UIAtlas>("HUD");
+		UpgradeUnlocks row = Make<UpgradeUnlocks>("Unlock");
+		row._lockedLabel = Make<UILabel>("_lockedLabel", row.transform);
+		row._lockedValue = Make<UILabel>("_lockedValue", row.transform);
+		row._upgradeLabel = Make<UILabel>("_upgradeLabel", row.transform);
+		row._upgradeValue = Make<UILabel>("_upgradeValue", row.transform);
+		row._upgradeIcon = Make<UISprite>("_upgradeIcon", row.transform);
+
+		row.setUpgradeIconAndText("HUD.coin", "Barracks");
+		Assert.Same(icons._atlasHUD, row._upgradeIcon.atlas);
+		Assert.Equal("coin", row._upgradeIcon.spriteName);
+		Assert.Equal("Barracks", row._lockedValue.text);
+		Assert.False(row._upgradeValue.gameObject.activeInHierarchy);
+
+		row.setComparisonIconAndText(5, 8, "legionary", "Troops");
+		Assert.Same(icons._atlasUnits, row._upgradeIcon.atlas);
+		Assert.Equal("legionary", row._upgradeIcon.spriteName);
+		Assert.Equal("(+3)", row._upgradeValue.text);
+		Assert.False(row._lockedValue.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void OnScreenLogKeepsTheNewestTenMessagesWithoutRepeats()
+	{
+		UILabel label = Make<UILabel>("Log");
+		label.gameObject.AddComponent<OutputDebugToNGUILabel>();
+		for (int i = 0; i < 12; i++)
+		{
+			Debug.Log("message " + i);
+		}
+		Debug.Log("message 11");
+		Frames(1);
+
+		string[] lines = label.text.Split('\n');
+		Assert.Equal("Touches: 0", lines[0]);
+		Assert.Equal("message 11", lines[1]);
+		Assert.Equal("message 10", lines[2]);
+		Assert.Equal("message 2", lines[10]);
+		Assert.DoesNotContain("message 1\n", label.text);
+	}
+}
