@@ -184,7 +184,7 @@ public class NotEnoughResourcesOverlay : ProjectScreenBase
         deductFromCurrency( GlobalDefines.Wood, _troopData._troopCost._woodCost );
         deductFromCurrency( GlobalDefines.Food, _troopData._troopCost._foodCost );
 
-        TroopManager.Instance.InstantlyFinishTraining( _troopData );
+        TroopManager.Instance.InstantlyAddTroop( _troopData, 1 );
 
         TroopStockOverlayFort.Instance.RefreshBar();
         ResourcesOverlay.Instance.RefreshCurrencies();

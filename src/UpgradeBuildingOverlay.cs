@@ -200,7 +200,7 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
 		}
 		
 		// Check our criteria
-		bool doAllowUpgrade = BuildingManager.Instance.getNameOfBuildingUpgradeInProgress() == null
+		bool doAllowUpgrade = string.IsNullOrEmpty(BuildingManager.Instance.getNameOfBuildingUpgradeInProgress())
 					&& _data._pHaveBuildingRequirementsForNextLevelBeenMet;
 
 		// If this has changed then change the button
@@ -242,7 +242,7 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
             case "TownHall":
                 // The case labels name the level the building is at now, and the row describes
                 // what the next level unlocks.
-                switch (_data._buildingLevel)
+                switch ((UnitLevel)_data._buildingLevel)
                 {
                     // Marcus Macro Level 1
                     // OfficersHouse

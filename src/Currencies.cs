@@ -1,0 +1,8 @@
+public enum Currencies
+{
+	DENARII,
+	FOOD,
+	WOOD,
+	GEMS,
+	SCORE
+}

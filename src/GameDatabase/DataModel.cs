@@ -1,0 +1,4 @@
+// UpgradeBuildingOverlay and FinishBuildingOverlay import these namespaces; their types are global.
+namespace GameDatabase.DataModel
+{
+}
