@@ -160,10 +160,10 @@ public class DialogeOverlay : ProjectScreenBase
 		
 		_currentEntry = nextEntry;
 		
-		_leftImageLabel.gameObject.SetActive(nextEntry._leftDialogueImage != DialogueImage.NO_IMAGE);
-		_rightImageLabel.gameObject.SetActive(nextEntry._rightDialogueImage != DialogueImage.NO_IMAGE);
+		_leftImageLabel.gameObject.SetActive(nextEntry._leftDialogueImage != DialogueImage.NONE);
+		_rightImageLabel.gameObject.SetActive(nextEntry._rightDialogueImage != DialogueImage.NONE);
 		
-		if(nextEntry._leftDialogueImage != DialogueImage.NO_IMAGE)
+		if(nextEntry._leftDialogueImage != DialogueImage.NONE)
 		{
 			DialogueManager.Instance.setDialogueImage(ref _leftImageLabel, nextEntry._leftDialogueImage);
 			
@@ -174,7 +174,7 @@ public class DialogeOverlay : ProjectScreenBase
 		
 		// With both portraits the right speaker's name wins; with neither, the name label keeps
 		// its old text.
-		if(nextEntry._rightDialogueImage != DialogueImage.NO_IMAGE)
+		if(nextEntry._rightDialogueImage != DialogueImage.NONE)
 		{
 			DialogueManager.Instance.setDialogueImage(ref _rightImageLabel, nextEntry._rightDialogueImage);
 			

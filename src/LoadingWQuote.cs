@@ -63,6 +63,8 @@ public class LoadingWQuote : ProjectScreenBase
 	protected override void Update()
 	{
 		base.Update();
+		if (InitialisationFacade.Instance._pCurrentStep == _pauser)
+			OnLoadCompleted();
 
 		updateActionLabel();
 	}

@@ -22,8 +22,9 @@ public class Logos : ProjectScreenBase
 	public float _inTime = 2.0f;
 	public float _fadeOutTime = 0.5f;
 
-	private void Update()
+	protected override void Update()
 	{
+		base.Update();
 		if (_fadeTimer > 0.0f)
 		{
 			_fadeTimer -= RealTime.deltaTime;

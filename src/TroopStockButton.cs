@@ -149,7 +149,7 @@ public class TroopStockButton : MonoBehaviour {
 	}
 	
 	public void OnTroopStockButtonPress() {
-		SoundGUIPress();
+		ProjectScreenBase.SoundGUIPress();
 		if (TroopStockOverlay.Instance != null) {
 			if (_isSelected) {
 				CancelSelection();

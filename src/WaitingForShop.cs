@@ -53,8 +53,9 @@ public class WaitingForShop : ProjectScreenBase {
         };
     }
 
-    private void Update()
+    protected override void Update()
     {
+        base.Update();
         if(doFakeSuccess)
         {
             doFakeSuccess = false;
