@@ -536,8 +536,8 @@ public class ActorBaseProject : ActorBase {
 										Vector3 pos, 
 										Vector3 normal, 
 										int damagerActorId, 
-										bool quiet, 
-										int damageType )
+										bool quiet = false, 
+										int damageType = 0 )
 		{
 			// Once dying, further hits are ignored, so the kill reporting below runs only once per
 			// death.
@@ -793,7 +793,7 @@ public class ActorBaseProject : ActorBase {
 			DestroySpearProjectile();
 
 			// Play dead
-			_pBrain.PushBehaviour( (int)eBehaviourProject.WELRALIA_DIE, eBType.MISC, false );
+			_pBrain.PushBehaviour( (int)eBehaviourProject.WELRALIA_MISC_DEATH, eBType.MISC, false );
 		}
 
 		protected override void UpdateMovement()

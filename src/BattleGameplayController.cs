@@ -1240,12 +1240,9 @@ public class BattleGameplayController : MonoBehaviour
 		
 		Vector3 newRootNode	= rootNode;
 		bool found			= false;
-		// newRootNode keeps the decremented x, but a failed downward pass resets it to rootNode,
-		// so x never drops by more than one.
 		while(newRootNode.x > 0 && !found)
 		{
-			// yOffsetAttempts is only reset in the downward search, so later rows skip the upward
-			// probe.
+			newRootNode.y = rootNode.y; yOffsetAttempts = 5;
 			for ( ; yOffsetAttempts > 0; --yOffsetAttempts)
 			{
 				newRootNode.y += unitSeperation;
@@ -1259,7 +1256,7 @@ public class BattleGameplayController : MonoBehaviour
 			
 			if (!found)
 			{
-				newRootNode			= rootNode;
+				newRootNode.y		= rootNode.y;
 				yOffsetAttempts 	= 5;
 				for ( ; yOffsetAttempts > 0; --yOffsetAttempts)
 				{

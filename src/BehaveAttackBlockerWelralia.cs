@@ -18,7 +18,7 @@ public class BehaveAttackBlockerWelralia : BehaveBase
 	public BehaveAttackBlockerWelralia() :
 	base()
 	{
-		_behave = Behave.ATTACK_BLOCKER_WELRALIA;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_BLOCKER;
 	}
 	
 	//------------------------------------------------------------------------
@@ -69,7 +69,7 @@ public class BehaveAttackBlockerWelralia : BehaveBase
 		if(_pOwnerBrain._pOwnerActor._pIsAlive == false || castActor._pIsDying)
 		{
 			castActor._pAnimator.SetBool("IsMelee", false);
-			_pOwnerBrain.PopBehaviour(Behave.ATTACK_BLOCKER_WELRALIA, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_BLOCKER, eBType.ATTACK);
 			return;
 		}
 		
@@ -116,7 +116,7 @@ public class BehaveAttackBlockerWelralia : BehaveBase
 				// With no target left, the melee animation is stopped and this behaviour is
 				// removed instead of waiting on a null target.
 				castActor._pAnimator.SetBool("IsMelee", false);
-				_pOwnerBrain.PopBehaviour(Behave.ATTACK_BLOCKER_WELRALIA, eBType.ATTACK);
+				_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_BLOCKER, eBType.ATTACK);
 			}
 		}
 		else

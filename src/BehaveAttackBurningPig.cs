@@ -19,7 +19,7 @@ public class BehaveAttackBurningPig : BehaveBase
 	public BehaveAttackBurningPig() :
 	base()
 	{
-		_behave = Behave.ATTACK_BURNING_PIG;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_BURNING_PIG;
 	}
 	
 	//------------------------------------------------------------------------
@@ -70,7 +70,7 @@ public class BehaveAttackBurningPig : BehaveBase
 		{
             // A pig that dies before reaching its target still explodes, but deals no area damage.
             CreateExplosionFX();            // create a nice looking explosion
-			_pOwnerBrain.PopBehaviour(Behave.ATTACK_BURNING_PIG, eBType.ATTACK);		
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_BURNING_PIG, eBType.ATTACK);		
 			castActor.SilentlyRemove();
 			return;
 		}
@@ -109,7 +109,7 @@ public class BehaveAttackBurningPig : BehaveBase
         // The pig explodes once it is in range, whether or not any villager was hit, and removes
         // itself the same frame.
         CreateExplosionFX();            // create a nice looking explosion
-        _pOwnerBrain.PopBehaviour(Behave.ATTACK_BURNING_PIG, eBType.ATTACK);
+        _pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_BURNING_PIG, eBType.ATTACK);
         castActor.SilentlyRemove();
     }
 

@@ -15,7 +15,7 @@ public class BehaveAttackMeleeWelralia : BehaveBase
 	public BehaveAttackMeleeWelralia() :
 	base()
 	{
-		_behave = Behave.ATTACK_MELEE_WELRALIA;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_MELEE;
 	}
 	
 	//------------------------------------------------------------------------
@@ -66,7 +66,7 @@ public class BehaveAttackMeleeWelralia : BehaveBase
 		{
 			castActor._pAnimator.SetBool("IsMelee", false);
 			castActor._pAnimator.SetBool("IsSpearMelee", false);
-			_pOwnerBrain.PopBehaviour(Behave.ATTACK_MELEE_WELRALIA, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_MELEE, eBType.ATTACK);
 			return;
 		}
 		
@@ -130,7 +130,7 @@ public class BehaveAttackMeleeWelralia : BehaveBase
 				// A missing target clears both animation flags and drops this behaviour.
 				castActor._pAnimator.SetBool("IsMelee", false);
 				castActor._pAnimator.SetBool("IsSpearMelee", false);
-				_pOwnerBrain.PopBehaviour(Behave.ATTACK_MELEE_WELRALIA, eBType.ATTACK);
+				_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_MELEE, eBType.ATTACK);
 			}
 		}
 		else

@@ -43,7 +43,7 @@ public class BehaveAttackOnager : BehaveBase {
 	
 	public BehaveAttackOnager() {
 		
-		_behave = BehaveType.ATTACK_ONAGER;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_ONAGER;
 		
 	}
 	
@@ -149,7 +149,7 @@ public class BehaveAttackOnager : BehaveBase {
 
 
 		if (!_pOwnerBrain._pOwnerActor._pIsAlive || ownerActor._pIsDying) {
-			_pOwnerBrain.PopBehaviour(BehaveType.ATTACK_ONAGER, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_ONAGER, eBType.ATTACK);
 		
         	return;
 		}

@@ -24,7 +24,7 @@ public class BehaveAttackRangedWelralia : BehaveBase {
 	
 	public BehaveAttackRangedWelralia() {
 		
-		_behave = BehaveType.ATTACK_RANGED_WELRALIA;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_RANGED;
 	}
 	
 	
@@ -96,7 +96,7 @@ public class BehaveAttackRangedWelralia : BehaveBase {
         
 		if (!_pOwnerBrain._pOwnerActor._pIsAlive || ownerActor._pIsDying) {
             ownerActor._pAnimator.SetBool("IsRanged", false);
-			_pOwnerBrain.PopBehaviour(BehaveType.ATTACK_RANGED_WELRALIA, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_RANGED, eBType.ATTACK);
 		
         	return;
 		}
@@ -153,7 +153,7 @@ public class BehaveAttackRangedWelralia : BehaveBase {
             else
             {
                 ownerActor._pAnimator.SetBool("IsRanged", false);
-                _pOwnerBrain.PopBehaviour(BehaveType.ATTACK_RANGED_WELRALIA, eBType.ATTACK);
+                _pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_RANGED, eBType.ATTACK);
             }
         }
         else

@@ -19,7 +19,7 @@ public class BehaveAttackSpearThrowerWelralia : BehaveBase {
 	
 	public BehaveAttackSpearThrowerWelralia() {
 		
-		_behave = BehaveType.ATTACK_SPEARTHROWER_WELRALIA;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_SPEAR_THROWER;
 	}
 	
 	
@@ -69,7 +69,7 @@ public class BehaveAttackSpearThrowerWelralia : BehaveBase {
             ownerActor._pAnimator.SetBool("IsMelee", false);
             ownerActor._pAnimator.SetBool("IsSpearMelee", false);
             ownerActor._pAnimator.SetBool("IsSpearRanged", false);
-			_pOwnerBrain.PopBehaviour(BehaveType.ATTACK_SPEARTHROWER_WELRALIA, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_SPEAR_THROWER, eBType.ATTACK);
 		
         	return;
 		}
@@ -156,7 +156,7 @@ public class BehaveAttackSpearThrowerWelralia : BehaveBase {
                     ownerActor._pAnimator.SetBool("IsSpearMelee", false);
                     ownerActor._pAnimator.SetBool("IsSpearRanged", false);
                     ownerActor.DestroySpearProjectile();
-					_pOwnerBrain.PopBehaviour(BehaveType.ATTACK_SPEARTHROWER_WELRALIA, eBType.ATTACK);
+					_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_SPEAR_THROWER, eBType.ATTACK);
 				}
 			
 			} else {

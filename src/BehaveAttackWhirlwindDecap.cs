@@ -19,7 +19,7 @@ public class BehaveAttackWhirlwindDecap : BehaveBase {
 	
 	public BehaveAttackWhirlwindDecap() {
 		
-		_behave = BehaveType.ATTACK_WHIRLWIND_DECAP;
+		_behave = (int)eBehaviourProject.WELRALIA_ATTACK_WHIRLWIND_DECAP;
 	}
 	
 
@@ -102,7 +102,7 @@ public class BehaveAttackWhirlwindDecap : BehaveBase {
                 ownerActor.weaponTrail.Emit = false;
             }
 
-			_pOwnerBrain.PopBehaviour(BehaveType.ATTACK_WHIRLWIND_DECAP, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_WHIRLWIND_DECAP, eBType.ATTACK);
             return;
 		}
 		
@@ -120,7 +120,7 @@ public class BehaveAttackWhirlwindDecap : BehaveBase {
                 ownerActor.weaponTrail.Emit = false;
             }
 
-			_pOwnerBrain.PopBehaviour(BehaveType.ATTACK_WHIRLWIND_DECAP, eBType.ATTACK);
+			_pOwnerBrain.PopBehaviour((int)eBehaviourProject.WELRALIA_ATTACK_WHIRLWIND_DECAP, eBType.ATTACK);
 		
         	return;
 		}

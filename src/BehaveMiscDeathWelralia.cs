@@ -13,7 +13,7 @@ public class BehaveMiscDeathWelralia : BehaveBase {
 	
 	public BehaveMiscDeathWelralia() {
 		
-		_behave = BehaveType.BMISC_DEATH_WELRALIA;
+		_behave = (int)eBehaviourProject.WELRALIA_MISC_DEATH;
 	}
 	
 	

@@ -32,7 +32,7 @@ public class BehaveMoveAquiliferWelralia : BehaveBase {
 	
 	public BehaveMoveAquiliferWelralia() {
 		
-		_behave = BehaveType.BMOVE_AQUILIFER_WELRALIA;
+		_behave = (int)eBehaviourProject.WELRALIA_MOVE_AQUILIFER;
 	}
 
     public static bool _pActive { get { return _active; } }

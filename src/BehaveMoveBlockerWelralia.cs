@@ -30,7 +30,7 @@ public class BehaveMoveBlockerWelralia : BehaveBase
 	public BehaveMoveBlockerWelralia()
 		: base()
 	{
-		_behave = EBehave.Move_BlockerWelralia;
+		_behave = (int)eBehaviourProject.WELRALIA_MOVE_BLOCKER;
 	}
 
 	public override void InitialiseData()

@@ -30,7 +30,7 @@ public class BehaveMoveBurningPig : BehaveBase
 	public BehaveMoveBurningPig()
 		: base()
 	{
-		_behave = EBehave.Move_BurningPig;
+		_behave = (int)eBehaviourProject.WELRALIA_MOVE_BURNING_PIG;
 	}
 
 	public override void InitialiseData()

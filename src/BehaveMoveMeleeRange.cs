@@ -30,7 +30,7 @@ public class BehaveMoveMeleeRange : BehaveBase
 	public BehaveMoveMeleeRange()
 		: base()
 	{
-		_behave = EBehave.Move_MeleeRange;
+		_behave = (int)eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE;
 	}
 
 	public override void InitialiseData()

@@ -30,7 +30,7 @@ public class BehaveMoveOnager : BehaveBase
 	public BehaveMoveOnager()
 		: base()
 	{
-		_behave = EBehave.Move_Onager;
+		_behave = (int)eBehaviourProject.WELRALIA_MOVE_ONAGER;
 	}
 
 	public override void InitialiseData()

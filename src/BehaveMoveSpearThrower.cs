@@ -9,7 +9,7 @@ public class BehaveMoveSpearThrower : BehaveBase
 {
 	public BehaveMoveSpearThrower()
 	{
-		this._behave = eBehaviourProject.ARCHER_MOVE;
+		this._behave = (int)eBehaviourProject.WELRALIA_MOVE_SPEAR_THROWER;
 	}
 
 	protected override bool _pShouldUpdate

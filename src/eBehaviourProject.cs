@@ -1,0 +1,22 @@
+/// <summary>
+/// Behaviour ids of the project brain (BrainActorProjectBase). Serialized on prefabs and in wave
+/// data, so the numbers must stay fixed; none equals BrainActorBase.NO_BEHAVIOUR.
+/// </summary>
+public enum eBehaviourProject
+{
+	WELRALIA_ATTACK_MELEE = 0,
+	WELRALIA_ATTACK_RANGED = 1,
+	WELRALIA_ATTACK_BLOCKER = 2,
+	WELRALIA_MOVE_MELEE_RANGE = 3,
+	WELRALIA_MOVE_BLOCKER = 4,
+	WELRALIA_MISC_DEATH = 5,
+	WELRALIA_ATTACK_WHIRLWIND_DECAP = 6,
+	WELRALIA_ATTACK_AQUILIFER = 7,
+	WELRALIA_MOVE_AQUILIFER = 8,
+	WELRALIA_ATTACK_SPEAR_THROWER = 9,
+	WELRALIA_MOVE_SPEAR_THROWER = 10,
+	WELRALIA_MOVE_BURNING_PIG = 11,
+	WELRALIA_ATTACK_BURNING_PIG = 12,
+	WELRALIA_MOVE_ONAGER = 13,
+	WELRALIA_ATTACK_ONAGER = 14,
+}
