@@ -1,15 +1,11 @@
-using System.IO;
 using UnityEngine;
 using GameDefines;
 using Xunit;
 
-public class EconomyTests
+public class EconomyTests : GameTest
 {
 	public EconomyTests()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "economy-" + System.Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		Engine.Reset(folder, 1);
 		GameServer.Offline = false;
 		GameServer.ClockOffsetSeconds = 0;
 	}
@@ -20,10 +16,7 @@ public class EconomyTests
 		managers.AddComponent<TimeManager>();
 		managers.AddComponent<BuildingManager>();
 		managers.AddComponent<TroopManager>();
-		while (!InitialisationFacade.Instance._pIsComplete)
-		{
-			Engine.RunFrame();
-		}
+		Frames(2);
 	}
 
 	[Fact]
@@ -43,10 +36,7 @@ public class EconomyTests
 		Assert.Equal("Barracks", BuildingManager.Instance.getNameOfBuildingUpgradeInProgress());
 		Assert.True(barracks._pIsUpgrading);
 		Assert.Equal(0, barracks._buildingLevel);
-		for (int i = 0; i < cost._upgradeSeconds * 30 + 2; i++)
-		{
-			Engine.RunFrame();
-		}
+		Frames(cost._upgradeSeconds * 30 + 2);
 		Assert.Equal(1, barracks._buildingLevel);
 		Assert.Null(BuildingManager.Instance.getNameOfBuildingUpgradeInProgress());
 		Assert.Equal(-1f, TimeManager.Instance.GetDecimalProgress("Barracks"));
@@ -97,7 +87,7 @@ public class EconomyTests
 		for (int i = 0; i < dayOffsets.Length; i++)
 		{
 			GameServer.ClockOffsetSeconds = dayOffsets[i] * 86400L;
-			Engine.Reset(Engine.DataFolder, 1);
+			Engine.Reset(_dataFolder, 1);
 			Boot();
 			DailyRewardsManager rewards = new GameObject("Rewards").AddComponent<DailyRewardsManager>();
 			Assert.True(rewards.processDailyRewards());
