@@ -149,6 +149,21 @@ public class BuildingManager : InitialisationObject
 		return id;
 	}
 
+	/// <summary>
+	/// Shows each building's "resources ready" icon while it has something to collect.
+	/// </summary>
+	public void UpdateVisuals()
+	{
+		for (int i = 0; i < _buildings.Length; i++)
+		{
+			BuildingObjectGroup group = BuildingGameObjects.Instance.getGameObjects(_buildings[i]._name);
+			if (group != null && group._resourceIconObject != null)
+			{
+				group._resourceIconObject.SetActive(_buildings[i]._pHasUncollectedResources);
+			}
+		}
+	}
+
 	public void saveBuilding(BuildingData building)
 	{
 		ObscuredPrefs.SetInt(LEVEL_KEY + building._name, building._buildingLevel);
