@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Tweens a UI element in and out: its local position, scale and alpha, from the current property
-/// set's start values to its final ones. It runs on real time, so it moves while the game is paused.
+/// set's start values to its final ones. Positions are offsets from the element's own place. It runs
+/// on real time, so it moves while the game is paused.
 /// </summary>
 public class ScreenObjectTransitionWidget : MonoBehaviour
 {
@@ -11,8 +12,8 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 	{
 		public string name = "Default";
 		public bool autoTweenInOnScreenTransition = true;
-		public Vector3 startPosition;
-		public Vector3 finalPosition;
+		public Vector3 startOffset;
+		public Vector3 finalOffset;
 		public Vector3 startScale = Vector3.one;
 		public float startAlpha = 1f;
 		public float scaleInDelay;
@@ -24,6 +25,8 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 	public PropertySet[] propertySets = new PropertySet[] { new PropertySet() };
 
 	private int _currentSet;
+	private bool _hasHome;
+	private Vector3 _home;
 	private float _elapsed;
 	private bool _isTweening;
 	private bool _isTweeningIn;
@@ -48,7 +51,7 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 
 	public void SetToTweenInStartPos()
 	{
-		transform.localPosition = _pCurrentPropertySet.startPosition;
+		transform.localPosition = home() + _pCurrentPropertySet.startOffset;
 	}
 
 	public void SetToTweenInStartScale()
@@ -118,7 +121,7 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 		float positionTime = _elapsed;
 		float scaleTime = _isTweeningIn ? _elapsed - set.scaleInDelay : _elapsed;
 		float colorTime = _isTweeningIn ? _elapsed - set.colorInDelay : _elapsed;
-		transform.localPosition = Vector3.Lerp(set.startPosition, set.finalPosition, progress(positionTime));
+		transform.localPosition = Vector3.Lerp(home() + set.startOffset, home() + set.finalOffset, progress(positionTime));
 		transform.localScale = Vector3.Lerp(set.startScale, Vector3.one, progress(scaleTime));
 		UIWidget widget = GetComponent<UIWidget>();
 		if (widget != null)
@@ -129,6 +132,19 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 		{
 			_isTweening = false;
 		}
+	}
+
+	/// <summary>
+	/// The element's own place, taken the first time it is moved.
+	/// </summary>
+	private Vector3 home()
+	{
+		if (!_hasHome)
+		{
+			_hasHome = true;
+			_home = transform.localPosition;
+		}
+		return _home;
 	}
 
 	/// <summary>
