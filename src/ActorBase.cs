@@ -124,14 +124,6 @@ public abstract class ActorBase : MonoBehaviour
 		_brain.FixedUpdateBehaviours();
 	}
 
-	private void OnDrawGizmos()
-	{
-		if (_brain != null)
-		{
-			_brain.DrawGizmos();
-		}
-	}
-
 	protected virtual void OnDestroy()
 	{
 		if (_brain != null)

@@ -74,14 +74,6 @@ public abstract class BehaveBase
 		}
 	}
 
-	public void DrawGizmos()
-	{
-		if (_pHasOwner)
-		{
-			OnDrawGizmos();
-		}
-	}
-
 	public void Pause()
 	{
 		_paused = true;

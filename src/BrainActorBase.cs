@@ -122,18 +122,6 @@ public class BrainActorBase
 		}
 	}
 
-	public void DrawGizmos()
-	{
-		for (int i = 0; i < _stacks.Length; i++)
-		{
-			BehaveBase top = GetTop(i);
-			if (top != null)
-			{
-				top.DrawGizmos();
-			}
-		}
-	}
-
 	/// <summary>
 	/// Shuts down and removes every behaviour of every stack, top first.
 	/// </summary>

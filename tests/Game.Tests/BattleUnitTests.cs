@@ -1,0 +1,233 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Battle units through the game's own spawn calls, pool, brain and behaviours, in the smallest
+/// battle world they run in (the real scenes and prefabs are built in src/Scenes).
+/// </summary>
+public class BattleUnitTests : GameTest
+{
+	private const int MELEE = (int)eBehaviourProject.WELRALIA_ATTACK_MELEE;
+	private const int WHIRLWIND = (int)eBehaviourProject.WELRALIA_ATTACK_WHIRLWIND_DECAP;
+
+	// A soldier whose brain a test can read.
+	public class ProbeSoldier : Soldier
+	{
+		public BrainActorBase Brain
+		{
+			get { return _pBrain; }
+		}
+	}
+
+	// Records each call the brain makes, and pops itself on update when told to.
+	private class ProbeBehave : BehaveBase
+	{
+		public List<string> _log;
+		public bool _popSelf;
+
+		public override void InitialiseData() { _log.Add(_behave + ".init" + (_pOwnerBrain != null ? "" : " without brain")); }
+		protected override void OnUpdate()
+		{
+			_log.Add(_behave + ".update");
+			if (_popSelf)
+			{
+				_pOwnerBrain.PopBehaviour(_behave, eBType.MOVE);
+			}
+		}
+		protected override void OnFixedUpdate() { }
+		protected override void OnLateUpdate() { _log.Add(_behave + ".late"); }
+		protected override void OnShutdown() { _log.Add(_behave + ".shutdown"); }
+		protected override void OnPause() { _log.Add(_behave + ".pause"); }
+		protected override void OnUnPause() { _log.Add(_behave + ".unpause"); }
+		public override void OnDrawGizmos() { }
+	}
+
+	private class ProbeBrain : BrainActorBase
+	{
+		public List<string> _log = new List<string>();
+
+		public ProbeBrain(ActorBase owner) : base(owner) { }
+
+		public override void CreateBehaviour(int behaviour, ref BehaveBase newBehaviour)
+		{
+			if (behaviour < 10)
+			{
+				ProbeBehave probe = new ProbeBehave();
+				probe._log = _log;
+				probe._popSelf = behaviour == 3;
+				newBehaviour = probe;
+			}
+		}
+	}
+
+	// A unit prefab, inactive as the pool wants it: the actor on the root with its agent and mesh,
+	// and an animator whose placeholder clips fire the melee and footfall events.
+	private static GameObject MakeUnitPrefab<T>(string name) where T : ActorBaseProject
+	{
+		GameObject prefab = new GameObject(name);
+		prefab.SetActive(false);
+		prefab.AddComponent<NavMeshAgent>();
+		prefab.AddComponent<SkinnedMeshRenderer>();
+		Animator animator = prefab.AddComponent<Animator>();
+		animator.AddClip("Idle", null, 1f, true, null);
+		animator.AddClip("Dead", "IsDead", 1f, false, null);
+		animator.AddClip("Melee", "IsMelee", 1f, true, null).AddEvent(0.2f, "AnimEventBeginMelee").AddEvent(0.5f, "AnimEventSwordImpact");
+		animator.AddClip("Run", "IsMoving", 0.6f, true, null).AddEvent(0.3f, "AnimEventOnFootfall");
+		prefab.AddComponent<T>();
+		return prefab;
+	}
+
+	private static TroopData Troop(string name, int hitPoints, int attack)
+	{
+		TroopData data = new TroopData();
+		data._name = name;
+		data._prefabName = name;
+		data._combatStats = new TroopData.CombatStats();
+		data._combatStats._hitPoints = hitPoints;
+		data._combatStats._attack = attack;
+		return data;
+	}
+
+	private static void BuildBattle()
+	{
+		SkirmishManager skirmish = Make<SkirmishManager>("Skirmish");
+		InitialisationFacade.Instance.removeFromQueue(skirmish);
+		GridManager grid = Make<GridManager>("Grid");
+		grid.topLeft = new GameObject("TopLeft").transform;
+		grid.bottomRight = new GameObject("BottomRight").transform;
+		grid.topLeft.position = new Vector3(-10f, 0f, 4f);
+		grid.bottomRight.position = new Vector3(10f, 0f, -4f);
+		grid._numColoums = 11;
+		BattleGameplayController battle = Make<BattleGameplayController>("Battle");
+		battle.gridManagerRef = grid;
+		battle.offscreenPlayerSpawnPoint = new GameObject("Offscreen").transform;
+		battle.offscreenPlayerSpawnPoint.position = new Vector3(-10f, 0f, 0f);
+		Make<CombatSimulation>("Combat");
+		// Only its kill-cam hook is reached; its Update would need the flow.
+		Make<CameraManager>("Camera").enabled = false;
+		Make<splatManager>("Splats");
+		// Units wait for a shown HUD; the HUD itself is not under test here.
+		GameObject hud = new GameObject("HUD");
+		hud.SetActive(false);
+		typeof(BattleModeHUD).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, hud.AddComponent<BattleModeHUD>());
+
+		GameObject poolObj = new GameObject("Pool");
+		poolObj.SetActive(false);
+		PrepopulatedObjectPool pool = poolObj.AddComponent<PrepopulatedObjectPool>();
+		pool._prefabs = new GameObject[] { MakeUnitPrefab<ProbeSoldier>("Soldier"), MakeUnitPrefab<Barbarian>("Barbarian") };
+		pool._amounts = new int[] { 1, 1 };
+		poolObj.SetActive(true);
+		Frames(1);
+		battle._pGameplayStarted = true;
+	}
+
+	private static ProbeSoldier SpawnSoldier(TroopData data)
+	{
+		return (ProbeSoldier)Soldier.CreateActor("Soldier", new Vector3(-4f, 0f, 0f), Quaternion.LookRotation(Vector3.right), eBehaviourProject.WELRALIA_ATTACK_MELEE, eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, data);
+	}
+
+	[Fact]
+	public void UnitsCloseInStrikeThroughTheirAnimationAndTheLoserDiesBackIntoThePool()
+	{
+		BuildBattle();
+		ProbeSoldier soldier = SpawnSoldier(Troop("LEGIONARY", 30, 5));
+		Barbarian barbarian = (Barbarian)Barbarian.CreateActor("Barbarian", new Vector3(6f, 0f, 0f), Quaternion.LookRotation(-Vector3.right), eBehaviourProject.WELRALIA_ATTACK_MELEE, eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, Troop("BARBARIAN", 1000, 20), false);
+		Assert.Equal(30f, soldier._pHealth);
+		Assert.Equal(new Vector3(-10f, 0f, 0f), soldier.transform.position);
+
+		float closest = float.MaxValue;
+		for (int i = 0; i < 20 * 30 && !soldier._pIsDying; i++)
+		{
+			Engine.RunFrame();
+			float gap = (barbarian.transform.position - soldier.transform.position).sqrMagnitude;
+			closest = gap < closest ? gap : closest;
+		}
+
+		Assert.True(closest < ActorBaseProject.MELEE_RANGE_SQR);
+		// Damage is dealt only on the swing's impact event: both sides struck.
+		Assert.True(barbarian._pHealth < 1000f && soldier._pHealth < 30f);
+		Assert.True(soldier._pIsDying && soldier._pIsAlive);
+
+		Frames(5 * 30 + 2);
+		Assert.False(soldier.gameObject.activeInHierarchy);
+		Assert.False(soldier._pIsAlive);
+		Assert.True(barbarian._pIsAlive && !barbarian._pIsDying);
+		Assert.Same(soldier.gameObject, PrepopulatedObjectPool.Instance.getObject("Soldier"));
+	}
+
+	[Fact]
+	public void AUnitTakenAgainFromThePoolStartsAFreshLife()
+	{
+		BuildBattle();
+		ProbeSoldier first = SpawnSoldier(Troop("LEGIONARY", 30, 5));
+		Frames(30);
+		first.TakeDamage(100f, first.transform.position, first.transform.forward, 0);
+		Assert.Equal(MELEE, first.Brain.GetCurrentBehaviourFromType(eBType.ATTACK));
+		Assert.Equal((int)eBehaviourProject.WELRALIA_MISC_DEATH, first.Brain.GetCurrentBehaviourFromType(eBType.MISC));
+		Frames(5 * 30 + 2);
+		Assert.False(first.gameObject.activeInHierarchy);
+
+		ProbeSoldier second = SpawnSoldier(Troop("LEGIONARY", 50, 5));
+		Assert.Same(first, second);
+		Assert.True(second._pIsAlive && !second._pIsDying);
+		Assert.Equal(50f, second._pHealth);
+		Assert.Equal(BrainActorBase.NO_BEHAVIOUR, second.Brain.GetCurrentBehaviourFromType(eBType.MISC));
+		Frames(6 * 30);
+		Assert.True(second.gameObject.activeInHierarchy && second._pIsAlive);
+		Assert.Equal((int)eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, second.Brain.GetCurrentBehaviourFromType(eBType.MOVE));
+	}
+
+	[Fact]
+	public void TheDefaultBehaviourIsPushedOnceAndAgainWhenGoneButNotOverTheWhirlwind()
+	{
+		BuildBattle();
+		ProbeSoldier soldier = SpawnSoldier(Troop("LEGIONARY", 30, 5));
+		Frames(10);
+		BrainActorBase brain = soldier.Brain;
+		Assert.Equal(MELEE, brain.GetCurrentBehaviourFromType(eBType.ATTACK));
+		brain.PopBehaviour(MELEE, eBType.ATTACK);
+		// Ten frames pushed it only once, so nothing is left underneath.
+		Assert.Equal(BrainActorBase.NO_BEHAVIOUR, brain.GetCurrentBehaviourFromType(eBType.ATTACK));
+		Frames(1);
+		Assert.Equal(MELEE, brain.GetCurrentBehaviourFromType(eBType.ATTACK));
+
+		brain.PushBehaviour(WHIRLWIND, eBType.ATTACK, false);
+		Frames(2);
+		Assert.Equal(WHIRLWIND, brain.GetCurrentBehaviourFromType(eBType.ATTACK));
+		brain.PopBehaviour(WHIRLWIND, eBType.ATTACK);
+		Assert.Equal(MELEE, brain.GetCurrentBehaviourFromType(eBType.ATTACK));
+	}
+
+	[Fact]
+	public void TheBrainRunsTheTopsPausesWhatItCoversAndPopsFromAnywhere()
+	{
+		GameObject owner = new GameObject("Owner");
+		owner.SetActive(false);
+		ProbeBrain brain = new ProbeBrain(owner.AddComponent<ProbeSoldier>());
+		List<string> log = brain._log;
+
+		brain.PushBehaviour(1, eBType.MOVE);
+		brain.PushBehaviour(2, eBType.MOVE);
+		brain.UpdateBehaviours();
+		Assert.Equal(new string[] { "1.init", "2.init", "1.pause", "2.update", "2.late" }, log.ToArray());
+
+		log.Clear();
+		brain.PushBehaviour(3, eBType.MOVE);
+		brain.PopBehaviour(2, eBType.MOVE);
+		Assert.Equal(3, brain.GetCurrentBehaviourFromType(eBType.MOVE));
+		// 3 pops itself during its update; 1 is uncovered.
+		brain.UpdateBehaviours();
+		Assert.Equal(new string[] { "3.init", "2.pause", "2.shutdown", "3.update", "3.shutdown", "1.unpause", "1.late" }, log.ToArray());
+		Assert.Equal(1, brain.GetCurrentBehaviourFromType(eBType.MOVE));
+
+		log.Clear();
+		brain.PushBehaviour(42, eBType.MOVE);
+		brain.PopBehaviour(7, eBType.MOVE);
+		Assert.Equal(1, brain.GetCurrentBehaviourFromType(eBType.MOVE));
+		brain.ClearBehaviours();
+		Assert.Equal(new string[] { "1.shutdown" }, log.ToArray());
+		Assert.Equal(BrainActorBase.NO_BEHAVIOUR, brain.GetCurrentBehaviourFromType(eBType.MOVE));
+	}
+}
