@@ -410,8 +410,8 @@ public class ActorBaseProject : ActorBase {
 				pfxAttackBoost.transform.rotation = _attackBoostRotation;
 			}
 
-			// Calls base.Update, not base.LateUpdate, so the base per-frame update runs in this
-			// late phase.
+			// Calls base.Update, not base.LateUpdate; ActorBase runs that step once a frame, so here
+			// it only runs if the Update message has not already run it.
 			base.Update();
 		}
 #endregion
