@@ -144,10 +144,6 @@ public abstract class ActorBase : MonoBehaviour
 	public virtual void Initialise()
 	{
 		_alive = true;
-		if (_brain == null)
-		{
-			CreateBrainForActorTypeClass();
-		}
 		_brain.ClearBehaviours();
 		_pHealth = _pHealthMax;
 		_lookAtDir = Vector3.zero;
