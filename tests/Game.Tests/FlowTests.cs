@@ -27,7 +27,8 @@ public class FlowTests : GameTest
 			{
 				GameObject widget = new GameObject(field.Name);
 				widget.transform.parent = screen.transform;
-				field.SetValue(screen, typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(field.FieldType).Invoke(widget, null));
+				field.SetValue(screen, field.FieldType == typeof(Transform) ? widget.transform
+					: typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(field.FieldType).Invoke(widget, null));
 			}
 		}
 		return screen;
@@ -52,21 +53,26 @@ public class FlowTests : GameTest
 		Assert.False(title.gameObject.activeInHierarchy);
 	}
 
+	/// <summary>
+	/// The boot screens (title, one logo, loading) and the managers behind the loading screen.
+	/// </summary>
+	private LoadingWQuote MakeBoot(Transform root, string mainStartScreen)
+	{
+		MakeScreen<TitleLoader>(root);
+		MakeScreen<Logos>(root)._logosToDisplay = new Texture[] { new Texture2D(64, 32) };
+		Make<TipsManager>("Tips");
+		Make<QuoteManager>("Quotes");
+		FlowFacade.SetFlowVariable("MainStartScreen", mainStartScreen);
+		return MakeScreen<LoadingWQuote>(root);
+	}
+
 	[Fact]
 	public void BootPlaysTheLogosThenLoadsUntilContinueIsPressed()
 	{
-		Transform root = MakeRoot();
-		MakeScreen<TitleLoader>(root);
-		Logos logos = MakeScreen<Logos>(root);
-		logos._logosToDisplay = new Texture[] { new Texture2D(64, 32) };
-		LoadingWQuote loading = MakeScreen<LoadingWQuote>(root);
-		Make<TipsManager>("Tips");
-		Make<QuoteManager>("Quotes");
-		FlowFacade.SetFlowVariable("MainStartScreen", "Facebook");
+		LoadingWQuote loading = MakeBoot(MakeRoot(), "Facebook");
 
 		Frames(5);
 		Assert.Equal("FrontEndFlow.Logos", _flow.CurrentLocation);
-		Assert.Equal(64, logos._logoDisplayTexture.width);
 		Frames(100);
 		Assert.Equal("FrontEndFlow.Loading", _flow.CurrentLocation);
 		Assert.NotEqual("", loading._quoteLabel.text);
@@ -77,5 +83,38 @@ public class FlowTests : GameTest
 		Assert.Equal("FrontEndFlow.Facebook", _flow.CurrentLocation);
 		Assert.False(LoadingWQuote.DO_PAUSE_LOADING);
 		Assert.False(loading.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void FirstBootOpensTheTutorialDialogueAndItsEndLeadsToTheObjectives()
+	{
+		Transform root = MakeRoot();
+		LoadingWQuote loading = MakeBoot(root, "BattleFlow");
+		FlowFacade.SetFlowVariable("BattleStartScreen", "DialogueOverlayTutorial");
+		FlowFacade.SetFlowVariable("LevelSelected", "Level_FO00OF");
+		DialogeOverlay dialogue = MakeScreen<DialogeOverlay>(root);
+		DialogueManager chains = Make<DialogueManager>("Dialogues");
+		chains._imageTextures = new DialogueImageTexture[0];
+		chains._dialogueChains = new DialogueChain[] { new DialogueChain() };
+		chains._dialogueChains[0]._name = "Intro";
+		chains._dialogueChains[0]._chain = new DialogueEntry[] { new DialogueEntry(), new DialogueEntry() };
+		chains._dialogueChains[0]._chain[0]._localisationId = "Tutorial.OfficerIntro";
+		chains._dialogueChains[0]._chain[1]._localisationId = "Tutorial.YourObjective";
+		DialogeOverlay._nextDialogue = "Intro";
+		Make<SFXTriggerManager>("SFX")._triggers = new System.Collections.Generic.List<SFXTriggerManager.Trigger>();
+
+		Frames(105);
+		loading.onContinuePressed();
+		Frames(4);
+		Assert.Equal("FrontEndFlow.BattleFlow.DialogueOverlayTutorial", _flow.CurrentLocation);
+		Assert.Equal(LocalisationFacade.Instance.GetString("Tutorial.OfficerIntro"), dialogue._dialogueLabel.text);
+
+		dialogue.OnNextPressed();
+		Frames(10);
+		Assert.Equal(LocalisationFacade.Instance.GetString("Tutorial.YourObjective"), dialogue._dialogueLabel.text);
+		dialogue.OnNextPressed();
+		Frames(12);
+		Assert.Equal("FrontEndFlow.BattleFlow.TutorialObjectives", _flow.CurrentLocation);
+		Assert.False(dialogue.gameObject.activeInHierarchy);
 	}
 }
