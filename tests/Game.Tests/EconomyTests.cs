@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using GameDefines;
 using Xunit;
@@ -19,24 +20,142 @@ public class EconomyTests : GameTest
 		Frames(2);
 	}
 
-	[Fact]
-	public void UpgradeIsPaidTimedAndCompleted()
+	/// <summary>
+	/// The managers, a flow that has started, and the fort's parts that the economy screens call.
+	/// </summary>
+	private static void Fort()
 	{
+		Make<FlowFacade>("UIRoot");
 		Boot();
+		Facades<TrackingFacade>.Register(new TrackingFacade());
+		Part<SFXTriggerManager>();
+		Part<IconManager>();
+		Part<ExternalMessageHandler>();
+		Part<BuildingGameObjects>();
+		Part<ResourcesOverlay>();
+		Part<TroopStockOverlayFort>();
+		Part<BaseBuilding>();
+	}
+
+	/// <summary>
+	/// A part whose empty fields each get a bare child object (the game's own components filled
+	/// alike), an empty array or an empty list; it wakes once filled.
+	/// </summary>
+	private static T Part<T>() where T : Component
+	{
+		return (T)Fill(new GameObject(typeof(T).Name), typeof(T), 0);
+	}
+
+	private static Component Fill(GameObject obj, System.Type type, int depth)
+	{
+		obj.SetActive(false);
+		Component part = (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(type).Invoke(obj, null);
+		foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			System.Type fieldType = field.FieldType;
+			if (field.GetValue(part) != null)
+			{
+				continue;
+			}
+			if (fieldType.IsArray)
+			{
+				field.SetValue(part, System.Array.CreateInstance(fieldType.GetElementType(), 0));
+			}
+			else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+			{
+				field.SetValue(part, System.Activator.CreateInstance(fieldType));
+			}
+			else if (fieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(fieldType))
+			{
+				GameObject child = new GameObject(field.Name);
+				child.transform.parent = obj.transform;
+				if (fieldType == typeof(GameObject))
+				{
+					field.SetValue(part, child);
+				}
+				else if (fieldType.Assembly == typeof(BaseBuilding).Assembly && depth < 2)
+				{
+					field.SetValue(part, Fill(child, fieldType, depth + 1));
+				}
+				else
+				{
+					field.SetValue(part, typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(fieldType).Invoke(child, null));
+				}
+			}
+		}
+		obj.SetActive(true);
+		return part;
+	}
+
+	[Fact]
+	public void UpgradeIsPaidAndStartedThroughTheUpgradeScreen()
+	{
+		Fort();
 		GlobalDefines.Denarii.AddToCurrency(125);
 		GlobalDefines.Food.AddToCurrency(100);
-		BuildingData barracks = BuildingManager.Instance.getBuilding("Barracks");
-		BuildingData.LevelCost cost = barracks.getNextLevel()._levelCost;
-		Assert.True(barracks._pCanPlayerAffordUpgrade && barracks._pHaveBuildingRequirementsForNextLevelBeenMet);
+		UpgradeBuildingOverlay overlay = Part<UpgradeBuildingOverlay>();
+		overlay._upgradeEffects = new UpgradeUnlocks[] { Part<UpgradeUnlocks>(), Part<UpgradeUnlocks>() };
+		UpgradeBuildingOverlay.BUILDING_ID = "Barracks";
+		overlay.ShowScreen();
+		Assert.True(overlay._upgradeButton._pIsEnabled);
 
-		Assert.True(GlobalDefines.Denarii.SubtractFromCurrency(cost._denariiCost) && GlobalDefines.Wood.SubtractFromCurrency(cost._woodCost) && GlobalDefines.Food.SubtractFromCurrency(cost._foodCost));
-		BuildingManager.Instance.StartUpgrade(barracks);
+		overlay.OnUpgradePressed();
 
-		Assert.Equal(125 - cost._denariiCost, GlobalDefines.Denarii._displayValue);
+		Assert.Equal(75, GlobalDefines.Denarii._displayValue);
+		Assert.Equal("75", ResourcesOverlay.Instance._foodLabel.text);
 		Assert.Equal("Barracks", BuildingManager.Instance.getNameOfBuildingUpgradeInProgress());
+		Assert.Equal(0f, TimeManager.Instance.GetDecimalProgress("Barracks"));
+		Assert.Equal(0, BuildingManager.Instance.getBuilding("Barracks")._buildingLevel);
+	}
+
+	[Fact]
+	public void ConfirmedTroopGoesIntoStock()
+	{
+		Fort();
+		BuildingManager.Instance.InstantlyUpgradeBuilding(BuildingManager.Instance.getBuilding("Barracks"));
+		GlobalDefines.Denarii.AddToCurrency(20);
+		GlobalDefines.Food.AddToCurrency(10);
+		TrainTroopsConfirmOverlay confirm = Part<TrainTroopsConfirmOverlay>();
+		TrainTroopsConfirmOverlay.TROOP_ID = "LEGIONARY";
+		confirm.ShowScreen();
+		Assert.Equal("100", confirm._troopHealth.text);
+
+		confirm.OnUpgradePressed();
+
+		Assert.Equal(1, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
+		Assert.Equal(0, GlobalDefines.Denarii._displayValue + GlobalDefines.Food._displayValue);
+	}
+
+	[Fact]
+	public void ShortfallIsPricedInGemsAndPaidForATroop()
+	{
+		Fort();
+		GlobalDefines.Food.AddToCurrency(10);
+		GlobalDefines.Gems.AddToCurrency(5);
+		NotEnoughResourcesOverlay.BUILDING_ID = "NotSet";
+		NotEnoughResourcesOverlay.TROOP_ID = "LEGIONARY";
+		NotEnoughResourcesOverlay shortfall = Part<NotEnoughResourcesOverlay>();
+		shortfall.ShowScreen();
+		Assert.Equal("20", shortfall._diffDenariiLabel.text);
+		Assert.Equal("2", shortfall._gemsButtonLabel.text);
+
+		shortfall.OnGemsPressed();
+
+		Assert.Equal(3, GlobalDefines.Gems._displayValue);
+		Assert.Equal(0, GlobalDefines.Food._displayValue);
+		Assert.Equal(1, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
+	}
+
+	[Fact]
+	public void UpgradeCompletesWhenItsTimerEnds()
+	{
+		Boot();
+		BuildingData barracks = BuildingManager.Instance.getBuilding("Barracks");
+		BuildingManager.Instance.StartUpgrade(barracks);
 		Assert.True(barracks._pIsUpgrading);
-		Assert.Equal(0, barracks._buildingLevel);
-		Frames(cost._upgradeSeconds * 30 + 2);
+
+		Frames(barracks.getNextLevel()._levelCost._upgradeSeconds * 30 + 2);
+
 		Assert.Equal(1, barracks._buildingLevel);
 		Assert.Null(BuildingManager.Instance.getNameOfBuildingUpgradeInProgress());
 		Assert.Equal(-1f, TimeManager.Instance.GetDecimalProgress("Barracks"));
