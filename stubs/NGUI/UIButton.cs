@@ -1,9 +1,12 @@
-// Stands in for NGUI's UIButton: a disabled button is tinted grey and takes no clicks (the host presses only
-// enabled buttons); its normal sprite is shown on the UISprite of its own GameObject.
+// Stands in for NGUI's UIButton: onClick holds what a click calls (the host's press runs it); a disabled button is
+// tinted grey and takes no clicks; its normal sprite is shown on the UISprite of its own GameObject.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
 	bool _isEnabled = true;
 	Color _defaultColor = Color.white;
 	string _normalSprite;
