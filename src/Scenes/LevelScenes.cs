@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// One battle scene per level, built from the level's data.
+/// </summary>
+public static class LevelScenes
+{
+	public static void Register()
+	{
+	}
+}
