@@ -1,0 +1,54 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Base of the job tests: the game started from its boot scene as the host starts it, then driven
+/// through the shown screens' own handlers and frames.
+/// </summary>
+public abstract class PlayTest : GameTest
+{
+	protected static FlowFacade Flow
+	{
+		get { return Facades<FlowFacade>.Instance; }
+	}
+
+	protected static void Boot()
+	{
+		GameScenes.Register();
+		Application.LoadLevel(GameScenes.BOOT);
+	}
+
+	/// <summary>
+	/// Runs frames until the flow stands at the location (by its full path or its last part).
+	/// </summary>
+	protected static void FramesUntil(string location, int maxFrames = 1200)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			string current = Flow != null ? Flow.CurrentLocation : "";
+			if (current == location || current.EndsWith("." + location))
+			{
+				Frames(2);
+				return;
+			}
+			Engine.RunFrame();
+		}
+		Assert.Fail("never reached " + location + ", stood at " + (Flow != null ? Flow.CurrentLocation : "no flow"));
+	}
+
+	/// <summary>
+	/// The shown screen of that class.
+	/// </summary>
+	protected static T Shown<T>() where T : ScreenBase
+	{
+		foreach (T screen in Engine.FindAll<T>())
+		{
+			if (screen.gameObject.activeInHierarchy)
+			{
+				return screen;
+			}
+		}
+		Assert.Fail(typeof(T).Name + " is not shown");
+		return null;
+	}
+}
