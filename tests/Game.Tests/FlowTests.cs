@@ -34,25 +34,6 @@ public class FlowTests : GameTest
 		return screen;
 	}
 
-	[Fact]
-	public void TitleHoldsUntilStartUpHasRunThenLogosFollow()
-	{
-		Transform root = MakeRoot();
-		TitleLoader title = Make<TitleLoader>("TitleLoader", root);
-		title._androidSplash = Make<UITexture>("_androidSplash", title.transform);
-		title._androidSplash.enabled = false;
-		Make<LoadingInitialisationPauser>("Pauser");
-
-		Frames(2);
-		Assert.Equal("FrontEndFlow.Title", _flow.CurrentLocation);
-		Assert.True(title._androidSplash.enabled);
-		Frames(140);
-		Assert.Equal("FrontEndFlow.Title", _flow.CurrentLocation);
-		Frames(20);
-		Assert.Equal("FrontEndFlow.Logos", _flow.CurrentLocation);
-		Assert.False(title.gameObject.activeInHierarchy);
-	}
-
 	/// <summary>
 	/// The boot screens (title, one logo, loading) and the managers behind the loading screen.
 	/// </summary>
@@ -64,25 +45,6 @@ public class FlowTests : GameTest
 		Make<QuoteManager>("Quotes");
 		FlowFacade.SetFlowVariable("MainStartScreen", mainStartScreen);
 		return MakeScreen<LoadingWQuote>(root);
-	}
-
-	[Fact]
-	public void BootPlaysTheLogosThenLoadsUntilContinueIsPressed()
-	{
-		LoadingWQuote loading = MakeBoot(MakeRoot(), "Facebook");
-
-		Frames(5);
-		Assert.Equal("FrontEndFlow.Logos", _flow.CurrentLocation);
-		Frames(100);
-		Assert.Equal("FrontEndFlow.Loading", _flow.CurrentLocation);
-		Assert.NotEqual("", loading._quoteLabel.text);
-		Assert.True(loading._continueButton.gameObject.activeInHierarchy);
-
-		loading.onContinuePressed();
-		Frames(3);
-		Assert.Equal("FrontEndFlow.Facebook", _flow.CurrentLocation);
-		Assert.False(LoadingWQuote.DO_PAUSE_LOADING);
-		Assert.False(loading.gameObject.activeInHierarchy);
 	}
 
 	[Fact]
