@@ -9,7 +9,6 @@ public static class FortScreens
 {
 	public static void Build(Transform uiRoot)
 	{
-		Icons(uiRoot);
 		BaseBuilding home = Home(uiRoot);
 		SceneKit.Wire(Screen<ResourcesOverlay>(uiRoot));
 		TroopStock(uiRoot);
@@ -54,46 +53,14 @@ public static class FortScreens
 	}
 
 	/// <summary>
-	/// The icons of the upgrade rows: "HUD.x" names a sprite of the HUD atlas, a bare name one of the
-	/// units atlas (buildings and troops go by their ids and icon names).
-	/// </summary>
-	private static void Icons(Transform uiRoot)
-	{
-		IconManager icons = SceneKit.Add<IconManager>("IconManager", uiRoot);
-		icons._denariiIcon = "HUD.iconCoin";
-		icons._foodIcon = "HUD.iconFood";
-		icons._woodIcon = "HUD.iconWood";
-		icons._numTroopsIcon = "HUD.iconTroops";
-		icons._numArtilleryIcon = "HUD.iconArtillery";
-		icons._woodBuildingIcon = BuildingDefines.WOOD_BUILDING;
-		icons._unitEnhancerBuildingIcon = BuildingDefines.UNIT_ENHANCER_BUILDING;
-		icons._warehouseBuildingIcon = BuildingDefines.WAREHOUSE_BUILDING;
-		icons._officersHouseBuildingIcon = BuildingDefines.OFFICER_BUILDING;
-		icons._legionaryTroopIcon = "ICON_" + TroopDefines.TROOP_LEGIONARY;
-		icons._veliteTroopIcon = "ICON_" + TroopDefines.TROOP_VELITES;
-		icons._auxiliaryTroopIcon = "ICON_" + TroopDefines.TROOP_AUXILIARY;
-		icons._pilumThrowerTroopIcon = "ICON_" + TroopDefines.TROOP_PILUM_THROWER;
-		icons._ballistaTroopIcon = "ICON_" + TroopDefines.TROOP_BALLISTA;
-		icons._onagerTroopIcon = "ICON_" + TroopDefines.TROOP_ONAGER;
-		icons._burningPigsTroopIcon = "ICON_" + TroopDefines.TROOP_BURNING_PIGS;
-		icons._praetorianTroopIcon = "ICON_" + TroopDefines.TROOP_PRAETORIAN;
-		icons._macroSpecialAbility_2 = "HUD.MacroSpecial2";
-		icons._macroSpecialAbility_3 = "HUD.MacroSpecial3";
-		icons._catoSpecialAbility_1 = "HUD.CatoSpecial1";
-		icons._catoSpecialAbility_2 = "HUD.CatoSpecial2";
-		icons._catoSpecialAbility_3 = "HUD.CatoSpecial3";
-	}
-
-	/// <summary>
-	/// The fort's home screen. One upgrade bar: only one upgrade runs at a time. The train and build
-	/// buttons sit in the widgets the screen hides; the sheens on the battle button.
+	/// The fort's home screen, seen through the UI root's camera. One upgrade bar: only one upgrade runs at a time. The train and build
+	/// buttons sit in the widgets the screen hides; the sheens on the battle button, hidden until they play.
 	/// </summary>
 	private static BaseBuilding Home(Transform uiRoot)
 	{
 		BaseBuilding home = Screen<BaseBuilding>(uiRoot);
 		Transform t = home.transform;
-		home._baseBuildingUICam = SceneKit.Add<Camera>("_baseBuildingUICam", t);
-		home._baseBuildingUICam.orthographicSize = 1f;
+		home._baseBuildingUICam = uiRoot.GetComponent<Camera>();
 		UpgradeBar bar = SceneKit.Add<UpgradeBar>("_upgradeBars0", t);
 		SceneKit.Bind(bar._gemsButton, bar, "OnPayGemsPressed", null);
 		home._upgradeBars = new UpgradeBar[] { bar };
@@ -105,6 +72,8 @@ public static class FortScreens
 		home._battleButton = SceneKit.Button(t, home, "OnBattlePressed", null);
 		home._battleButtonSheen = SceneKit.Add<UISheen>("_battleButtonSheen", home._battleButton.transform);
 		home._battleSwordsSheen = SceneKit.Add<UISheen>("_battleSwordsSheen", home._battleButton.transform);
+		home._battleButtonSheen._sheen.alpha = 0f;
+		home._battleSwordsSheen._sheen.alpha = 0f;
 		home._scrollsButton = SceneKit.Button(t, home, "OnStoryPressed", null);
 		home._leaderboardButton = SceneKit.Button(t, home, "OnLeaderboardPressed", null);
 		home._facebookButton = SceneKit.Button(t, home, "OnFacebookPressed", null);
