@@ -430,6 +430,10 @@ public class ActorBaseProject : ActorBase {
 			_automaticRetarget				= true;
 			_hasReachedSpawnLocation		= false;
 			_silentlyRemoving				= false;
+			// A pooled unit's last life must not judge it stuck at the offscreen spawn point, as
+			// the slot setter does for a new slot.
+			_antiStuckLastCheckTime			= INITIAL_STUCK_CHECK_TIME;
+			_antiStuckLastCheckPos			= transform.position + new Vector3( 999, 999, 99 );
 
 			if(null != _pSkinnedMesh)
 			{

@@ -103,6 +103,9 @@ public class Soldier : RomanActorBase
 		// activation.
 		component._agent.enabled = false;
 		component.gameObject.SetActive(true);
+		// The pool's getObject already activated it, so OnEnable ran Initialise with the last life's
+		// troop data; it runs again with this one's equipment and turns the agent back on.
+		component.Initialise();
 		return component;
 	}
 

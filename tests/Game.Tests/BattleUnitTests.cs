@@ -4,22 +4,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Battle units through the game's own spawn calls, pool, brain and behaviours, in the smallest
-/// battle world they run in (the real scenes and prefabs are built in src/Scenes).
+/// Battle units through the game's own spawn calls, pool (filled with the game's prefabs), brain and
+/// behaviours, in the smallest battle world they run in.
 /// </summary>
 public class BattleUnitTests : GameTest
 {
 	private const int MELEE = (int)eBehaviourProject.WELRALIA_ATTACK_MELEE;
 	private const int WHIRLWIND = (int)eBehaviourProject.WELRALIA_ATTACK_WHIRLWIND_DECAP;
-
-	// A soldier whose brain a test can read.
-	public class ProbeSoldier : Soldier
-	{
-		public BrainActorBase Brain
-		{
-			get { return _pBrain; }
-		}
-	}
 
 	// Records each call the brain makes, and pops itself on update when told to.
 	private class ProbeBehave : BehaveBase
@@ -62,21 +53,9 @@ public class BattleUnitTests : GameTest
 		}
 	}
 
-	// A unit prefab, inactive as the pool wants it: the actor on the root with its agent and mesh,
-	// and an animator whose placeholder clips fire the melee and footfall events.
-	private static GameObject MakeUnitPrefab<T>(string name) where T : ActorBaseProject
+	private static BrainActorBase Brain(ActorBase actor)
 	{
-		GameObject prefab = new GameObject(name);
-		prefab.SetActive(false);
-		prefab.AddComponent<NavMeshAgent>();
-		prefab.AddComponent<SkinnedMeshRenderer>();
-		Animator animator = prefab.AddComponent<Animator>();
-		animator.AddClip("Idle", null, 1f, true, null);
-		animator.AddClip("Dead", "IsDead", 1f, false, null);
-		animator.AddClip("Melee", "IsMelee", 1f, true, null).AddEvent(0.2f, "AnimEventBeginMelee").AddEvent(0.5f, "AnimEventSwordImpact");
-		animator.AddClip("Run", "IsMoving", 0.6f, true, null).AddEvent(0.3f, "AnimEventOnFootfall");
-		prefab.AddComponent<T>();
-		return prefab;
+		return (BrainActorBase)typeof(ActorBase).GetField("_brain", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(actor);
 	}
 
 	private static TroopData Troop(string name, int hitPoints, int attack)
@@ -116,23 +95,22 @@ public class BattleUnitTests : GameTest
 		GameObject poolObj = new GameObject("Pool");
 		poolObj.SetActive(false);
 		PrepopulatedObjectPool pool = poolObj.AddComponent<PrepopulatedObjectPool>();
-		pool._prefabs = new GameObject[] { MakeUnitPrefab<ProbeSoldier>("Soldier"), MakeUnitPrefab<Barbarian>("Barbarian") };
-		pool._amounts = new int[] { 1, 1 };
+		Prefabs.Fill(pool);
 		poolObj.SetActive(true);
 		Frames(1);
 		battle._pGameplayStarted = true;
 	}
 
-	private static ProbeSoldier SpawnSoldier(TroopData data)
+	private static Soldier SpawnSoldier(TroopData data)
 	{
-		return (ProbeSoldier)Soldier.CreateActor("Soldier", new Vector3(-4f, 0f, 0f), Quaternion.LookRotation(Vector3.right), eBehaviourProject.WELRALIA_ATTACK_MELEE, eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, data);
+		return (Soldier)Soldier.CreateActor("Soldier", new Vector3(-4f, 0f, 0f), Quaternion.LookRotation(Vector3.right), eBehaviourProject.WELRALIA_ATTACK_MELEE, eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, data);
 	}
 
 	[Fact]
 	public void UnitsCloseInStrikeThroughTheirAnimationAndTheLoserDiesBackIntoThePool()
 	{
 		BuildBattle();
-		ProbeSoldier soldier = SpawnSoldier(Troop("LEGIONARY", 30, 5));
+		Soldier soldier = SpawnSoldier(Troop("LEGIONARY", 30, 5));
 		Barbarian barbarian = (Barbarian)Barbarian.CreateActor("Barbarian", new Vector3(6f, 0f, 0f), Quaternion.LookRotation(-Vector3.right), eBehaviourProject.WELRALIA_ATTACK_MELEE, eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, Troop("BARBARIAN", 1000, 20), false);
 		Assert.Equal(30f, soldier._pHealth);
 		Assert.Equal(new Vector3(-10f, 0f, 0f), soldier.transform.position);
@@ -157,35 +135,62 @@ public class BattleUnitTests : GameTest
 		Assert.Same(soldier.gameObject, PrepopulatedObjectPool.Instance.getObject("Soldier"));
 	}
 
+	// Job 19: each special unit, placed as a tap on the field places it, strikes a harmless enemy
+	// that holds its ground 14 units ahead; the pig blows itself up doing so.
+	[Fact]
+	public void ArchersPilumThrowersSiegeEnginesThePigAndThePraetorianEachStrike()
+	{
+		BuildBattle();
+		Make<TroopManager>("Troops").startInitialising();
+		string[] kinds = { "VELITES", "PILUM_THROWER", "BALLISTA", "ONAGER", "BURNING_PIGS", "PRAETORIAN" };
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			TroopData data = TroopManager.Instance.getTroop(kinds[i]);
+			ActorBaseProject unit = (ActorBaseProject)CombatSimulation.Instance.PlaceNewTroop(new Vector3(-6f, 0f, 0f), data._prefabName, data._combatStats.defaultAttackBehaviour, data._combatStats.defaultMoveBehaviour, data);
+			Barbarian enemy = (Barbarian)Barbarian.CreateActor("Barbarian", new Vector3(8f, 0f, 0f), Quaternion.LookRotation(-Vector3.right), eBehaviourProject.WELRALIA_ATTACK_BLOCKER, eBehaviourProject.WELRALIA_MOVE_BLOCKER, Troop("BARBARIAN", 100000, 0), false);
+			for (int frame = 0; frame < 25 * 30 && enemy._pHealth == 100000f; frame++)
+			{
+				Engine.RunFrame();
+			}
+			Assert.True(enemy._pHealth < 100000f, kinds[i] + " never struck");
+			Assert.Equal(kinds[i] != "BURNING_PIGS", unit._pIsAlive);
+			if (unit._pIsAlive)
+			{
+				unit.SilentlyRemove();
+			}
+			enemy.SilentlyRemove();
+		}
+	}
+
 	[Fact]
 	public void AUnitTakenAgainFromThePoolStartsAFreshLife()
 	{
 		BuildBattle();
-		ProbeSoldier first = SpawnSoldier(Troop("LEGIONARY", 30, 5));
+		Soldier first = SpawnSoldier(Troop("LEGIONARY", 30, 5));
 		Frames(30);
 		first.TakeDamage(100f, first.transform.position, first.transform.forward, 0);
-		Assert.Equal(MELEE, first.Brain.GetCurrentBehaviourFromType(eBType.ATTACK));
-		Assert.Equal((int)eBehaviourProject.WELRALIA_MISC_DEATH, first.Brain.GetCurrentBehaviourFromType(eBType.MISC));
+		Assert.Equal(MELEE, Brain(first).GetCurrentBehaviourFromType(eBType.ATTACK));
+		Assert.Equal((int)eBehaviourProject.WELRALIA_MISC_DEATH, Brain(first).GetCurrentBehaviourFromType(eBType.MISC));
 		Frames(5 * 30 + 2);
 		Assert.False(first.gameObject.activeInHierarchy);
 
-		ProbeSoldier second = SpawnSoldier(Troop("LEGIONARY", 50, 5));
+		Soldier second = SpawnSoldier(Troop("LEGIONARY", 50, 5));
 		Assert.Same(first, second);
 		Assert.True(second._pIsAlive && !second._pIsDying);
 		Assert.Equal(50f, second._pHealth);
-		Assert.Equal(BrainActorBase.NO_BEHAVIOUR, second.Brain.GetCurrentBehaviourFromType(eBType.MISC));
+		Assert.Equal(BrainActorBase.NO_BEHAVIOUR, Brain(second).GetCurrentBehaviourFromType(eBType.MISC));
 		Frames(6 * 30);
 		Assert.True(second.gameObject.activeInHierarchy && second._pIsAlive);
-		Assert.Equal((int)eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, second.Brain.GetCurrentBehaviourFromType(eBType.MOVE));
+		Assert.Equal((int)eBehaviourProject.WELRALIA_MOVE_MELEE_RANGE, Brain(second).GetCurrentBehaviourFromType(eBType.MOVE));
 	}
 
 	[Fact]
 	public void TheDefaultBehaviourIsPushedOnceAndAgainWhenGoneButNotOverTheWhirlwind()
 	{
 		BuildBattle();
-		ProbeSoldier soldier = SpawnSoldier(Troop("LEGIONARY", 30, 5));
+		Soldier soldier = SpawnSoldier(Troop("LEGIONARY", 30, 5));
 		Frames(10);
-		BrainActorBase brain = soldier.Brain;
+		BrainActorBase brain = Brain(soldier);
 		Assert.Equal(MELEE, brain.GetCurrentBehaviourFromType(eBType.ATTACK));
 		brain.PopBehaviour(MELEE, eBType.ATTACK);
 		// Ten frames pushed it only once, so nothing is left underneath.
@@ -205,7 +210,7 @@ public class BattleUnitTests : GameTest
 	{
 		GameObject owner = new GameObject("Owner");
 		owner.SetActive(false);
-		ProbeBrain brain = new ProbeBrain(owner.AddComponent<ProbeSoldier>());
+		ProbeBrain brain = new ProbeBrain(owner.AddComponent<Soldier>());
 		List<string> log = brain._log;
 
 		brain.PushBehaviour(1, eBType.MOVE);
