@@ -549,6 +549,7 @@ public class BattleModeHUD : ProjectScreenBase
 		{
 			return;
 		}
+		if (ChallengeManager._pInstance != null && TimeManager.Instance.HasTimeEvent("CatoSpecial1")) ChallengeManager._pInstance.OnGemsSpent(5);
 		
 		if (ChallengeManager._pInstance != null)
 		{
@@ -662,6 +663,7 @@ public class BattleModeHUD : ProjectScreenBase
 		{
 			return;
 		}
+		if (ChallengeManager._pInstance != null && TimeManager.Instance.HasTimeEvent("MacroSpecial2")) ChallengeManager._pInstance.OnGemsSpent(10);
 
 		CancelAllExistingPlacements();
 
@@ -701,6 +703,7 @@ public class BattleModeHUD : ProjectScreenBase
 		{
 			return;
 		}
+		if (ChallengeManager._pInstance != null && TimeManager.Instance.HasTimeEvent("MacroSpecial3")) ChallengeManager._pInstance.OnGemsSpent(15);
 
 		CancelAllExistingPlacements();
 
@@ -1013,6 +1016,7 @@ public class BattleModeHUD : ProjectScreenBase
 						// it wasn't obvious to player that all ability use was charging resource cost only once for cooldown
 						// only charge resources if on cooldown, so it was obvious
 						GameDefines.GlobalDefines.Gems.SubtractFromCurrency(7);
+						if (ChallengeManager._pInstance != null) ChallengeManager._pInstance.OnGemsSpent(7);
 					}
 					catoButtons[1].lockButtonFor(300);
 				}
@@ -1036,6 +1040,7 @@ public class BattleModeHUD : ProjectScreenBase
 						// it wasn't obvious to player that all ability use was charging resource cost only once for cooldown
 						// only charge resources if on cooldown, so it was obvious
 						GameDefines.GlobalDefines.Gems.SubtractFromCurrency(20);
+						if (ChallengeManager._pInstance != null) ChallengeManager._pInstance.OnGemsSpent(20);
 					}
 					catoButtons[2].lockButtonFor(3600);
 				}
@@ -1068,6 +1073,7 @@ public class BattleModeHUD : ProjectScreenBase
 						// only charge resources if on cooldown, so it was obvious
 						// If tutorial is active don't subtract anything from gem currency, this should only happen once
 						GameDefines.GlobalDefines.Gems.SubtractFromCurrency((InGameTutorial._pInstance != null ? 0 : 2));
+						if (ChallengeManager._pInstance != null) ChallengeManager._pInstance.OnGemsSpent((InGameTutorial._pInstance != null ? 0 : 2));
 					}
 					macroButtons[0].lockButtonFor(5);
 				}
