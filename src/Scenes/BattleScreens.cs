@@ -76,13 +76,12 @@ public static class BattleScreens
 		hud._tutorialBoxWidget = box;
 		hud._tutorialBoxLabel = SceneKit.Add<UILabel>("_tutorialBoxLabel", box.transform);
 		hud._tutorialBoxButton = SceneKit.Button(box.transform, hud, "OnTutorialDismiss", null);
+		hud.uiCameraRef = uiRoot.GetComponent<UICamera>();
 		SceneKit.Wire(hud);
 
 		hud.particleRefCoins.AddComponent<ParticleSystem>();
 		hud.particleRefFood.AddComponent<ParticleSystem>();
 		hud.particleRefWood.AddComponent<ParticleSystem>();
-		// NGUI's camera draws the UI: an unrotated camera one unit high.
-		hud.uiCameraRef.gameObject.AddComponent<Camera>().orthographicSize = 1f;
 	}
 
 	/// <summary>
