@@ -76,6 +76,7 @@ public static class BattleScreens
 		hud._tutorialBoxWidget = box;
 		hud._tutorialBoxLabel = SceneKit.Add<UILabel>("_tutorialBoxLabel", box.transform);
 		hud._tutorialBoxButton = SceneKit.Button(box.transform, hud, "OnTutorialDismiss", null);
+		hud._tutorialBoxButton.isEnabled = false;
 		hud.uiCameraRef = uiRoot.GetComponent<UICamera>();
 		SceneKit.Wire(hud);
 

@@ -140,9 +140,10 @@ public static class LevelScenes
 		battle.offscreenPlayerSpawnPoint = Point("offscreenPlayerSpawnPoint", PLAYER_OFFSCREEN, battle.transform);
 		battle.enemySpawnPoints = Points("enemySpawnPoints", level._enemySpawnPoints, battle.transform);
 		battle.enemyOffScreenPoints = Points("enemyOffScreenPoints", ENEMY_OFFSCREEN, battle.transform);
-		// The editor's gizmo pass saved where the commanders stand on the grid with the scene.
-		Serialized(battle, "_catoStartGridPos", grid.getNearestGridPositionToWorldPos(CATO_START));
-		Serialized(battle, "_macroStartGridPos", grid.getNearestGridPositionToWorldPos(MACRO_START));
+		// The editor's gizmo pass saved where the commanders stand on the grid with the scene; their
+		// start points are grid nodes.
+		Serialized(battle, "_catoStartGridPos", CATO_START);
+		Serialized(battle, "_macroStartGridPos", MACRO_START);
 
 		BloodManager blood = SceneKit.Add<BloodManager>("BloodManager", parent);
 		blood.sceneBloodMaterials = new BloodManager.BloodMaterialInfo[] { new BloodManager.BloodMaterialInfo() };
