@@ -1020,6 +1020,8 @@ public class InGameTutorial : MonoBehaviour
 	private void StartHoldTheLine()
 	{
 		_canUseAbilities = true;
+		// BeginTutorial switched the ability buttons off; the one this step points at comes back on.
+		BattleModeHUD._pInstance.macroButtons[0].setEnabled(true);
 		
 		BattleModeHUD._pInstance._tutorialBoxLabel.text = Localize(TUTORIAL_HOLD_THE_LINE);
 		// Dismiss is off, so this step ends through the formation and its countdown.
