@@ -6,8 +6,9 @@ using UnityEngine;
 /// </summary>
 public static class BattleScreens
 {
-	// The troops a stock button can show (TroopManager.getAllTroopNames(true)), and every troop that
-	// can fall in battle, as the results screens find them.
+	// The troops the stock buttons show, in the order TroopManager.getAllTroopNames(true) gives them
+	// (each button is named after its troop), and with the aquilifer every troop that can fall in
+	// battle, as the results screens find them.
 	private static readonly string[] STOCK_TROOPS = new string[] { GameDefines.TroopDefines.TROOP_LEGIONARY, GameDefines.TroopDefines.TROOP_VELITES,
 		GameDefines.TroopDefines.TROOP_AUXILIARY, GameDefines.TroopDefines.TROOP_PILUM_THROWER, GameDefines.TroopDefines.TROOP_BALLISTA,
 		GameDefines.TroopDefines.TROOP_ONAGER, GameDefines.TroopDefines.TROOP_BURNING_PIGS, GameDefines.TroopDefines.TROOP_PRAETORIAN };
@@ -113,7 +114,7 @@ public static class BattleScreens
 		stock._stockButtons = new TroopStockButton[STOCK_TROOPS.Length];
 		for (int i = 0; i < STOCK_TROOPS.Length; i++)
 		{
-			GameObject node = SceneKit.Node("TroopStockButton" + i, stock.transform);
+			GameObject node = SceneKit.Node(STOCK_TROOPS[i], stock.transform);
 			node.transform.localPosition = new Vector3(120f * i, 0f, 0f);
 			TroopStockButton button = node.AddComponent<TroopStockButton>();
 			button._buttonRef = SceneKit.Bind(node.AddComponent<UIButton>(), button, "OnTroopStockButtonPress", null);
