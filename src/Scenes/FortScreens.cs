@@ -53,8 +53,9 @@ public static class FortScreens
 	}
 
 	/// <summary>
-	/// The fort's home screen, seen through the UI root's camera. One upgrade bar: only one upgrade runs at a time. The train and build
-	/// buttons sit in the widgets the screen hides; the sheens on the battle button, hidden until they play.
+	/// The fort's home screen, seen through the UI root's camera. One upgrade bar: only one upgrade
+	/// runs at a time. The train and build buttons sit in the widgets the screen hides; the sheens on
+	/// the battle button, hidden until they play.
 	/// </summary>
 	private static BaseBuilding Home(Transform uiRoot)
 	{
