@@ -127,6 +127,8 @@ public class BattleUnitTests : GameTest
 		// Damage is dealt only on the swing's impact event: both sides struck.
 		Assert.True(barbarian._pHealth < 1000f && soldier._pHealth < 30f);
 		Assert.True(soldier._pIsDying && soldier._pIsAlive);
+		// A head or an arm flies off as it falls.
+		Assert.Contains(Engine.FindAll<SeveredBodypart>(), part => part.gameObject.activeInHierarchy);
 
 		Frames(5 * 30 + 2);
 		Assert.False(soldier.gameObject.activeInHierarchy);
