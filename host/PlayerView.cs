@@ -185,7 +185,8 @@ public static class PlayerView
 		EventDelegate.Parameter[] parameters = click.parameters;
 		if (parameters.Length == 0)
 		{
-			return argument == null && !unbound;
+			// A method without a parameter is told apart from its like by the name of what it calls on.
+			return (argument == null || argument == click.target.name) && !unbound;
 		}
 		if (unbound)
 		{
@@ -201,7 +202,7 @@ public static class PlayerView
 		{
 			EventDelegate click = button.onClick[i];
 			EventDelegate.Parameter[] parameters = click.parameters;
-			calls += (i > 0 ? "," : "") + click.methodName + (parameters.Length > 0 && parameters[0].value != null ? " " + Convert.ToString(parameters[0].value, CultureInfo.InvariantCulture) : "");
+			calls += (i > 0 ? "," : "") + click.methodName + (parameters.Length > 0 && parameters[0].value != null ? " " + Convert.ToString(parameters[0].value, CultureInfo.InvariantCulture) : parameters.Length == 0 && click.target != null ? " " + click.target.name : "");
 		}
 		return calls == "" ? "(no onClick)" : calls;
 	}

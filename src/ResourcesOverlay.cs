@@ -33,6 +33,15 @@ public class ResourcesOverlay : ProjectScreenBase
 		RefreshCurrencies();
 	}
 
+	/// <summary>
+	/// Balances change behind the bar too (a daily reward, a battle's loot), so it keeps up while shown.
+	/// </summary>
+	public override void PollUpdate()
+	{
+		base.PollUpdate();
+		RefreshCurrencies();
+	}
+
 	public void RefreshCurrencies()
 	{
 		_denariiLabel.text = GlobalDefines.Denarii._displayValue.ToString();

@@ -121,6 +121,7 @@ public static class LevelScenes
 		cameras._sideOnCam = Pose("SideOn", new Vector3(4f, 10f, -28f), 30f);
 		cameras._isoCam = Pose("Iso", new Vector3(4f, 17.24433f, -21f), 60f);
 		cameras._topDownCam = Pose("TopDown", new Vector3(4f, 30f, -11f), 90f);
+		CameraButtons(cameras);
 
 		CombatSimulation simulation = SceneKit.Node("CombatSimulation", parent).AddComponent<CombatSimulation>();
 		simulation._camForRayCast = camera;
@@ -172,6 +173,35 @@ public static class LevelScenes
 	/// <summary>
 	/// A camera pose looking down at the field, pitched by pitch degrees.
 	/// </summary>
+	/// <summary>
+	/// The HUD's two camera-preset buttons cycle this level's camera states; the last level's go.
+	/// </summary>
+	private static void CameraButtons(CameraManager cameras)
+	{
+		if (Facades<FlowFacade>.Instance == null)
+		{
+			return;
+		}
+		Transform root = Facades<FlowFacade>.Instance.transform;
+		for (int i = 0; i < root.childCount; i++)
+		{
+			Transform hud = root.GetChild(i);
+			if (hud.gameObject.name != "BattleModeHUD")
+			{
+				continue;
+			}
+			for (int j = 0; j < hud.childCount; j++)
+			{
+				if (hud.GetChild(j).gameObject.name.StartsWith("CameraPreset"))
+				{
+					Object.Destroy(hud.GetChild(j).gameObject);
+				}
+			}
+			SceneKit.Bind(SceneKit.Add<UIButton>("CameraPresetBack", hud), cameras, "changeCamera", false);
+			SceneKit.Bind(SceneKit.Add<UIButton>("CameraPresetNext", hud), cameras, "changeCamera", true);
+		}
+	}
+
 	private static CameraState_Zoom Pose(string name, Vector3 position, float pitch)
 	{
 		CameraState_Zoom state = new CameraState_Zoom();

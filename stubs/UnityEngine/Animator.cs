@@ -158,6 +158,17 @@ namespace UnityEngine
 			}
 		}
 
+		// As in Unity, an animator switched off starts over: parameters cleared, back in its default state.
+		private void OnDisable()
+		{
+			_bools.Clear();
+			_floats.Clear();
+			if (_clips.Count > 0)
+			{
+				Enter(_clips[0]);
+			}
+		}
+
 		private void Enter(Clip clip)
 		{
 			_current = clip;

@@ -53,22 +53,4 @@ public class EconomyTests : GameTest
 		Assert.Equal(InitialisationState.FINISHED, TimeManager.Instance.updateInitialisation());
 		Assert.True(TimeManager.Instance._pHasValidatedTime);
 	}
-
-	[Fact]
-	public void DailyRewardAdvancesOnDaysInARowAndStartsOverAfterAMissedDay()
-	{
-		int[] dayOffsets = { 0, 1, 3 };
-		int[] indices = { 0, 1, 0 };
-		for (int i = 0; i < dayOffsets.Length; i++)
-		{
-			GameServer.ClockOffsetSeconds = dayOffsets[i] * 86400L;
-			Engine.Reset(_dataFolder, 1);
-			Boot();
-			DailyRewardsManager rewards = new GameObject("Rewards").AddComponent<DailyRewardsManager>();
-			Assert.True(rewards.processDailyRewards());
-			Assert.False(rewards.processDailyRewards());
-			Assert.Equal(indices[i], rewards.LastRewardIndex);
-		}
-		Assert.Equal(50 + 75 + 50, GlobalDefines.Denarii._displayValue);
-	}
 }

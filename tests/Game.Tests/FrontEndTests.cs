@@ -196,9 +196,12 @@ public class FrontEndTests : PlayTest
 	{
 		Boot();
 		Frames(2);
+		Debug.Log("An older message");
+		Debug.Log("A message for the screen");
 		Debug.Log("A message for the screen");
 		Frames(1);
 		UILabel label = Engine.FindAll<OutputDebugToNGUILabel>()[0].GetComponent<UILabel>();
-		Assert.StartsWith("Touches: 0\nA message for the screen\n", label.text);
+		// A repeat of the newest message is dropped.
+		Assert.StartsWith("Touches: 0\nA message for the screen\nAn older message\n", label.text);
 	}
 }

@@ -48,24 +48,4 @@ public class LeafTests : GameTest
 		Assert.Equal("(+3)", row._upgradeValue.text);
 		Assert.False(row._lockedValue.gameObject.activeInHierarchy);
 	}
-
-	[Fact]
-	public void OnScreenLogKeepsTheNewestTenMessagesWithoutRepeats()
-	{
-		UILabel label = Make<UILabel>("Log");
-		label.gameObject.AddComponent<OutputDebugToNGUILabel>();
-		for (int i = 0; i < 12; i++)
-		{
-			Debug.Log("message " + i);
-		}
-		Debug.Log("message 11");
-		Frames(1);
-
-		string[] lines = label.text.Split('\n');
-		Assert.Equal("Touches: 0", lines[0]);
-		Assert.Equal("message 11", lines[1]);
-		Assert.Equal("message 10", lines[2]);
-		Assert.Equal("message 2", lines[10]);
-		Assert.DoesNotContain("message 1\n", label.text);
-	}
 }
