@@ -12,7 +12,7 @@ public static class FortScreens
 		BaseBuilding home = Home(uiRoot);
 		SceneKit.Wire(Screen<ResourcesOverlay>(uiRoot));
 		TroopStock(uiRoot);
-		BuildMenu(uiRoot, home);
+		Tutorial(home, BuildMenu(uiRoot, home));
 		StorageFull storageFull = Screen<StorageFull>(uiRoot);
 		SceneKit.Button(storageFull.transform, home, "OnUpgradeBuildingPressed", BuildingDefines.WAREHOUSE_BUILDING);
 		SceneKit.Button(storageFull.transform, storageFull, "OnBackPressed", null);
@@ -112,7 +112,7 @@ public static class FortScreens
 	/// <summary>
 	/// The build menu: a button for each building, opening its upgrade.
 	/// </summary>
-	private static void BuildMenu(Transform uiRoot, BaseBuilding home)
+	private static BuildingOverlay BuildMenu(Transform uiRoot, BaseBuilding home)
 	{
 		BuildingOverlay menu = Screen<BuildingOverlay>(uiRoot);
 		menu._buildingIds = new string[] { BuildingDefines.TOWN_HALL_BUILDING, BuildingDefines.RALLY_BUILDING, BuildingDefines.BARRACKS_BUILDING,
@@ -125,6 +125,23 @@ public static class FortScreens
 			SceneKit.Bind(menu._buildingButtons[i].gameObject.AddComponent<UIButton>(), home, "OnUpgradeBuildingPressed", menu._buildingIds[i]);
 		}
 		SceneKit.Button(menu.transform, menu, "OnBackPressed", null);
+		return menu;
+	}
+
+	/// <summary>
+	/// The fort tutorial's dialog, on the home screen so that it shows with every fort screen: its text,
+	/// Continue, and the arrow, which points from where it stands (the arrow sprite is on it) and flips
+	/// for targets above the screen's middle.
+	/// </summary>
+	private static void Tutorial(BaseBuilding home, BuildingOverlay menu)
+	{
+		TutorialDialog dialog = SceneKit.Node("TutorialDialog", home.transform).AddComponent<TutorialDialog>();
+		dialog._continueButton = SceneKit.Button(dialog.transform, dialog, "OnContinuePressed", null);
+		dialog._arrow = SceneKit.Node("_arrow", dialog.transform).AddComponent<TutorialArrow>();
+		dialog._arrow._arrowWidget = dialog._arrow.gameObject.AddComponent<UISprite>();
+		dialog._arrow._flipArrowWidget = SceneKit.Add<UIWidget>("_flipArrowWidget", dialog.transform);
+		dialog._buildMenu = menu;
+		SceneKit.Wire(dialog);
 	}
 
 	/// <summary>
