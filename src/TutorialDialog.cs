@@ -114,6 +114,8 @@ public class TutorialDialog : MonoBehaviour
 			isDone = _settledLocation == FINISH_OVERLAY;
 			break;
 		case PAY:
+			// A game restarted here opens the overlay without the building named.
+			FinishBuildingOverlay.BUILDING_ID = building._name;
 			isDone = !building._pIsUpgrading;
 			break;
 		case COMPLETE:
@@ -186,11 +188,6 @@ public class TutorialDialog : MonoBehaviour
 				target = _buildMenu._buildingButtons[i].GetComponent<UIButton>();
 				widget = _buildMenu._buildingButtons[i]._buildingSprite;
 			}
-		}
-		// A game restarted at a finish-now step opens the overlay without the building named.
-		if (step == PAY)
-		{
-			FinishBuildingOverlay.BUILDING_ID = buildingOf(index);
 		}
 		if (isLeading && _settledLocation == BUILD_MENU)
 		{
