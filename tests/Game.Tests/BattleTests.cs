@@ -390,4 +390,62 @@ public class BattleTests : PlayTest
 		Assert.False(TroopManager.IS_TUTORIAL_MODE);
 		Assert.Equal(legionaries, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 	}
+
+	// Job 18: in a story battle the commanders switch stance, and their six abilities, used through the
+	// HUD's own handlers, are free until used and then cost their gem price while cooling down.
+	[Fact]
+	public void CommandersSwitchStanceAndTheirSixAbilitiesCostGemsOnlyWhileCoolingDown()
+	{
+		BattleModeHUD hud = ToBattle("Level_02");
+		BattleGameplayController battle = BattleGameplayController._pInstance;
+		hud.OnCatoSwitchMode();
+		hud.OnMacroSwitchMode();
+		Assert.Equal(eBehaviourProject.WELRALIA_ATTACK_MELEE, battle._pCatoRef.defaultAttackBehaviour);
+		Assert.Equal(eBehaviourProject.WELRALIA_ATTACK_MELEE, battle._pMacroRef.defaultAttackBehaviour);
+		hud.OnMacroSwitchMode();
+		Assert.Equal(eBehaviourProject.WELRALIA_MOVE_BLOCKER, battle._pMacroRef.defaultMoveBehaviour);
+
+		GameDefines.GlobalDefines.Gems.AddToCurrency(100);
+		int gems = GameDefines.GlobalDefines.Gems._displayValue;
+		UseAbilities(hud);
+		Assert.Equal(gems, GameDefines.GlobalDefines.Gems._displayValue);
+		string[] keys = { "CatoSpecial1", "CatoSpecial2", "CatoSpecial3", "MacroSpecial1", "MacroSpecial2", "MacroSpecial3" };
+		for (int i = 0; i < keys.Length; i++)
+		{
+			Assert.True(TimeManager.Instance.HasTimeEvent(keys[i]), keys[i]);
+		}
+		// The only aquilifer is out, the banner and barrage stand, the line forms, attack is up, Macro spins.
+		Assert.Null(PrepopulatedObjectPool.Instance.getObject("Aquilifer"));
+		Assert.True(CombatSimulation.Instance._pCurrentRallyBanner != null && CombatSimulation.Instance._pCurrentArrowBarrage != null);
+		Assert.True(battle._pCatoRef._pIsJoiningFormation);
+		Assert.True(battle._pCurrentAttackBonus == 3f && battle._pMacroRef._pSwirlAttack);
+		// The line again within its 5 s cooldown costs 2 gems.
+		hud.HoldTheLineButton();
+		Frames(3);
+		TapField(new Vector3(0f, 0f, -11f));
+		Assert.Equal(gems - 2, GameDefines.GlobalDefines.Gems._displayValue);
+
+		// Once banner, barrage, boost and spin are over, the others again cost 5, 7, 20, 10 and 15 gems;
+		// the line's cooldown is over, so it is free again.
+		Frames(16 * 30);
+		UseAbilities(hud);
+		Assert.Equal(gems - 59, GameDefines.GlobalDefines.Gems._displayValue);
+	}
+
+	// Each ability's button, and for those placed on the field a tap behind the Roman line.
+	private static void UseAbilities(BattleModeHUD hud)
+	{
+		hud.HealFriendlyTroopsButton();
+		hud.PlaceRallyBannerButton();
+		Frames(3);
+		TapField(new Vector3(-6f, 0f, -11f));
+		hud.FireArrowBarrageButton();
+		Frames(3);
+		TapField(new Vector3(-10f, 0f, -11f));
+		hud.HoldTheLineButton();
+		Frames(3);
+		TapField(new Vector3(0f, 0f, -11f));
+		hud.IncreaseATKButton();
+		hud.DecapitateButton();
+	}
 }
