@@ -37,14 +37,14 @@ public static class FrontEndScreens
 		SceneKit.Bind(board._downButton, board, "OnDownPressed", null);
 		SceneKit.Button(board.transform, board, "OnBackPressed", null);
 
-		// A button per scroll, named after its level.
+		// A button per scroll with its title; the click goes through StoryButton (sound, then the scroll).
 		StorySegments story = SceneKit.Add<StorySegments>("StorySegments", uiRoot);
 		ScrollData[] scrolls = ScrollManager.Instance._scrollData;
 		story._storyButtons = SceneKit.Many<StoryButton>("_storyButtons", story.transform, scrolls.Length);
 		for (int i = 0; i < scrolls.Length; i++)
 		{
 			story._storyButtons[i]._nameLabel.text = LocalisationFacade.Instance.GetString(scrolls[i]._localisedTitleKey);
-			SceneKit.Bind(story._storyButtons[i]._button, story, "OnScrollPressed", i);
+			SceneKit.Bind(story._storyButtons[i]._button, story._storyButtons[i], "OnPress", null);
 		}
 		SceneKit.Button(story.transform, story, "OnBackPressed", null);
 

@@ -156,7 +156,7 @@ public class FrontEndTests : PlayTest
 		Assert.Equal("storyLocked", buttons[2]._stateImage.spriteName);
 		Assert.False(buttons[2]._button.isEnabled);
 
-		Shown<StorySegments>().OnScrollPressed(1);
+		buttons[1].OnPress();
 		FramesUntil("StorySegmentScroll");
 		Assert.Equal(LocalisationFacade.Instance.GetString("Scrolls.Level_01.Title"), Shown<StorySegmentScroll>()._titleLabel.text);
 		Assert.False(ScrollManager.Instance.hasScrollUnviewedContent(1));
