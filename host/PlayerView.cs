@@ -93,9 +93,14 @@ public static class PlayerView
 			return;
 		}
 		Console.WriteLine("[host] pressed " + button.name + " on " + screen.name);
+		// A click runs each of the button's delegates in turn, as NGUI does.
+		List<EventDelegate> clicks = button.onClick.Contains(click) ? button.onClick : new List<EventDelegate> { click };
 		try
 		{
-			click.Execute();
+			for (int i = 0; i < clicks.Count; i++)
+			{
+				clicks[i].Execute();
+			}
 		}
 		catch (TargetInvocationException exception)
 		{

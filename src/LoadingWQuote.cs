@@ -63,7 +63,7 @@ public class LoadingWQuote : ProjectScreenBase
 	protected override void Update()
 	{
 		base.Update();
-		if (InitialisationFacade.Instance._pCurrentStep == _pauser)
+		if (InitialisationFacade.Instance._pIsComplete)
 			OnLoadCompleted();
 
 		updateActionLabel();

@@ -12,7 +12,9 @@ public static class FrontEndScreens
 		SceneKit.Add<Logos>("Logos", uiRoot)._logosToDisplay = new Texture[] { new Texture2D(512, 256) };
 
 		LoadingWQuote loading = SceneKit.Add<LoadingWQuote>("LoadingWQuote", uiRoot);
+		// Continue, shown once loading is done, drops the pauser, then follows the flow's Continue link.
 		SceneKit.Bind(loading._continueButton, loading, "onContinuePressed", null);
+		SceneKit.Bind(loading._continueButton, uiRoot.GetComponent<FlowFacade>(), "navigate", "Continue");
 
 		ConnectionLost connection = SceneKit.Add<ConnectionLost>("ConnectionLost", uiRoot);
 		SceneKit.Bind(connection.retryButton.AddComponent<UIButton>(), connection, "OnRetryPressed", null);

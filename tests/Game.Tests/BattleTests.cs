@@ -31,9 +31,9 @@ public class BattleTests : PlayTest
 		{
 			foreach (LoadingWQuote loading in Engine.FindAll<LoadingWQuote>())
 			{
-				if (loading.gameObject.activeInHierarchy && loading._continueButton.gameObject.activeInHierarchy)
+				if (Flow.CurrentLocation.EndsWith("Loading") && loading._continueButton.gameObject.activeInHierarchy)
 				{
-					loading.onContinuePressed();
+					Click(loading._continueButton);
 				}
 			}
 			Frames(10);

@@ -23,7 +23,7 @@ public class FortTests : PlayTest
 		DailyRewardOverlay.HAS_BEEN_SHOWN = true;
 		Boot();
 		FramesUntil("Loading");
-		Shown<LoadingWQuote>().onContinuePressed();
+		ContinueLoading();
 		FramesUntil("Facebook");
 		Shown<FacebookSignIn>().OnCancelPressed();
 		FramesUntil("BaseBuilding");

@@ -26,7 +26,7 @@ public class FrontEndTests : PlayTest
 		PlayerPrefs.SetInt("TutorialIndex", 50);
 		Boot();
 		FramesUntil("Loading");
-		Shown<LoadingWQuote>().onContinuePressed();
+		ContinueLoading();
 	}
 
 	private static FacebookSignIn ToSignIn()
@@ -62,11 +62,19 @@ public class FrontEndTests : PlayTest
 		Assert.True(TimeManager.Instance._pHasValidatedTime);
 		Assert.Equal(new int[] { 125, 100, 25 }, new int[] { GlobalDefines.Denarii._displayValue, GlobalDefines.Food._displayValue, GlobalDefines.Gems._displayValue });
 		FramesUntil("Loading");
+		// A tip or quote; the action text turns over each second while the pauser holds the loading 5 s.
 		LoadingWQuote loading = Shown<LoadingWQuote>();
 		Assert.NotEqual("", loading._quoteLabel.text);
-		Assert.True(loading._continueButton.gameObject.activeInHierarchy);
-		Frames(140);
+		string action = loading._actionLabel.text;
+		Frames(70);
+		Assert.NotEqual(action, loading._actionLabel.text);
+		Assert.False(loading._continueButton.gameObject.activeInHierarchy);
+		Frames(90);
+		// Loading done: the action text gives way to Continue, and the flow waits for it.
+		Assert.False(loading._actionLabel.gameObject.activeInHierarchy);
+		Frames(60);
 		Assert.Equal("FrontEndFlow.Loading", Flow.CurrentLocation);
+		ContinueLoading();
 		FramesUntil("DialogueOverlayTutorial", 20);
 	}
 

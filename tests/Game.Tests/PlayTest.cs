@@ -37,6 +37,31 @@ public abstract class PlayTest : GameTest
 	}
 
 	/// <summary>
+	/// Frames until the loading screen shows Continue (loading done), then a click on it.
+	/// </summary>
+	protected static void ContinueLoading()
+	{
+		UIButton button = Shown<LoadingWQuote>()._continueButton;
+		for (int i = 0; i < 300 && !button.gameObject.activeInHierarchy; i++)
+		{
+			Engine.RunFrame();
+		}
+		Click(button);
+	}
+
+	/// <summary>
+	/// What a click does: each of the button's delegates in turn, once it shows and is enabled.
+	/// </summary>
+	protected static void Click(UIButton button)
+	{
+		Assert.True(button.gameObject.activeInHierarchy && button.isEnabled, button.name + " cannot be clicked");
+		for (int i = 0; i < button.onClick.Count; i++)
+		{
+			button.onClick[i].Execute();
+		}
+	}
+
+	/// <summary>
 	/// The shown screen of that class.
 	/// </summary>
 	protected static T Shown<T>() where T : ScreenBase
