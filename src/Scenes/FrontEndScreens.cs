@@ -15,6 +15,12 @@ public static class FrontEndScreens
 		// Continue, shown once loading is done, drops the pauser, then follows the flow's Continue link.
 		SceneKit.Bind(loading._continueButton, loading, "onContinuePressed", null);
 		SceneKit.Bind(loading._continueButton, uiRoot.GetComponent<FlowFacade>(), "navigate", "Continue");
+		// The unit's picture and figures sit on the tip's unit panel, hidden with it.
+		Component[] onUnitPanel = { loading._tipsUnitPanelUnit, loading._tipsUnitPanelAttack, loading._tipsUnitPanelHealth, loading._tipsUnitPanelAttackShadow, loading._tipsUnitPanelHealthShadow };
+		for (int i = 0; i < onUnitPanel.Length; i++)
+		{
+			onUnitPanel[i].transform.parent = loading._tipsUnitPanel.transform;
+		}
 
 		ConnectionLost connection = SceneKit.Add<ConnectionLost>("ConnectionLost", uiRoot);
 		SceneKit.Bind(connection.retryButton.AddComponent<UIButton>(), connection, "OnRetryPressed", null);
