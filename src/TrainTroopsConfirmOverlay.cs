@@ -78,10 +78,9 @@ public class TrainTroopsConfirmOverlay : ProjectScreenBase {
 			PersonalLogs.BobLog("Unable to find troop [" + TROOP_ID + "]");
 			return;
 		}
-		// Each SubtractFromCurrency runs only if the ones before it succeeded, so a shortfall in a
-		// later currency can leave earlier currencies already taken before the overlay switches to
-		// NotEnoughResources.
-		if (	!GameDefines.GlobalDefines.Denarii.SubtractFromCurrency(_data._troopCost._denariiCost) ||
+		// Nothing is taken unless the whole cost can be paid; a shortfall goes to NotEnoughResources.
+		if (	!_data._pCanPlayerAffordTraining ||
+				!GameDefines.GlobalDefines.Denarii.SubtractFromCurrency(_data._troopCost._denariiCost) ||
 				!GameDefines.GlobalDefines.Wood.	SubtractFromCurrency(_data._troopCost._woodCost) ||
 				!GameDefines.GlobalDefines.Food.	SubtractFromCurrency(_data._troopCost._foodCost) ||
 				!GameDefines.GlobalDefines.Gems.	SubtractFromCurrency(_data._troopCost._alternativeGemCost)) {

@@ -113,7 +113,8 @@ public class FortTests : PlayTest
 	{
 		BaseBuilding home = Fort();
 		Built("Barracks");
-		GlobalDefines.Food.AddToCurrency(10);
+		GlobalDefines.Denarii.AddToCurrency(25);
+		GlobalDefines.Food.AddToCurrency(5);
 		GlobalDefines.Gems.AddToCurrency(5);
 		home.OnTrainPressed();
 		FramesUntil("TrainTroopsOverlay");
@@ -122,12 +123,14 @@ public class FortTests : PlayTest
 		Shown<TrainTroopsConfirmOverlay>().OnUpgradePressed();
 		FramesUntil("NotEnoughResources");
 		NotEnoughResourcesOverlay shortfall = Shown<NotEnoughResourcesOverlay>();
-		Assert.Equal("20", shortfall._diffDenariiLabel.text);
-		Assert.Equal("2", shortfall._gemsButtonLabel.text);
+		Assert.Equal("0", shortfall._diffDenariiLabel.text);
+		Assert.Equal("5", shortfall._diffFoodLabel.text);
+		Assert.Equal("1", shortfall._gemsButtonLabel.text);
 
 		shortfall.OnGemsPressed();
 		FramesUntil("TrainTroopsOverlay");
-		Assert.Equal(3, GlobalDefines.Gems._displayValue);
+		Assert.Equal(4, GlobalDefines.Gems._displayValue);
+		Assert.Equal(5, GlobalDefines.Denarii._displayValue);
 		Assert.Equal(0, GlobalDefines.Food._displayValue);
 		Assert.Equal(1, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 	}
