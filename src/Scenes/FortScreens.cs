@@ -129,7 +129,8 @@ public static class FortScreens
 
 	/// <summary>
 	/// The upgrade screen: the building's picture, two rows for what the next level brings, the upgrade
-	/// and back buttons.
+	/// and back buttons. The upgrade button starts off, as its ThumbsButton's flag does: the screen
+	/// switches it only when its check disagrees with that flag.
 	/// </summary>
 	private static void Upgrade(Transform uiRoot)
 	{
@@ -137,7 +138,7 @@ public static class FortScreens
 		Transform t = upgrade.transform;
 		upgrade._buildingButton = SceneKit.Add<BuildingButton>("_buildingButton", t);
 		upgrade._upgradeButton = SceneKit.Add<ThumbsButton>("_upgradeButton", t);
-		SceneKit.Bind(upgrade._upgradeButton._button, upgrade, "OnUpgradePressed", null);
+		SceneKit.Bind(upgrade._upgradeButton._button, upgrade, "OnUpgradePressed", null).isEnabled = false;
 		upgrade._upgradeEffects = SceneKit.Many<UpgradeUnlocks>("_upgradeEffects", t, 2);
 		upgrade._backButton = SceneKit.Button(t, upgrade, "OnBackPressed", null);
 		SceneKit.Wire(upgrade);

@@ -69,7 +69,10 @@ public class FortTests : PlayTest
 		denarii._collectedTime -= 600;
 		Tap(280, 144);
 		FramesUntil("StorageFull");
-		Shown<StorageFull>().OnBackPressed();
+		home.OnUpgradeBuildingPressed("Warehouse");
+		FramesUntil("UpgradeBuildingOverlay");
+		Assert.False(Shown<UpgradeBuildingOverlay>()._upgradeButton._button.isEnabled);
+		Shown<UpgradeBuildingOverlay>().OnBackPressed();
 		FramesUntil("BaseBuilding");
 
 		Assert.Equal(0f, home._battleButtonSheen._sheen.alpha);
