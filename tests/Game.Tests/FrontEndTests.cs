@@ -93,6 +93,8 @@ public class FrontEndTests : PlayTest
 		ToFort(true);
 		Assert.True(Facades<FacebookFacade>.Instance._pIsLoggedIn);
 		Assert.True(DatabaseManager.Instance.IsReady);
+		// The first day's legionary is in the fort's stock bar.
+		Assert.True(Shown<TroopStockOverlayFort>()._stockButtons[0].gameObject.activeInHierarchy);
 		Flow.navigate("Facebook");
 		Frames(10);
 		Assert.Equal("FrontEndFlow.BaseBuilding", Flow.CurrentLocation);
