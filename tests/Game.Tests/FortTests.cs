@@ -92,6 +92,7 @@ public class FortTests : PlayTest
 		home.OnUpgradeBuildingPressed("Barracks");
 		FramesUntil("UpgradeBuildingOverlay");
 		UpgradeBuildingOverlay upgrade = Shown<UpgradeBuildingOverlay>();
+		Assert.Equal("50 Denarii, 25 Food, 10s", upgrade._buildingButton._costLabel.text);
 		Assert.Equal(TroopManager.Instance.getLocalisedTroopName("VELITES"), upgrade._upgradeEffects[1]._lockedValue.text);
 
 		upgrade.OnUpgradePressed();
