@@ -69,7 +69,10 @@ public class FortTests : PlayTest
 		denarii._collectedTime -= 600;
 		Tap(280, 144);
 		FramesUntil("StorageFull");
-		Shown<StorageFull>().OnBackPressed();
+		home.OnUpgradeBuildingPressed("Warehouse");
+		FramesUntil("UpgradeBuildingOverlay");
+		Assert.False(Shown<UpgradeBuildingOverlay>()._upgradeButton._button.isEnabled);
+		Shown<UpgradeBuildingOverlay>().OnBackPressed();
 		FramesUntil("BaseBuilding");
 
 		Assert.Equal(0f, home._battleButtonSheen._sheen.alpha);
@@ -89,6 +92,7 @@ public class FortTests : PlayTest
 		home.OnUpgradeBuildingPressed("Barracks");
 		FramesUntil("UpgradeBuildingOverlay");
 		UpgradeBuildingOverlay upgrade = Shown<UpgradeBuildingOverlay>();
+		Assert.Equal("50 Denarii, 25 Food, 10s", upgrade._buildingButton._costLabel.text);
 		Assert.Equal(TroopManager.Instance.getLocalisedTroopName("VELITES"), upgrade._upgradeEffects[1]._lockedValue.text);
 
 		upgrade.OnUpgradePressed();
@@ -113,7 +117,8 @@ public class FortTests : PlayTest
 	{
 		BaseBuilding home = Fort();
 		Built("Barracks");
-		GlobalDefines.Food.AddToCurrency(10);
+		GlobalDefines.Denarii.AddToCurrency(25);
+		GlobalDefines.Food.AddToCurrency(5);
 		GlobalDefines.Gems.AddToCurrency(5);
 		home.OnTrainPressed();
 		FramesUntil("TrainTroopsOverlay");
@@ -122,12 +127,14 @@ public class FortTests : PlayTest
 		Shown<TrainTroopsConfirmOverlay>().OnUpgradePressed();
 		FramesUntil("NotEnoughResources");
 		NotEnoughResourcesOverlay shortfall = Shown<NotEnoughResourcesOverlay>();
-		Assert.Equal("20", shortfall._diffDenariiLabel.text);
-		Assert.Equal("2", shortfall._gemsButtonLabel.text);
+		Assert.Equal("0", shortfall._diffDenariiLabel.text);
+		Assert.Equal("5", shortfall._diffFoodLabel.text);
+		Assert.Equal("1", shortfall._gemsButtonLabel.text);
 
 		shortfall.OnGemsPressed();
 		FramesUntil("TrainTroopsOverlay");
-		Assert.Equal(3, GlobalDefines.Gems._displayValue);
+		Assert.Equal(4, GlobalDefines.Gems._displayValue);
+		Assert.Equal(5, GlobalDefines.Denarii._displayValue);
 		Assert.Equal(0, GlobalDefines.Food._displayValue);
 		Assert.Equal(1, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 	}
