@@ -91,6 +91,7 @@ public class BattleObjectives : ProjectScreenBase
 		
         if (DO_SKIP_DIALOG)
         {
+            DO_SKIP_DIALOG = false;
             navigate("ContinueSkipDialog");
         }
         else

@@ -283,6 +283,8 @@ public class BattleTests : PlayTest
 		Assert.Equal("Level_01", Application.loadedLevelName);
 		Shown<BattleObjectives>().OnContinuePressed();
 		FramesUntil("BattleModeHUD", 30);
+		// Only the retry skips it: a later battle has its dialogue again.
+		Assert.False(BattleObjectives.DO_SKIP_DIALOG);
 	}
 
 	[Fact]
