@@ -29,8 +29,9 @@ public static class Prefabs
 		Person(Unit<Soldier>(CombatSimulation.PRAETORIAN_PREFAB, 4, 3.5f)).isPraetorian = true;
 		Person(Unit<Cato>(CombatSimulation.CATO_PREFAB, 1, 3.5f));
 		Person(Unit<Macro>(CombatSimulation.MACRO_PREFAB, 1, 3.5f));
-		// The AQUILIFER troop's prefab name (Troops.json).
-		Person(Unit<Soldier>("Aquilifer", 1, 3.5f)).actorType = ActorBaseProject.EActorType.AQUILIFER;
+		// The AQUILIFER troop's prefab name (Troops.json); a second, with the second staff, answers a heal
+		// paid for while the first is still on the field.
+		Person(Unit<Soldier>("Aquilifer", 2, 3.5f)).actorType = ActorBaseProject.EActorType.AQUILIFER;
 		Siege(Unit<Soldier>(CombatSimulation.ONAGER_PREFAB, 2, 1.5f), ActorBaseProject.EActorType.ONAGER).AddClip("Fire", null, 0.5f, false, "Stop");
 		Animator ballista = Siege(Unit<Soldier>(CombatSimulation.BALLISTA_PREFAB, 2, 1.5f), ActorBaseProject.EActorType.BALLISTA);
 		ballista.AddClip("Fire", null, 0.5f, false, "Load");

@@ -416,8 +416,8 @@ public class BattleTests : PlayTest
 		{
 			Assert.True(TimeManager.Instance.HasTimeEvent(keys[i]), keys[i]);
 		}
-		// The only aquilifer is out, the banner and barrage stand, the line forms, attack is up, Macro spins.
-		Assert.Null(PrepopulatedObjectPool.Instance.getObject("Aquilifer"));
+		// An aquilifer is out, the banner and barrage stand, the line forms, attack is up, Macro spins.
+		Assert.Equal(1, Living(ActorBaseProject.EActorType.AQUILIFER));
 		Assert.True(CombatSimulation.Instance._pCurrentRallyBanner != null && CombatSimulation.Instance._pCurrentArrowBarrage != null);
 		Assert.True(battle._pCatoRef._pIsJoiningFormation);
 		Assert.True(battle._pCurrentAttackBonus == 3f && battle._pMacroRef._pSwirlAttack);
@@ -426,12 +426,16 @@ public class BattleTests : PlayTest
 		Frames(3);
 		TapField(new Vector3(0f, 0f, -11f));
 		Assert.Equal(gems - 2, GameDefines.GlobalDefines.Gems._displayValue);
+		// A heal paid for while the first aquilifer is still out sends the second.
+		hud.HealFriendlyTroopsButton();
+		Assert.Equal(2, Living(ActorBaseProject.EActorType.AQUILIFER));
+		Assert.Equal(gems - 7, GameDefines.GlobalDefines.Gems._displayValue);
 
 		// Once banner, barrage, boost and spin are over, the others again cost 5, 7, 20, 10 and 15 gems;
 		// the line's cooldown is over, so it is free again.
 		Frames(16 * 30);
 		UseAbilities(hud);
-		Assert.Equal(gems - 59, GameDefines.GlobalDefines.Gems._displayValue);
+		Assert.Equal(gems - 64, GameDefines.GlobalDefines.Gems._displayValue);
 	}
 
 	// Each ability's button, and for those placed on the field a tap behind the Roman line.
