@@ -799,15 +799,6 @@ public class BattleModeHUD : ProjectScreenBase
 			allGameplayButtons[i].isEnabled = enabled;
 		}
 
-		// The per-commander disables run before the setEnabled loop below, so enabling here can
-		// re-enable a defeated commander's ability buttons; only the mode-switch button keeps its
-		// disabled state.
-		if (BattleGameplayController._pInstance != null)
-		{
-			if (BattleGameplayController._pInstance._pCatoDefeated) DisableCatoButtons();
-			if (BattleGameplayController._pInstance._pMacroDefeated) DisableMacroButtons();
-		}
-
 		macroButtons[0].setEnabled(enabled);
 		macroButtons[1].setEnabled(enabled);
 		macroButtons[2].setEnabled(enabled);
@@ -815,6 +806,13 @@ public class BattleModeHUD : ProjectScreenBase
 		catoButtons[0].setEnabled(enabled);
 		catoButtons[1].setEnabled(enabled);
 		catoButtons[2].setEnabled(enabled);
+
+		// A defeated commander's buttons are switched off after the loop above, so they stay off.
+		if (BattleGameplayController._pInstance != null)
+		{
+			if (BattleGameplayController._pInstance._pCatoDefeated) DisableCatoButtons();
+			if (BattleGameplayController._pInstance._pMacroDefeated) DisableMacroButtons();
+		}
 	}
 
 	private void DisableCatoButtons()

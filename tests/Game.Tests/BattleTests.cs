@@ -436,6 +436,16 @@ public class BattleTests : PlayTest
 		Frames(16 * 30);
 		UseAbilities(hud);
 		Assert.Equal(gems - 64, GameDefines.GlobalDefines.Gems._displayValue);
+
+		// A fallen commander's abilities stay off when the battle resumes.
+		battle._pMacroRef.TakeDamage(10000f, battle._pMacroRef.transform.position, Vector3.forward, 0, false, 0);
+		Frames(90);
+		hud.PauseButton();
+		FramesUntil("Pause");
+		Shown<Pause>().OnContinuePressed();
+		FramesUntil("BattleModeHUD");
+		Assert.True(battle._pMacroDefeated && hud.catoButtons[0]._button.isEnabled);
+		Assert.False(hud.macroButtons[0]._button.isEnabled || hud.macroButtons[1]._button.isEnabled || hud.macroButtons[2]._button.isEnabled);
 	}
 
 	// Each ability's button, and for those placed on the field a tap behind the Roman line.
