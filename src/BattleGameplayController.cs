@@ -594,8 +594,9 @@ public class BattleGameplayController : MonoBehaviour
 		// Zero point assumes that the leader is in the center.  If we're not, we need to tweak this
 		Vector3 currentNode		= rootNode;
 		// Shifts the start half a row to one side so the root ends up near the middle of the first
-		// row. Example: 8 melee and a row length of 5 shift by min(4, 2) = 2.
-		currentNode.y 			-= Mathf.Min( (numMelee / 2), (maxRowLength / 2) );
+		// row, units standing unitSeperation cells apart. Example: 8 melee and a row length of 5
+		// shift by min(4, 2) * 2 = 4 cells.
+		currentNode.y 			-= Mathf.Min( (numMelee / 2), (maxRowLength / 2) ) * unitSeperation;
 		currentNode				= CheckFormationMapBounds(currentNode, numMelee, maxRowLength, unitSeperation, totalUnits);
 
 		// We need to also check that our map width is OK for our limited size
