@@ -51,7 +51,7 @@ public static class PlayerView
 				{
 					Console.WriteLine("  label " + label.name + ": " + label.text.Replace("\n", "\\n"));
 				}
-				else if (button != null)
+				else if (button != null && visible(button))
 				{
 					Console.WriteLine("  button " + button.name + " " + calls(button) + (button.isEnabled ? " enabled" : " disabled"));
 				}
@@ -105,10 +105,12 @@ public static class PlayerView
 	}
 
 	/// <summary>
-	/// Each live unit in the battle: id, kind, ground position, health and what it is doing.
+	/// Each live unit in the battle: id, kind, ground position, the screen pixel it is seen at (for tap), health
+	/// and what it is doing.
 	/// </summary>
 	public static void Units()
 	{
+		Camera view = CombatSimulation.Instance != null ? CombatSimulation.Instance._camForRayCast : null;
 		List<ActorBaseProject> actors = Engine.FindAll<ActorBaseProject>();
 		int count = 0;
 		for (int i = 0; i < actors.Count; i++)
@@ -120,8 +122,10 @@ public static class PlayerView
 			}
 			count++;
 			Vector3 position = actor.transform.position;
+			Vector3 seen = view != null ? view.WorldToViewportPoint(position) : Vector3.zero;
 			Console.WriteLine("unit #" + actor._pIdActor + " " + actor.name.Replace("(Clone)", "") + " " + actor._pActorType
-				+ " at " + format(position.x) + "," + format(position.z) + " health " + format(actor._pHealth) + "/" + format(actor._pHealthMax) + " " + state(actor));
+				+ " at " + format(position.x) + "," + format(position.z)
+				+ (view != null ? " screen " + Math.Round(seen.x * Screen.width) + "," + Math.Round(seen.y * Screen.height) : "") + " health " + format(actor._pHealth) + "/" + format(actor._pHealthMax) + " " + state(actor));
 		}
 		Console.WriteLine(count + " units");
 	}
@@ -164,7 +168,7 @@ public static class PlayerView
 				for (int k = 0; k < buttons[j].onClick.Count; k++)
 				{
 					EventDelegate click = buttons[j].onClick[k];
-					if (click.methodName != method || !binds(click, argument, unbound))
+					if (click.methodName != method || !binds(click, argument, unbound) || !visible(buttons[j]))
 					{
 						continue;
 					}
@@ -178,6 +182,14 @@ public static class PlayerView
 			}
 		}
 		return null;
+	}
+
+	// As NGUI's raycast skips a collider whose own widget is not drawn, a button whose widget is switched off is
+	// not seen and takes no touch.
+	private static bool visible(UIButton button)
+	{
+		UIWidget widget = button.GetComponent<UIWidget>();
+		return widget == null || widget.enabled;
 	}
 
 	private static bool binds(EventDelegate click, string argument, bool unbound)
