@@ -127,6 +127,11 @@ public static class LevelScenes
 		simulation._camForRayCast = camera;
 		simulation.enemyPrefabName = level._enemyPrefab;
 
+		// The pool, holding the units, is torn down before the controller: a fallen Roman frees its backup
+		// slot as it goes, so leaving a battle refunds only the Romans still standing.
+		PrepopulatedObjectPool pool = SceneKit.Add<PrepopulatedObjectPool>("Pool", parent);
+		Prefabs.Fill(pool);
+
 		BattleGameplayController battle = SceneKit.Node("BattleGameplayController", parent).AddComponent<BattleGameplayController>();
 		battle.numEnemiesToClearLevel = level._killTarget;
 		battle.levelMusic = level._music;
@@ -154,9 +159,6 @@ public static class LevelScenes
 		blood.bloodRenderTextureScorch = new Material(Shader.Find("Hidden/BloodScorch"));
 		blood.blitFlipMaterial = new Material(Shader.Find("Hidden/BlitFlip"));
 		SceneKit.Add<splatManager>("splatManager", parent);
-
-		PrepopulatedObjectPool pool = SceneKit.Add<PrepopulatedObjectPool>("Pool", parent);
-		Prefabs.Fill(pool);
 
 		if (level._id == TUTORIAL_LEVEL)
 		{

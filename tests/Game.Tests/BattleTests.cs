@@ -296,6 +296,7 @@ public class BattleTests : PlayTest
 		ToHud(Shown<BattleObjectives>());
 		BattleGameplayController battle = BattleGameplayController._pInstance;
 		Assert.Equal(6, battle.numEnemiesToClearLevel);
+		int legionaries = TroopManager.Instance.getTroop("LEGIONARY")._pNumStock;
 		Deploy("LEGIONARY", new Vector3(4f, 0f, -8f));
 		TapField(new Vector3(4f, 0f, -14f));
 
@@ -311,6 +312,7 @@ public class BattleTests : PlayTest
 		FramesUntil("WaveComplete", 4000);
 		int denarii = GlobalDefines.Denarii._displayValue;
 		int loot = SkirmishManager.Instance.getCurrencySumOf(Currencies.DENARII, 2);
+		int fallen = battle._pUnitsLost["LEGIONARY"];
 		Shown<WaveComplete>().OnLeavePressed();
 		FramesUntil("SkirmishResults");
 		Assert.True(SkirmishResults.DID_ABORT);
@@ -321,6 +323,8 @@ public class BattleTests : PlayTest
 
 		Shown<SkirmishResults>().OnContinuePressed();
 		Reach("BaseBuilding");
+		// Leaving gives back the legionaries still standing, not the fallen.
+		Assert.Equal(legionaries - fallen, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 	}
 
 	[Fact]
