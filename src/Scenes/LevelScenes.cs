@@ -173,9 +173,6 @@ public static class LevelScenes
 	}
 
 	/// <summary>
-	/// A camera pose looking down at the field, pitched by pitch degrees.
-	/// </summary>
-	/// <summary>
 	/// The HUD's two camera-preset buttons cycle this level's camera states; the last level's go.
 	/// </summary>
 	private static void CameraButtons(CameraManager cameras)
@@ -204,6 +201,9 @@ public static class LevelScenes
 		}
 	}
 
+	/// <summary>
+	/// A camera pose looking down at the field, pitched by pitch degrees.
+	/// </summary>
 	private static CameraState_Zoom Pose(string name, Vector3 position, float pitch)
 	{
 		CameraState_Zoom state = new CameraState_Zoom();
