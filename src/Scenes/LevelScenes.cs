@@ -127,6 +127,11 @@ public static class LevelScenes
 		simulation._camForRayCast = camera;
 		simulation.enemyPrefabName = level._enemyPrefab;
 
+		// The pool, holding the units, is torn down before the controller: a fallen Roman frees its backup
+		// slot as it goes, so leaving a battle refunds only the Romans still standing.
+		PrepopulatedObjectPool pool = SceneKit.Add<PrepopulatedObjectPool>("Pool", parent);
+		Prefabs.Fill(pool);
+
 		BattleGameplayController battle = SceneKit.Node("BattleGameplayController", parent).AddComponent<BattleGameplayController>();
 		battle.numEnemiesToClearLevel = level._killTarget;
 		battle.levelMusic = level._music;
@@ -155,9 +160,6 @@ public static class LevelScenes
 		blood.blitFlipMaterial = new Material(Shader.Find("Hidden/BlitFlip"));
 		SceneKit.Add<splatManager>("splatManager", parent);
 
-		PrepopulatedObjectPool pool = SceneKit.Add<PrepopulatedObjectPool>("Pool", parent);
-		Prefabs.Fill(pool);
-
 		if (level._id == TUTORIAL_LEVEL)
 		{
 			InGameTutorial tutorial = SceneKit.Node("InGameTutorial", parent).AddComponent<InGameTutorial>();
@@ -170,9 +172,6 @@ public static class LevelScenes
 		root.SetActive(true);
 	}
 
-	/// <summary>
-	/// A camera pose looking down at the field, pitched by pitch degrees.
-	/// </summary>
 	/// <summary>
 	/// The HUD's two camera-preset buttons cycle this level's camera states; the last level's go.
 	/// </summary>
@@ -202,6 +201,9 @@ public static class LevelScenes
 		}
 	}
 
+	/// <summary>
+	/// A camera pose looking down at the field, pitched by pitch degrees.
+	/// </summary>
 	private static CameraState_Zoom Pose(string name, Vector3 position, float pitch)
 	{
 		CameraState_Zoom state = new CameraState_Zoom();

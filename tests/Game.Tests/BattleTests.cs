@@ -283,6 +283,8 @@ public class BattleTests : PlayTest
 		Assert.Equal("Level_01", Application.loadedLevelName);
 		Shown<BattleObjectives>().OnContinuePressed();
 		FramesUntil("BattleModeHUD", 30);
+		// Only the retry skips it: a later battle has its dialogue again.
+		Assert.False(BattleObjectives.DO_SKIP_DIALOG);
 	}
 
 	[Fact]
@@ -294,6 +296,7 @@ public class BattleTests : PlayTest
 		ToHud(Shown<BattleObjectives>());
 		BattleGameplayController battle = BattleGameplayController._pInstance;
 		Assert.Equal(6, battle.numEnemiesToClearLevel);
+		int legionaries = TroopManager.Instance.getTroop("LEGIONARY")._pNumStock;
 		Deploy("LEGIONARY", new Vector3(4f, 0f, -8f));
 		TapField(new Vector3(4f, 0f, -14f));
 
@@ -309,6 +312,7 @@ public class BattleTests : PlayTest
 		FramesUntil("WaveComplete", 4000);
 		int denarii = GlobalDefines.Denarii._displayValue;
 		int loot = SkirmishManager.Instance.getCurrencySumOf(Currencies.DENARII, 2);
+		int fallen = battle._pUnitsLost["LEGIONARY"];
 		Shown<WaveComplete>().OnLeavePressed();
 		FramesUntil("SkirmishResults");
 		Assert.True(SkirmishResults.DID_ABORT);
@@ -319,6 +323,8 @@ public class BattleTests : PlayTest
 
 		Shown<SkirmishResults>().OnContinuePressed();
 		Reach("BaseBuilding");
+		// Leaving gives back the legionaries still standing, not the fallen.
+		Assert.Equal(legionaries - fallen, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 	}
 
 	[Fact]
@@ -414,8 +420,8 @@ public class BattleTests : PlayTest
 		{
 			Assert.True(TimeManager.Instance.HasTimeEvent(keys[i]), keys[i]);
 		}
-		// The only aquilifer is out, the banner and barrage stand, the line forms, attack is up, Macro spins.
-		Assert.Null(PrepopulatedObjectPool.Instance.getObject("Aquilifer"));
+		// An aquilifer is out, the banner and barrage stand, the line forms, attack is up, Macro spins.
+		Assert.Equal(1, Living(ActorBaseProject.EActorType.AQUILIFER));
 		Assert.True(CombatSimulation.Instance._pCurrentRallyBanner != null && CombatSimulation.Instance._pCurrentArrowBarrage != null);
 		Assert.True(battle._pCatoRef._pIsJoiningFormation);
 		Assert.True(battle._pCurrentAttackBonus == 3f && battle._pMacroRef._pSwirlAttack);
@@ -424,12 +430,26 @@ public class BattleTests : PlayTest
 		Frames(3);
 		TapField(new Vector3(0f, 0f, -11f));
 		Assert.Equal(gems - 2, GameDefines.GlobalDefines.Gems._displayValue);
+		// A heal paid for while the first aquilifer is still out sends the second.
+		hud.HealFriendlyTroopsButton();
+		Assert.Equal(2, Living(ActorBaseProject.EActorType.AQUILIFER));
+		Assert.Equal(gems - 7, GameDefines.GlobalDefines.Gems._displayValue);
 
 		// Once banner, barrage, boost and spin are over, the others again cost 5, 7, 20, 10 and 15 gems;
 		// the line's cooldown is over, so it is free again.
 		Frames(16 * 30);
 		UseAbilities(hud);
-		Assert.Equal(gems - 59, GameDefines.GlobalDefines.Gems._displayValue);
+		Assert.Equal(gems - 64, GameDefines.GlobalDefines.Gems._displayValue);
+
+		// A fallen commander's abilities stay off when the battle resumes.
+		battle._pMacroRef.TakeDamage(10000f, battle._pMacroRef.transform.position, Vector3.forward, 0, false, 0);
+		Frames(90);
+		hud.PauseButton();
+		FramesUntil("Pause");
+		Shown<Pause>().OnContinuePressed();
+		FramesUntil("BattleModeHUD");
+		Assert.True(battle._pMacroDefeated && hud.catoButtons[0]._button.isEnabled);
+		Assert.False(hud.macroButtons[0]._button.isEnabled || hud.macroButtons[1]._button.isEnabled || hud.macroButtons[2]._button.isEnabled);
 	}
 
 	// Each ability's button, and for those placed on the field a tap behind the Roman line.
