@@ -12,7 +12,15 @@ public static class FrontEndScreens
 		SceneKit.Add<Logos>("Logos", uiRoot)._logosToDisplay = new Texture[] { new Texture2D(512, 256) };
 
 		LoadingWQuote loading = SceneKit.Add<LoadingWQuote>("LoadingWQuote", uiRoot);
+		// Continue, shown once loading is done, drops the pauser, then follows the flow's Continue link.
 		SceneKit.Bind(loading._continueButton, loading, "onContinuePressed", null);
+		SceneKit.Bind(loading._continueButton, uiRoot.GetComponent<FlowFacade>(), "navigate", "Continue");
+		// The unit's picture and figures sit on the tip's unit panel, hidden with it.
+		Component[] onUnitPanel = { loading._tipsUnitPanelUnit, loading._tipsUnitPanelAttack, loading._tipsUnitPanelHealth, loading._tipsUnitPanelAttackShadow, loading._tipsUnitPanelHealthShadow };
+		for (int i = 0; i < onUnitPanel.Length; i++)
+		{
+			onUnitPanel[i].transform.parent = loading._tipsUnitPanel.transform;
+		}
 
 		ConnectionLost connection = SceneKit.Add<ConnectionLost>("ConnectionLost", uiRoot);
 		SceneKit.Bind(connection.retryButton.AddComponent<UIButton>(), connection, "OnRetryPressed", null);
@@ -37,14 +45,14 @@ public static class FrontEndScreens
 		SceneKit.Bind(board._downButton, board, "OnDownPressed", null);
 		SceneKit.Button(board.transform, board, "OnBackPressed", null);
 
-		// A button per scroll, named after its level.
+		// A button per scroll with its title; the click goes through StoryButton (sound, then the scroll).
 		StorySegments story = SceneKit.Add<StorySegments>("StorySegments", uiRoot);
 		ScrollData[] scrolls = ScrollManager.Instance._scrollData;
 		story._storyButtons = SceneKit.Many<StoryButton>("_storyButtons", story.transform, scrolls.Length);
 		for (int i = 0; i < scrolls.Length; i++)
 		{
 			story._storyButtons[i]._nameLabel.text = LocalisationFacade.Instance.GetString(scrolls[i]._localisedTitleKey);
-			SceneKit.Bind(story._storyButtons[i]._button, story, "OnScrollPressed", i);
+			SceneKit.Bind(story._storyButtons[i]._button, story._storyButtons[i], "OnPress", null);
 		}
 		SceneKit.Button(story.transform, story, "OnBackPressed", null);
 
