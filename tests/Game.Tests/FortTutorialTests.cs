@@ -32,7 +32,7 @@ public class FortTutorialTests : PlayTest
 	{
 		Boot();
 		FramesUntil("Loading");
-		Shown<LoadingWQuote>().onContinuePressed();
+		ContinueLoading();
 		FramesUntil("Facebook");
 		Shown<FacebookSignIn>().OnCancelPressed();
 		Frames(20);
