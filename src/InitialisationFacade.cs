@@ -36,14 +36,6 @@ public class InitialisationFacade : MonoBehaviour
 		get { return _queue.Count == 0; }
 	}
 
-	/// <summary>
-	/// The step being run, or null when the queue is empty.
-	/// </summary>
-	public InitialisationObject _pCurrentStep
-	{
-		get { return _queue.Count > 0 ? _queue[0] : null; }
-	}
-
 	public void addToQueue(InitialisationObject obj)
 	{
 		_queue.Add(obj);
