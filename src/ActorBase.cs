@@ -112,7 +112,6 @@ public abstract class ActorBase : MonoBehaviour
 		UpdateMovement();
 		_brain.UpdateBehaviours();
 		UpdateLook();
-		_actorLastPos = transform.position;
 	}
 
 	protected virtual void LateUpdate()
@@ -148,7 +147,6 @@ public abstract class ActorBase : MonoBehaviour
 		_pHealth = _pHealthMax;
 		_lookAtDir = Vector3.zero;
 		_lookAtPosActual = _pLookOrigin + transform.forward * LOOK_DISTANCE;
-		_actorLastPos = transform.position;
 	}
 
 	protected virtual void UpdateMovement()
