@@ -109,8 +109,6 @@ public static class BattleScreens
 	private static void BuildTroopStock(Transform uiRoot)
 	{
 		TroopStockOverlay stock = SceneKit.Add<TroopStockOverlay>("TroopStockOverlay", uiRoot);
-		stock._normalColour = Color.white;
-		stock._highlightColour = Color.yellow;
 		stock._stockButtons = new TroopStockButton[STOCK_TROOPS.Length];
 		for (int i = 0; i < STOCK_TROOPS.Length; i++)
 		{
@@ -125,13 +123,10 @@ public static class BattleScreens
 	private static void BuildPause(Transform uiRoot)
 	{
 		Pause pause = SceneKit.Node("Pause", uiRoot).AddComponent<Pause>();
-		pause._notCompleteColour = Color.gray;
-		pause._completeColour = Color.green;
 		pause._backButton = SceneKit.Button(pause.transform, pause, "OnContinuePressed", null).gameObject;
 		pause._restartButtonRef = SceneKit.Button(pause.transform, pause, "OnRestartPressed", null);
 		pause._restartButton = pause._restartButtonRef.gameObject;
 		pause._returnToBaseButton = SceneKit.Button(pause.transform, pause, "OnReturnPressed", null);
-		pause._returnButton = pause._returnToBaseButton.gameObject;
 		pause._challengePanel = SceneKit.Node("_challengePanel", pause.transform);
 		pause.labelBattleName = SceneKit.Add<UILabel>("labelBattleName", pause._challengePanel.transform);
 		pause.labelObjectives = SceneKit.Many<UILabel>("labelObjectives", pause._challengePanel.transform, 3);
