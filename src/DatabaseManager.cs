@@ -71,8 +71,8 @@ public class DatabaseManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Registers the signed-in player with the server. IsReady once it answers; on failure a later
-	/// call may try again.
+	/// Registers the signed-in player with the server, then uploads the score and currencies earned
+	/// before signing in. IsReady once it answers; on failure a later call may try again.
 	/// </summary>
 	public void Initialise()
 	{
@@ -86,7 +86,9 @@ public class DatabaseManager : MonoBehaviour
 			if (!_isReady)
 			{
 				Debug.LogWarning("DatabaseManager: could not reach the server");
+				return;
 			}
+			saveUserData();
 		});
 	}
 

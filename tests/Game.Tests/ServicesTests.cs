@@ -94,12 +94,12 @@ public class ServicesTests : GameTest
 			GameServer.RegisterPlayer("p" + i, "Player " + i);
 			GameServer.SavePlayer("p" + i, i * 100, new Dictionary<string, string>());
 		}
+		// The score earned before signing in goes up with the registration.
+		GameDefines.GlobalDefines.Score.AddToCurrency(350);
 		DatabaseManager database = Make<DatabaseManager>("Database");
 		database.Initialise();
 		Frames(1);
 		Assert.True(database.IsReady);
-		GameDefines.GlobalDefines.Score.AddToCurrency(350);
-		database.saveUserData();
 
 		GameObject screen = new GameObject("Leaderboard");
 		screen.SetActive(false);
