@@ -97,10 +97,7 @@ public static class PlayerView
 		List<EventDelegate> clicks = button.onClick.Contains(click) ? button.onClick : new List<EventDelegate> { click };
 		try
 		{
-			for (int i = 0; i < clicks.Count; i++)
-			{
-				clicks[i].Execute();
-			}
+			EventDelegate.Execute(clicks);
 		}
 		catch (TargetInvocationException exception)
 		{

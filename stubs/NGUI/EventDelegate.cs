@@ -1,6 +1,7 @@
 // Stands in for NGUI's EventDelegate: what a button calls when clicked, a public method of a MonoBehaviour named
 // by its name, with the value set on its parameter when the method takes one.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -70,6 +71,15 @@ public class EventDelegate
 		}
 		method.Invoke(_target, values);
 		return true;
+	}
+
+	// Runs each delegate of a list in turn, as a click runs a button's onClick.
+	public static void Execute(List<EventDelegate> list)
+	{
+		for (int i = 0; i < list.Count; i++)
+		{
+			list[i].Execute();
+		}
 	}
 
 	MethodInfo FindMethod()

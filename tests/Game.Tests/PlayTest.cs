@@ -55,10 +55,7 @@ public abstract class PlayTest : GameTest
 	protected static void Click(UIButton button)
 	{
 		Assert.True(button.gameObject.activeInHierarchy && button.isEnabled, button.name + " cannot be clicked");
-		for (int i = 0; i < button.onClick.Count; i++)
-		{
-			button.onClick[i].Execute();
-		}
+		EventDelegate.Execute(button.onClick);
 	}
 
 	/// <summary>
