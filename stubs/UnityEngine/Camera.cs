@@ -20,9 +20,9 @@ namespace UnityEngine
 		{
 			Vector3 offset = position - transform.position;
 			Quaternion rotation = transform.rotation;
-			float x = Physics.Dot(offset, rotation * Vector3.right) / (2f * orthographicSize * Aspect()) + 0.5f;
-			float y = Physics.Dot(offset, rotation * Vector3.up) / (2f * orthographicSize) + 0.5f;
-			return new Vector3(x, y, Physics.Dot(offset, rotation * Vector3.forward));
+			float x = Vector3.Dot(offset, rotation * Vector3.right) / (2f * orthographicSize * Aspect()) + 0.5f;
+			float y = Vector3.Dot(offset, rotation * Vector3.up) / (2f * orthographicSize) + 0.5f;
+			return new Vector3(x, y, Vector3.Dot(offset, rotation * Vector3.forward));
 		}
 
 		public Vector3 ViewportToWorldPoint(Vector3 position)

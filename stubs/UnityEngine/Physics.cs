@@ -85,11 +85,6 @@ namespace UnityEngine
 			}
 			return hasHit;
 		}
-
-		internal static float Dot(Vector3 a, Vector3 b)
-		{
-			return a.x * b.x + a.y * b.y + a.z * b.z;
-		}
 	}
 
 	public abstract class Collider : Component
@@ -156,21 +151,21 @@ namespace UnityEngine
 		{
 			Quaternion rotation = transform.rotation;
 			Vector3 normal = rotation * Vector3.up;
-			float facing = Physics.Dot(ray.direction, normal);
+			float facing = Vector3.Dot(ray.direction, normal);
 			distance = 0f;
 			if (facing >= 0f)
 			{
 				return false;
 			}
-			distance = Physics.Dot(transform.position - ray.origin, normal) / facing;
+			distance = Vector3.Dot(transform.position - ray.origin, normal) / facing;
 			if (distance < 0f || distance > maxDistance)
 			{
 				return false;
 			}
 			Vector3 offset = ray.origin + ray.direction * distance - transform.position;
 			Vector3 scale = transform.localScale;
-			return System.Math.Abs(Physics.Dot(offset, rotation * Vector3.right)) <= HALF_PLANE_SIZE * System.Math.Abs(scale.x)
-				&& System.Math.Abs(Physics.Dot(offset, rotation * Vector3.forward)) <= HALF_PLANE_SIZE * System.Math.Abs(scale.z);
+			return System.Math.Abs(Vector3.Dot(offset, rotation * Vector3.right)) <= HALF_PLANE_SIZE * System.Math.Abs(scale.x)
+				&& System.Math.Abs(Vector3.Dot(offset, rotation * Vector3.forward)) <= HALF_PLANE_SIZE * System.Math.Abs(scale.z);
 		}
 	}
 }
