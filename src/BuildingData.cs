@@ -14,6 +14,33 @@ public class BuildingData
 	{
 		public string _buildingId;
 		public int _buildingLevelNeeded;
+
+		/// <summary>
+		/// The building stands at the level needed; an unknown building asks nothing.
+		/// </summary>
+		public bool _pIsMet
+		{
+			get
+			{
+				BuildingData building = BuildingManager.Instance.getBuilding(_buildingId);
+				return building == null || building._buildingLevel >= _buildingLevelNeeded;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Id of the first building of the requirements below the level it needs, or null.
+	/// </summary>
+	public static string getFirstRequirementNotMet(Requirement[] requirements)
+	{
+		for (int i = 0; i < requirements.Length; i++)
+		{
+			if (!requirements[i]._pIsMet)
+			{
+				return requirements[i]._buildingId;
+			}
+		}
+		return null;
 	}
 
 	public class LevelCost
@@ -124,19 +151,7 @@ public class BuildingData
 	public string getNameOfBuildingFromRequirementsNotMet()
 	{
 		BuildingLevel next = getNextLevel();
-		if (next == null)
-		{
-			return null;
-		}
-		for (int i = 0; i < next._requirements.Length; i++)
-		{
-			BuildingData building = BuildingManager.Instance.getBuilding(next._requirements[i]._buildingId);
-			if (building != null && building._buildingLevel < next._requirements[i]._buildingLevelNeeded)
-			{
-				return building._name;
-			}
-		}
-		return null;
+		return next == null ? null : getFirstRequirementNotMet(next._requirements);
 	}
 
 	/// <summary>

@@ -137,15 +137,7 @@ public class TroopData
 	/// </summary>
 	public string getNameOfBuildingFromRequirementsNotMet()
 	{
-		for (int i = 0; i < _buildingRequirements.Length; i++)
-		{
-			BuildingData building = BuildingManager.Instance.getBuilding(_buildingRequirements[i]._buildingId);
-			if (building != null && building._buildingLevel < _buildingRequirements[i]._buildingLevelNeeded)
-			{
-				return building._name;
-			}
-		}
-		return null;
+		return BuildingData.getFirstRequirementNotMet(_buildingRequirements);
 	}
 
 	/// <summary>

@@ -195,8 +195,7 @@ public class TroopManager : InitialisationObject
 			}
 			for (int j = 0; j < _troopCaps[i]._levels.Length; j++)
 			{
-				BuildingData.Requirement requirement = _troopCaps[i]._levels[j]._requirements[0];
-				if (BuildingManager.Instance.getBuilding(requirement._buildingId)._buildingLevel >= requirement._buildingLevelNeeded)
+				if (_troopCaps[i]._levels[j]._requirements[0]._pIsMet)
 				{
 					capacity = _troopCaps[i]._levels[j]._capacity;
 				}
