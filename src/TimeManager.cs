@@ -105,7 +105,7 @@ public class TimeManager : InitialisationObject
 	/// </summary>
 	public void AddTimeEvent(string id, float seconds)
 	{
-		RemoveTimeEvent(id);
+		removeEvents(id);
 		TimeEvent timeEvent = new TimeEvent();
 		timeEvent._id = id;
 		timeEvent._start = _pCurrentTime;
@@ -116,6 +116,12 @@ public class TimeManager : InitialisationObject
 
 	public void RemoveTimeEvent(string id)
 	{
+		removeEvents(id);
+		save();
+	}
+
+	private void removeEvents(string id)
+	{
 		for (int i = _events.Count - 1; i >= 0; i--)
 		{
 			if (_events[i]._id == id)
@@ -123,7 +129,6 @@ public class TimeManager : InitialisationObject
 				_events.RemoveAt(i);
 			}
 		}
-		save();
 	}
 
 	/// <summary>
