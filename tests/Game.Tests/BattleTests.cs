@@ -46,15 +46,9 @@ public class BattleTests : PlayTest
 	/// </summary>
 	private static LevelSelect ToLevelSelect()
 	{
-		PlayerPrefs.SetInt("TutorialIndex", 50);
 		PlayerPrefs.SetInt("Currency_GEMS", 50);
 		PlayerPrefs.SetInt("TroopStock_LEGIONARY", 8);
-		Boot();
-		Reach("Facebook");
-		Shown<FacebookSignIn>().OnCancelPressed();
-		FramesUntil("DailyReward");
-		Shown<DailyRewardOverlay>().OnContinuePressed();
-		FramesUntil("BaseBuilding");
+		ToFort(false);
 		Shown<BaseBuilding>().OnBattlePressed();
 		FramesUntil("LevelSelect");
 		return Shown<LevelSelect>();

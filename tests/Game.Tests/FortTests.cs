@@ -19,13 +19,8 @@ public class FortTests : PlayTest
 	/// </summary>
 	private static BaseBuilding Fort()
 	{
-		PlayerPrefs.SetInt("TutorialIndex", 50);
 		DailyRewardOverlay.HAS_BEEN_SHOWN = true;
-		Boot();
-		FramesUntil("Loading");
-		ContinueLoading();
-		FramesUntil("Facebook");
-		Shown<FacebookSignIn>().OnCancelPressed();
+		ToSignIn().OnCancelPressed();
 		FramesUntil("BaseBuilding");
 		Frames(16);
 		return Shown<BaseBuilding>();

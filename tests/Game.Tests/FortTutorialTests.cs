@@ -30,9 +30,7 @@ public class FortTutorialTests : PlayTest
 	/// </summary>
 	private static void Start()
 	{
-		Boot();
-		FramesUntil("Loading");
-		ContinueLoading();
+		Load();
 		FramesUntil("Facebook");
 		Shown<FacebookSignIn>().OnCancelPressed();
 		Frames(20);

@@ -18,40 +18,6 @@ public class FrontEndTests : PlayTest
 		DailyRewardOverlay.HAS_BEEN_SHOWN = false;
 	}
 
-	/// <summary>
-	/// A save past the tutorial, started and loaded.
-	/// </summary>
-	private static void Load()
-	{
-		PlayerPrefs.SetInt("TutorialIndex", 50);
-		Boot();
-		FramesUntil("Loading");
-		ContinueLoading();
-	}
-
-	private static FacebookSignIn ToSignIn()
-	{
-		Load();
-		FramesUntil("Facebook");
-		return Shown<FacebookSignIn>();
-	}
-
-	private static void ToFort(bool signIn)
-	{
-		FacebookSignIn signInScreen = ToSignIn();
-		if (signIn)
-		{
-			signInScreen.OnSignInPressed();
-		}
-		else
-		{
-			signInScreen.OnCancelPressed();
-		}
-		FramesUntil("DailyReward");
-		Shown<DailyRewardOverlay>().OnContinuePressed();
-		FramesUntil("BaseBuilding");
-	}
-
 	[Fact]
 	public void FirstStartRunsTitleLogosAndLoadingThenTheTutorialBattleWithTheFirstCurrencies()
 	{
@@ -82,6 +48,7 @@ public class FrontEndTests : PlayTest
 	public void OfflineStartShowsConnectionLostAndARetryWithTheServerBackGoesOn()
 	{
 		GameServer.Offline = true;
+		PlayerPrefs.SetInt("TutorialIndex", 50);
 		Load();
 		FramesUntil("ConnectionLost");
 		ConnectionLost lost = Shown<ConnectionLost>();

@@ -19,6 +19,46 @@ public abstract class PlayTest : GameTest
 	}
 
 	/// <summary>
+	/// Started as the host starts it, on the save as it stands, and loaded.
+	/// </summary>
+	protected static void Load()
+	{
+		Boot();
+		FramesUntil("Loading");
+		ContinueLoading();
+	}
+
+	/// <summary>
+	/// A save past the tutorial, started and loaded, at the sign-in.
+	/// </summary>
+	protected static FacebookSignIn ToSignIn()
+	{
+		PlayerPrefs.SetInt("TutorialIndex", 50);
+		Load();
+		FramesUntil("Facebook");
+		return Shown<FacebookSignIn>();
+	}
+
+	/// <summary>
+	/// From the sign-in, signed in or not, past today's reward to the fort.
+	/// </summary>
+	protected static void ToFort(bool signIn)
+	{
+		FacebookSignIn signInScreen = ToSignIn();
+		if (signIn)
+		{
+			signInScreen.OnSignInPressed();
+		}
+		else
+		{
+			signInScreen.OnCancelPressed();
+		}
+		FramesUntil("DailyReward");
+		Shown<DailyRewardOverlay>().OnContinuePressed();
+		FramesUntil("BaseBuilding");
+	}
+
+	/// <summary>
 	/// Runs frames until the flow stands at the location (by its full path or its last part).
 	/// </summary>
 	protected static void FramesUntil(string location, int maxFrames = 1200)
