@@ -6,7 +6,6 @@ using System.Collections.Generic;
 /// </summary>
 public static class BootScene
 {
-	private static readonly string[] LEVELS = { "Level_FO00OF", "Level_01", "Level_02" };
 
 	// Every name the code fires: the literal ones, the UI sounds, and the troops' and enemies' sound groups.
 	private static readonly string[] SOUNDS =
@@ -32,11 +31,11 @@ public static class BootScene
 		ChallengeManager challenges = Manager<ChallengeManager>(false);
 		challenges.battleInfo = new ChallengeManager.BattleInfo[]
 		{
-			Level(LEVELS[0], Goal(ChallengeManager.eChallengeType.WIN_BATTLE, 0, 0),
+			Level(LevelScenes.LEVELS[0]._id, Goal(ChallengeManager.eChallengeType.WIN_BATTLE, 0, 0),
 				Goal(ChallengeManager.eChallengeType.KEEP_BOTH_ALIVE, 0, 0), Goal(ChallengeManager.eChallengeType.DONT_LOSE_SOLDIERS, 5, 0)),
-			Level(LEVELS[1], Goal(ChallengeManager.eChallengeType.WIN_BATTLE, 0, 0),
+			Level(LevelScenes.LEVELS[1]._id, Goal(ChallengeManager.eChallengeType.WIN_BATTLE, 0, 0),
 				Goal(ChallengeManager.eChallengeType.KILL_FRENZY, 5, 3), Goal(ChallengeManager.eChallengeType.MINIMAL_SOLDIERS_USED, 10, 0)),
-			Level(LEVELS[2], Goal(ChallengeManager.eChallengeType.USE_SPECIFIC_NUMBER_OFFICER_ABILITIES, 2, 0),
+			Level(LevelScenes.LEVELS[2]._id, Goal(ChallengeManager.eChallengeType.USE_SPECIFIC_NUMBER_OFFICER_ABILITIES, 2, 0),
 				Goal(ChallengeManager.eChallengeType.SPEND_MINIMUM_GEMS, 10, 0), Goal(ChallengeManager.eChallengeType.USE_PREMIUM_UNIT, 0, 0))
 		};
 		challenges.gameObject.SetActive(true);
@@ -66,19 +65,19 @@ public static class BootScene
 		dialogue._imageTextures = new DialogueImageTexture[0];
 		dialogue._dialogueChains = new DialogueChain[]
 		{
-			Chain(LEVELS[0], "Tutorial.OfficerIntro", "Tutorial.YourObjective"),
-			Chain(LEVELS[1], "Dialogue.Level_01_0", "Dialogue.Level_01_1"),
-			Chain(LEVELS[2], "Dialogue.Level_02_0", "Dialogue.Level_02_1"),
+			Chain(LevelScenes.LEVELS[0]._id, "Tutorial.OfficerIntro", "Tutorial.YourObjective"),
+			Chain(LevelScenes.LEVELS[1]._id, "Dialogue.Level_01_0", "Dialogue.Level_01_1"),
+			Chain(LevelScenes.LEVELS[2]._id, "Dialogue.Level_02_0", "Dialogue.Level_02_1"),
 			Chain("TutorialEnd", "Dialogue.TutorialEnd_0", "Dialogue.TutorialEnd_1")
 		};
 
 		ScrollManager scrolls = Manager<ScrollManager>(true);
-		scrolls._scrollData = new ScrollData[LEVELS.Length];
-		for (int i = 0; i < LEVELS.Length; i++)
+		scrolls._scrollData = new ScrollData[LevelScenes.LEVELS.Length];
+		for (int i = 0; i < LevelScenes.LEVELS.Length; i++)
 		{
-			string key = "Scrolls." + LEVELS[i];
+			string key = "Scrolls." + LevelScenes.LEVELS[i]._id;
 			scrolls._scrollData[i] = new ScrollData();
-			scrolls._scrollData[i]._linkedMission = LEVELS[i];
+			scrolls._scrollData[i]._linkedMission = LevelScenes.LEVELS[i]._id;
 			scrolls._scrollData[i]._localisedTitleKey = key + ".Title";
 			scrolls._scrollData[i]._localisedBodyKeyOne = key + ".Body1";
 			scrolls._scrollData[i]._localisedBodyKeyTwo = key + ".Body2";
