@@ -9,9 +9,7 @@ public static class BattleScreens
 	// The troops the stock buttons show, in the order TroopManager.getAllTroopNames(true) gives them
 	// (each button is named after its troop), and with the aquilifer every troop that can fall in
 	// battle, as the results screens find them.
-	private static readonly string[] STOCK_TROOPS = new string[] { GameDefines.TroopDefines.TROOP_LEGIONARY, GameDefines.TroopDefines.TROOP_VELITES,
-		GameDefines.TroopDefines.TROOP_AUXILIARY, GameDefines.TroopDefines.TROOP_PILUM_THROWER, GameDefines.TroopDefines.TROOP_BALLISTA,
-		GameDefines.TroopDefines.TROOP_ONAGER, GameDefines.TroopDefines.TROOP_BURNING_PIGS, GameDefines.TroopDefines.TROOP_PRAETORIAN };
+	private static readonly string[] STOCK_TROOPS = FortScreens.TrainableTroops();
 	private static readonly string[] CATO_ABILITIES = new string[] { "HealFriendlyTroopsButton", "PlaceRallyBannerButton", "FireArrowBarrageButton" };
 	private static readonly string[] MACRO_ABILITIES = new string[] { "HoldTheLineButton", "IncreaseATKButton", "DecapitateButton" };
 

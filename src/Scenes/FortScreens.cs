@@ -88,13 +88,22 @@ public static class FortScreens
 	/// TroopStockOverlayFort.OnTroopPressed with its troop: the overlay configures button i with the
 	/// i-th trainable troop of the data, which lists the core troops, then the special ones.
 	/// </summary>
+	/// <summary>
+	/// The trainable troops as the data lists them: the core troops, then the special ones.
+	/// </summary>
+	public static string[] TrainableTroops()
+	{
+		string[] ids = new string[TroopDefines.CORE_TROOPS_IDS.Length + TroopDefines.SPECIAL_TROOPS_IDS.Length];
+		TroopDefines.CORE_TROOPS_IDS.CopyTo(ids, 0);
+		TroopDefines.SPECIAL_TROOPS_IDS.CopyTo(ids, TroopDefines.CORE_TROOPS_IDS.Length);
+		return ids;
+	}
+
 	private static void TroopStock(Transform uiRoot)
 	{
 		TroopStockOverlayFort stock = Screen<TroopStockOverlayFort>(uiRoot);
 		stock.gameObject.AddComponent<UIPanel>();
-		string[] ids = new string[TroopDefines.CORE_TROOPS_IDS.Length + TroopDefines.SPECIAL_TROOPS_IDS.Length];
-		TroopDefines.CORE_TROOPS_IDS.CopyTo(ids, 0);
-		TroopDefines.SPECIAL_TROOPS_IDS.CopyTo(ids, TroopDefines.CORE_TROOPS_IDS.Length);
+		string[] ids = TrainableTroops();
 		stock._stockButtons = new TroopStockButton[ids.Length];
 		for (int i = 0; i < ids.Length; i++)
 		{
