@@ -9,19 +9,6 @@ using Xunit;
 /// </summary>
 public class BattleTests : PlayTest
 {
-	public BattleTests()
-	{
-		GameServer.Offline = false;
-		GameServer.ClockOffsetSeconds = 0;
-		// A new session: nothing a battle leaves behind in the game's statics.
-		DailyRewardOverlay.HAS_BEEN_SHOWN = false;
-		BattleObjectives.DO_SKIP_DIALOG = false;
-		BattleObjectives.SKIP_TO_COMBAT = false;
-		SkirmishResults.DID_ABORT = false;
-		LoadingWQuote.DO_PAUSE_LOADING = false;
-		TroopManager.IS_TUTORIAL_MODE = false;
-	}
-
 	/// <summary>
 	/// Frames until the flow stands at the location, going on through any loading screen.
 	/// </summary>

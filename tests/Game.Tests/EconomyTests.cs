@@ -4,12 +4,6 @@ using Xunit;
 
 public class EconomyTests : GameTest
 {
-	public EconomyTests()
-	{
-		GameServer.Offline = false;
-		GameServer.ClockOffsetSeconds = 0;
-	}
-
 	private static void Boot()
 	{
 		GameObject managers = new GameObject("Managers");

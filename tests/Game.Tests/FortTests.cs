@@ -7,12 +7,6 @@ using Xunit;
 /// </summary>
 public class FortTests : PlayTest
 {
-	public FortTests()
-	{
-		GameServer.Offline = false;
-		GameServer.ClockOffsetSeconds = 0;
-	}
-
 	/// <summary>
 	/// Started as the host starts it, the sign-in skipped (today's reward taken already), at the fort
 	/// once taps on buildings are taken again.

@@ -10,8 +10,6 @@ public class FortTutorialTests : PlayTest
 {
 	public FortTutorialTests()
 	{
-		GameServer.Offline = false;
-		GameServer.ClockOffsetSeconds = 0;
 		DailyRewardOverlay.HAS_BEEN_SHOWN = true;
 	}
 

@@ -10,14 +10,6 @@ using Xunit;
 /// </summary>
 public class FrontEndTests : PlayTest
 {
-	public FrontEndTests()
-	{
-		GameServer.Offline = false;
-		GameServer.ClockOffsetSeconds = 0;
-		// A new session.
-		DailyRewardOverlay.HAS_BEEN_SHOWN = false;
-	}
-
 	[Fact]
 	public void FirstStartRunsTitleLogosAndLoadingThenTheTutorialBattleWithTheFirstCurrencies()
 	{

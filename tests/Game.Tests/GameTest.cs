@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
 		_dataFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(_dataFolder);
 		Engine.Reset(_dataFolder, 1);
+		GameServer.Offline = false;
+		GameServer.ClockOffsetSeconds = 0;
 	}
 
 	protected static void Frames(int count)

@@ -7,6 +7,17 @@ using Xunit;
 /// </summary>
 public abstract class PlayTest : GameTest
 {
+	protected PlayTest()
+	{
+		// A new session: nothing an earlier run left behind in the game's statics.
+		DailyRewardOverlay.HAS_BEEN_SHOWN = false;
+		BattleObjectives.DO_SKIP_DIALOG = false;
+		BattleObjectives.SKIP_TO_COMBAT = false;
+		SkirmishResults.DID_ABORT = false;
+		LoadingWQuote.DO_PAUSE_LOADING = false;
+		TroopManager.IS_TUTORIAL_MODE = false;
+	}
+
 	protected static FlowFacade Flow
 	{
 		get { return Facades<FlowFacade>.Instance; }
