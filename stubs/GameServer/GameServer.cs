@@ -33,7 +33,7 @@ public static partial class GameServer
 	public static JsonData LoadData()
 	{
 		CheckReachable();
-		string path = Path.Combine(Engine.DataFolder, FILE_NAME);
+		string path = FilePath();
 		JsonData data = File.Exists(path) ? JsonMapper.ToObject(File.ReadAllText(path)) : new JsonData();
 		data.SetJsonType(JsonType.Object);
 		return data;
@@ -42,7 +42,12 @@ public static partial class GameServer
 	public static void SaveData(JsonData data)
 	{
 		CheckReachable();
-		File.WriteAllText(Path.Combine(Engine.DataFolder, FILE_NAME), data.ToJson());
+		File.WriteAllText(FilePath(), data.ToJson());
+	}
+
+	private static string FilePath()
+	{
+		return Path.Combine(Engine.DataFolder, FILE_NAME);
 	}
 
 	private static void CheckReachable()

@@ -74,7 +74,6 @@ namespace UnityEngine
 			{
 				return;
 			}
-			Directory.CreateDirectory(Engine.DataFolder);
 			using (FileStream stream = File.Create(path))
 			using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
 			{
