@@ -29,12 +29,7 @@ public class LeafTests : GameTest
 		IconManager icons = Make<IconManager>("Icons");
 		icons._atlasUnits = Make<UIAtlas>("Units");
 		icons._atlasHUD = Make<UIAtlas>("HUD");
-		UpgradeUnlocks row = Make<UpgradeUnlocks>("Unlock");
-		row._lockedLabel = Make<UILabel>("_lockedLabel", row.transform);
-		row._lockedValue = Make<UILabel>("_lockedValue", row.transform);
-		row._upgradeLabel = Make<UILabel>("_upgradeLabel", row.transform);
-		row._upgradeValue = Make<UILabel>("_upgradeValue", row.transform);
-		row._upgradeIcon = Make<UISprite>("_upgradeIcon", row.transform);
+		UpgradeUnlocks row = SceneKit.Add<UpgradeUnlocks>("Unlock", null);
 
 		row.setUpgradeIconAndText("HUD.coin", "Barracks");
 		Assert.Same(icons._atlasHUD, row._upgradeIcon.atlas);

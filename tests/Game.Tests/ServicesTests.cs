@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,20 +13,7 @@ public class ServicesTests : GameTest
 		LoadingWQuote.DO_PAUSE_LOADING = false;
 		GameObject screen = new GameObject("Loading");
 		screen.SetActive(false);
-		LoadingWQuote loading = screen.AddComponent<LoadingWQuote>();
-		loading._actionLabel = Make<UILabel>("_actionLabel", screen.transform);
-		loading._quoteLabel = Make<UILabel>("_quoteLabel", screen.transform);
-		loading._quoteTitleLabel = Make<UILabel>("_quoteTitleLabel", screen.transform);
-		loading._continueButton = Make<UIButton>("_continueButton", screen.transform);
-		loading._loadingImagePanel = Make<UISprite>("_loadingImagePanel", screen.transform);
-		loading._loadingTipTexture = Make<UITexture>("_loadingTipTexture", screen.transform);
-		loading._fullBookPromo = Make<UITexture>("_fullBookPromo", screen.transform);
-		loading._tipsUnitPanel = Make<UITexture>("_tipsUnitPanel", screen.transform);
-		loading._tipsUnitPanelUnit = Make<UISprite>("_tipsUnitPanelUnit", screen.transform);
-		loading._tipsUnitPanelAttack = Make<UILabel>("_tipsUnitPanelAttack", screen.transform);
-		loading._tipsUnitPanelHealth = Make<UILabel>("_tipsUnitPanelHealth", screen.transform);
-		loading._tipsUnitPanelAttackShadow = Make<UILabel>("_tipsUnitPanelAttackShadow", screen.transform);
-		loading._tipsUnitPanelHealthShadow = Make<UILabel>("_tipsUnitPanelHealthShadow", screen.transform);
+		LoadingWQuote loading = SceneKit.Wire(screen.AddComponent<LoadingWQuote>());
 
 		string[] tips = { "Tips.Text_00", "Tips.Text_01", "Tips.Text_02" };
 		string[] quotes = { "Quotes.Quote_00", "Quotes.Quote_01", "Quotes.Quote_02", "Quotes.Quote_03" };
@@ -59,22 +45,6 @@ public class ServicesTests : GameTest
 		Assert.True(tipsShown >= 3 && quotesShown >= 1);
 	}
 
-	/// <summary>
-	/// Gives each unset widget field of the object a bare child named after the field.
-	/// </summary>
-	private static void Fill(Component owner)
-	{
-		foreach (FieldInfo field in owner.GetType().GetFields())
-		{
-			if (typeof(Component).IsAssignableFrom(field.FieldType) && field.GetValue(owner) == null)
-			{
-				GameObject widget = new GameObject(field.Name);
-				widget.transform.parent = owner.transform;
-				field.SetValue(owner, typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(field.FieldType).Invoke(widget, null));
-			}
-		}
-	}
-
 	private static string[] Row(LeaderboardRow row)
 	{
 		return row.gameObject.activeInHierarchy ? new string[] { row._rankLabel.text, row._nameLabel.text, row._scoreLabel.text } : null;
@@ -104,13 +74,8 @@ public class ServicesTests : GameTest
 		GameObject screen = new GameObject("Leaderboard");
 		screen.SetActive(false);
 		Leaderboard board = screen.AddComponent<Leaderboard>();
-		board._rows = new LeaderboardRow[3];
-		for (int i = 0; i < 3; i++)
-		{
-			board._rows[i] = Make<LeaderboardRow>("Row" + i, screen.transform);
-			Fill(board._rows[i]);
-		}
-		Fill(board);
+		board._rows = SceneKit.Many<LeaderboardRow>("Row", screen.transform, 3);
+		SceneKit.Wire(board);
 		board.ShowScreen();
 		Assert.True(board._spinner.gameObject.activeInHierarchy);
 		Frames(1);
