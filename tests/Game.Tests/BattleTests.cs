@@ -42,19 +42,35 @@ public class BattleTests : PlayTest
 	}
 
 	/// <summary>
+	/// Next on each line of the dialogue while the flow stands at the location.
+	/// </summary>
+	private static void ReadDialogue(string location)
+	{
+		while (Flow.CurrentLocation.EndsWith(location))
+		{
+			Shown<DialogeOverlay>().OnNextPressed();
+			Frames(15);
+		}
+	}
+
+	/// <summary>
+	/// Through the shown intro dialogue to the battle's HUD.
+	/// </summary>
+	private static BattleModeHUD DialogueToHud()
+	{
+		ReadDialogue("DialogueOverlay");
+		FramesUntil("BattleModeHUD");
+		return Shown<BattleModeHUD>();
+	}
+
+	/// <summary>
 	/// Through the briefing and the intro dialogue to the battle's HUD.
 	/// </summary>
 	private static BattleModeHUD ToHud(BattleObjectives briefing)
 	{
 		briefing.OnContinuePressed();
 		FramesUntil("DialogueOverlay");
-		while (Flow.CurrentLocation.EndsWith("DialogueOverlay"))
-		{
-			Shown<DialogeOverlay>().OnNextPressed();
-			Frames(15);
-		}
-		FramesUntil("BattleModeHUD");
-		return Shown<BattleModeHUD>();
+		return DialogueToHud();
 	}
 
 	private static BattleModeHUD ToBattle(string levelID)
@@ -83,6 +99,15 @@ public class BattleTests : PlayTest
 		// The tutorial's camera takes a second to reach the deploy view.
 		Frames(35);
 		TapField(point);
+	}
+
+	/// <summary>
+	/// Two legionaries onto the field, one tap each, in front of the Roman line.
+	/// </summary>
+	private static void DeployTwoLegionaries()
+	{
+		Deploy("LEGIONARY", new Vector3(4f, 0f, -8f));
+		TapField(new Vector3(4f, 0f, -14f));
 	}
 
 	private static int Living(ActorBaseProject.EActorType type)
@@ -143,7 +168,7 @@ public class BattleTests : PlayTest
 		Assert.Equal(LocalisationFacade.Instance.GetString(intro[0]._localisationId), Shown<DialogeOverlay>()._dialogueLabel.text);
 		Assert.False(BattleGameplayController._pInstance._pGameplayStarted);
 
-		BattleModeHUD hud = ToHud(briefing);
+		BattleModeHUD hud = DialogueToHud();
 		Shown<WaveHudIndicator>();
 		Shown<TroopStockOverlay>();
 		Assert.True(BattleGameplayController._pInstance._pGameplayStarted);
@@ -163,8 +188,7 @@ public class BattleTests : PlayTest
 		Assert.Equal(2, Living(ActorBaseProject.EActorType.BARBARIAN));
 		Assert.Equal("2", Shown<WaveHudIndicator>()._currentWaveLabel.text);
 
-		Deploy("LEGIONARY", new Vector3(4f, 0f, -8f));
-		TapField(new Vector3(4f, 0f, -14f));
+		DeployTwoLegionaries();
 		Assert.Equal(stock - 2, legionary._pNumStock);
 		Assert.Equal(2, Living(ActorBaseProject.EActorType.SOLIDER));
 
@@ -233,8 +257,7 @@ public class BattleTests : PlayTest
 	public void ResultsScoreTheWinPayGemsJudgeAndSaveTheObjectivesAndSellARetry()
 	{
 		ToBattle("Level_01");
-		Deploy("LEGIONARY", new Vector3(4f, 0f, -8f));
-		TapField(new Vector3(4f, 0f, -14f));
+		DeployTwoLegionaries();
 		int gems = GlobalDefines.Gems._displayValue;
 		FramesUntil("Victory", 4000);
 		Victory_Defeat results = Shown<Victory_Defeat>();
@@ -278,8 +301,7 @@ public class BattleTests : PlayTest
 		BattleGameplayController battle = BattleGameplayController._pInstance;
 		Assert.Equal(6, battle.numEnemiesToClearLevel);
 		int legionaries = TroopManager.Instance.getTroop("LEGIONARY")._pNumStock;
-		Deploy("LEGIONARY", new Vector3(4f, 0f, -8f));
-		TapField(new Vector3(4f, 0f, -14f));
+		DeployTwoLegionaries();
 
 		FramesUntil("WaveComplete", 4000);
 		WaveComplete wave = Shown<WaveComplete>();
@@ -314,11 +336,7 @@ public class BattleTests : PlayTest
 		Boot();
 		Reach("DialogueOverlayTutorial");
 		Assert.Equal(LevelScenes.TUTORIAL_LEVEL, Application.loadedLevelName);
-		while (Flow.CurrentLocation.EndsWith("DialogueOverlayTutorial"))
-		{
-			Shown<DialogeOverlay>().OnNextPressed();
-			Frames(15);
-		}
+		ReadDialogue("DialogueOverlayTutorial");
 		FramesUntil("BattleModeHUD");
 		BattleModeHUD hud = Shown<BattleModeHUD>();
 		InGameTutorial tutorial = InGameTutorial._pInstance;
@@ -367,11 +385,7 @@ public class BattleTests : PlayTest
 		Assert.Equal(19, PlayerPrefs.GetInt("TutorialIndex"));
 		int legionaries = TroopManager.Instance.getTroop("LEGIONARY")._pNumStock;
 		Assert.True(legionaries > 0);
-		while (Flow.CurrentLocation.EndsWith("TutorialComplete"))
-		{
-			Shown<DialogeOverlay>().OnNextPressed();
-			Frames(15);
-		}
+		ReadDialogue("TutorialComplete");
 		Reach("BaseBuilding");
 		Assert.Equal(GameScenes.FORT, Application.loadedLevelName);
 		Assert.False(TroopManager.IS_TUTORIAL_MODE);
