@@ -86,11 +86,7 @@ public class BattleTests : PlayTest
 	private static void TapField(Vector3 point)
 	{
 		Vector3 view = CameraManager.Instance.camera.WorldToViewportPoint(point);
-		Vector2 screen = new Vector2(view.x * Screen.width, view.y * Screen.height);
-		Engine.SetTouch(true, screen);
-		Frames(1);
-		Engine.SetTouch(false, screen);
-		Frames(1);
+		Tap(new Vector2(view.x * Screen.width, view.y * Screen.height));
 	}
 
 	private static void Deploy(string troopID, Vector3 point)

@@ -28,18 +28,6 @@ public class FortTests : PlayTest
 		return building;
 	}
 
-	/// <summary>
-	/// The finger down on the fort's screen for a frame, then lifted (the touch is listed until the
-	/// frame after).
-	/// </summary>
-	private static void Tap(float x, float y)
-	{
-		Engine.SetTouch(true, new Vector2(x, y));
-		Frames(1);
-		Engine.SetTouch(false, new Vector2(x, y));
-		Frames(2);
-	}
-
 	[Fact]
 	public void FortHomeCollectsOffersStorageFullAndShinesWhenTheArmyIsFull()
 	{
@@ -50,13 +38,13 @@ public class FortTests : PlayTest
 		BuildingData denarii = Built("Denarii");
 		denarii._collectedTime -= 600;
 
-		Tap(280, 144);
+		Tap(new Vector2(280, 144), 2);
 		Assert.Equal(50, GlobalDefines.Denarii._displayValue);
 		Assert.Equal("50", ResourcesOverlay.Instance._denariiLabel.text);
 
 		GlobalDefines.Denarii.AddToCurrency(450);
 		denarii._collectedTime -= 600;
-		Tap(280, 144);
+		Tap(new Vector2(280, 144), 2);
 		FramesUntil("StorageFull");
 		home.OnUpgradeBuildingPressed("Warehouse");
 		FramesUntil("UpgradeBuildingOverlay");

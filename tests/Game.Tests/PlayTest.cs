@@ -101,6 +101,18 @@ public abstract class PlayTest : GameTest
 	}
 
 	/// <summary>
+	/// A finger down on the screen's pixel for a frame, then lifted, then the frames after (the touch
+	/// is listed until the frame after it is lifted).
+	/// </summary>
+	protected static void Tap(Vector2 screenPixel, int framesAfter = 1)
+	{
+		Engine.SetTouch(true, screenPixel);
+		Frames(1);
+		Engine.SetTouch(false, screenPixel);
+		Frames(framesAfter);
+	}
+
+	/// <summary>
 	/// What a click does: each of the button's delegates in turn, once it shows and is enabled.
 	/// </summary>
 	protected static void Click(UIButton button)
