@@ -57,6 +57,27 @@ public static class PlayerView
 				}
 			}
 		}
+		// Then the labels drawn on their own, under no screen.
+		List<UILabel> labels = Engine.FindAll<UILabel>();
+		for (int i = 0; i < labels.Count; i++)
+		{
+			if (labels[i].gameObject.activeInHierarchy && labels[i].enabled && labels[i].text != "" && !onScreen(labels[i].transform))
+			{
+				Console.WriteLine("label " + labels[i].name + ": " + labels[i].text.Replace("\n", "\\n"));
+			}
+		}
+	}
+
+	private static bool onScreen(Transform node)
+	{
+		for (; node != null; node = node.parent)
+		{
+			if (node.GetComponent<ScreenBase>() != null)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	/// <summary>

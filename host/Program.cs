@@ -10,7 +10,7 @@ using UnityEngine;
 public static class Program
 {
 	private const string USAGE = "usage: Host [--data FOLDER] [--offline] [--seed N] [--name NAME] < commands";
-	private const string COMMANDS = "commands: frames N | press METHOD [ARG] | tap X Y | drag X1 Y1 X2 Y2 | back | show | units | quit";
+	private const string COMMANDS = "commands: frames N | press METHOD [ARG] | tap X Y | drag X1 Y1 X2 Y2 | back | network on|off | show | units | quit";
 
 	// Frames a drag takes to move from its start to its end.
 	private const int DRAG_FRAMES = 10;
@@ -121,6 +121,14 @@ public static class Program
 			frames(1);
 			Engine.SetKey(KeyCode.Escape, false);
 			return true;
+		case "network":
+			if (words.Length == 2 && (words[1] == "on" || words[1] == "off"))
+			{
+				Engine.Offline = words[1] == "off";
+				GameServer.Offline = Engine.Offline;
+				return true;
+			}
+			break;
 		case "show":
 			PlayerView.Show();
 			return true;
