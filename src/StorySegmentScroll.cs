@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows one story scroll: its title and its three paragraphs. SCROLL_INDEX is set before the flow
-/// comes here (from the scroll list, or from a won battle).
+/// Shows one story scroll: its title and a paragraph for each objective met in its level. SCROLL_INDEX
+/// is set before the flow comes here (from the scroll list, or from a won battle).
 /// </summary>
 public class StorySegmentScroll : ProjectScreenBase
 {
@@ -21,8 +21,13 @@ public class StorySegmentScroll : ProjectScreenBase
 			_bodyLabel.text = "";
 			return;
 		}
-		_bodyLabel.text = LocalisationFacade.Instance.GetString(scroll._localisedBodyKeyOne) + "\n\n"
-			+ LocalisationFacade.Instance.GetString(scroll._localisedBodyKeyTwo) + "\n\n"
-			+ LocalisationFacade.Instance.GetString(scroll._localisedBodyKeyThree);
+		// Each objective met in the scroll's level shows one more paragraph.
+		string[] bodyKeys = { scroll._localisedBodyKeyOne, scroll._localisedBodyKeyTwo, scroll._localisedBodyKeyThree };
+		int paragraphs = ChallengeManager._pInstance.GetBattleInfo(scroll._linkedMission)._pNumChallengesComplete;
+		_bodyLabel.text = "";
+		for (int i = 0; i < paragraphs && i < bodyKeys.Length; i++)
+		{
+			_bodyLabel.text += (i > 0 ? "\n\n" : "") + LocalisationFacade.Instance.GetString(bodyKeys[i]);
+		}
 	}
 }

@@ -128,10 +128,16 @@ public class FrontEndTests : PlayTest
 		buttons[1].OnPress();
 		FramesUntil("StorySegmentScroll");
 		Assert.Equal(LocalisationFacade.Instance.GetString("Scrolls.Level_01.Title"), Shown<StorySegmentScroll>()._titleLabel.text);
+		// A paragraph for each objective met: two here, one in the first level's scroll.
+		Assert.Equal(LocalisationFacade.Instance.GetString("Scrolls.Level_01.Body1") + "\n\n" + LocalisationFacade.Instance.GetString("Scrolls.Level_01.Body2"),
+			Shown<StorySegmentScroll>()._bodyLabel.text);
 		Assert.False(ScrollManager.Instance.hasScrollUnviewedContent(1));
 		Assert.Equal(2, PlayerPrefs.GetInt("Scroll_Level_01"));
 		Shown<StorySegmentScroll>().OnBackPressed();
 		FramesUntil("StorySegments");
+		Shown<StorySegments>()._storyButtons[0].OnPress();
+		FramesUntil("StorySegmentScroll");
+		Assert.Equal(LocalisationFacade.Instance.GetString("Scrolls.Level_FO00OF.Body1"), Shown<StorySegmentScroll>()._bodyLabel.text);
 	}
 
 	[Fact]
