@@ -1243,7 +1243,8 @@ public class BattleGameplayController : MonoBehaviour
 		bool found			= false;
 		while(newRootNode.x > 0 && !found)
 		{
-			newRootNode.y = rootNode.y; yOffsetAttempts = 5;
+			newRootNode.y		= rootNode.y;
+			yOffsetAttempts 	= 5;
 			for ( ; yOffsetAttempts > 0; --yOffsetAttempts)
 			{
 				newRootNode.y += unitSeperation;

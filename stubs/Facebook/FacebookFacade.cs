@@ -1,5 +1,5 @@
-// Stands in for the Facebook sign-in service behind FacebookFacade: one local player, whose id and name come
-// from the host's settings, signs in; the friends list is empty; shares are kept and logged, never posted.
+// Stands in for the Facebook sign-in service behind FacebookFacade: one local player, with a fixed id and the
+// name the host's settings give, signs in; the friends list is empty; shares are kept and logged, never posted.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,13 +16,7 @@ public class FacebookFacade
 	List<string> _friendIds = new List<string>();
 	List<string[]> _shares = new List<string[]>();
 
-	// The player that Login signs in; the host sets them from its options.
-	public static string LocalPlayerId
-	{
-		get { return _localPlayerId; }
-		set { _localPlayerId = value; }
-	}
-
+	// The name of the player that Login signs in; the host sets it from its options.
 	public static string LocalPlayerName
 	{
 		get { return _localPlayerName; }

@@ -1,16 +1,10 @@
-// Stands in for the analytics service behind TrackingFacade: each metric is kept in a list and logged.
+// Stands in for the analytics service behind TrackingFacade: each metric is logged.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class TrackingFacade
 {
-	List<string> _metrics = new List<string>();
 	Dictionary<string, float> _timerStarts = new Dictionary<string, float>();
-
-	public List<string> _pMetrics
-	{
-		get { return _metrics; }
-	}
 
 	public void LogMetric(string eventName, string value, bool timed)
 	{
@@ -45,7 +39,6 @@ public class TrackingFacade
 
 	void Record(string metric)
 	{
-		_metrics.Add(metric);
 		Debug.Log("[metric] " + metric);
 	}
 }

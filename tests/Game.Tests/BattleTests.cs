@@ -388,7 +388,7 @@ public class BattleTests : PlayTest
 		Assert.Equal(legionaries, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 	}
 
-	// Job 18: in a story battle the commanders switch stance, and their six abilities, used through the
+	// In a story battle the commanders switch stance, and their six abilities, used through the
 	// HUD's own handlers, are free until used and then cost their gem price while cooling down.
 	[Fact]
 	public void CommandersSwitchStanceAndTheirSixAbilitiesCostGemsOnlyWhileCoolingDown()

@@ -137,7 +137,7 @@ public class BattleUnitTests : GameTest
 		Assert.Same(soldier.gameObject, PrepopulatedObjectPool.Instance.getObject("Soldier"));
 	}
 
-	// Job 19: each special unit, placed as a tap on the field places it, strikes a harmless enemy
+	// Each special unit, placed as a tap on the field places it, strikes a harmless enemy
 	// that holds its ground 14 units ahead; the pig blows itself up doing so.
 	[Fact]
 	public void ArchersPilumThrowersSiegeEnginesThePigAndThePraetorianEachStrike()

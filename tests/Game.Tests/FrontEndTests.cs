@@ -148,6 +148,8 @@ public class FrontEndTests : PlayTest
 			GameServer.RegisterPlayer("p" + i, "Player " + i);
 			GameServer.SavePlayer("p" + i, i * 100, new Dictionary<string, string>());
 		}
+		// The score earned before signing in goes up with the sign-in.
+		GlobalDefines.Score.AddToCurrency(350);
 		ToFort(true);
 		Shown<BaseBuilding>().OnLeaderboardPressed();
 		FramesUntil("Leaderboard");
@@ -164,6 +166,25 @@ public class FrontEndTests : PlayTest
 		Frames(2);
 		Assert.Equal("1", board._rows[0]._rankLabel.text);
 		Assert.True(board._downButton.isEnabled);
+
+		// 9 players: mine is 6th, so the page of five around it starts at the 4th.
+		board.OnMyScorePressed();
+		Frames(2);
+		Assert.Equal(new string[] { "4", "Player 5", "500" }, Row(board._rows[0]));
+		Assert.Equal(new string[] { "6", FacebookFacade.LocalPlayerName, "350" }, Row(board._rows[2]));
+		Assert.True(board._topScoresButton.gameObject.activeInHierarchy);
+
+		// Offline the request fails: the rows stay cleared and the spinner keeps turning.
+		Engine.Offline = true;
+		board.OnUpPressed();
+		Frames(2);
+		Assert.Null(Row(board._rows[0]));
+		Assert.True(board._spinner.gameObject.activeInHierarchy);
+	}
+
+	private static string[] Row(LeaderboardRow row)
+	{
+		return row.gameObject.activeInHierarchy ? new string[] { row._rankLabel.text, row._nameLabel.text, row._scoreLabel.text } : null;
 	}
 
 	[Fact]
