@@ -47,9 +47,9 @@ public static class PlayerView
 			{
 				UILabel label = parts[j] as UILabel;
 				UIButton button = parts[j] as UIButton;
-				if (label != null && label.enabled && label.text != "")
+				if (label != null)
 				{
-					Console.WriteLine("  label " + label.name + ": " + label.text.Replace("\n", "\\n"));
+					print("  ", label);
 				}
 				else if (button != null && visible(button))
 				{
@@ -61,10 +61,19 @@ public static class PlayerView
 		List<UILabel> labels = Engine.FindAll<UILabel>();
 		for (int i = 0; i < labels.Count; i++)
 		{
-			if (labels[i].gameObject.activeInHierarchy && labels[i].enabled && labels[i].text != "" && !onScreen(labels[i].transform))
+			if (labels[i].gameObject.activeInHierarchy && !onScreen(labels[i].transform))
 			{
-				Console.WriteLine("label " + labels[i].name + ": " + labels[i].text.Replace("\n", "\\n"));
+				print("", labels[i]);
 			}
+		}
+	}
+
+	// A label that is drawn and has text, as "label NAME: text" with its newlines as \n.
+	private static void print(string indent, UILabel label)
+	{
+		if (label.enabled && label.text != "")
+		{
+			Console.WriteLine(indent + "label " + label.name + ": " + label.text.Replace("\n", "\\n"));
 		}
 	}
 
