@@ -662,7 +662,7 @@ public class ActorBaseProject : ActorBase {
 			}
 
 			// Game concept wants head off
-			int whichType = Random.Range( 0, 2 );
+			int whichType = Random.Range( 0, 3 );
 
 			// Whirlwind replace Decap power up
 			if(BattleGameplayController._pInstance._pMacroRef != null &&
@@ -792,6 +792,7 @@ public class ActorBaseProject : ActorBase {
 			if( _pArrowObj != null )
 			{
 				PrepopulatedObjectPool.Instance.disposeOfObject( _pArrowObj );
+				_pArrowObj = null;
 			}
 
 			DestroySpearProjectile();

@@ -30,6 +30,7 @@ public class ArrowBarrage : MonoBehaviour
 	{
 		_animatorRef.Play("ArrowBarrage");
 		_destroyTime = DESTROY_DELAY;
+		_lastDamageTick = 0f;
 
 		if (SFXTriggerManager.Instance != null)
 		{
@@ -47,8 +48,6 @@ public class ArrowBarrage : MonoBehaviour
 		}
 		else if ((DESTROY_DELAY - _destroyTime) <= DAMAGE_CEASE_TIME)
 		{
-			// The tick timer is never reset on enable, so a reused volley starts with whatever
-			// value the previous run left.
 			_lastDamageTick -= Time.deltaTime;
 		
 			if (_lastDamageTick <= 0f)

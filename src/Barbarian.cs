@@ -71,8 +71,8 @@ public class Barbarian : TribeActorBase
 		}
 		component._pSpawnPos = position;
 		component._actorLastPos = position;
-		component._lookAtPosActual = component._pLookOrigin + component.transform.forward * 50f;
 		component.transform.forward = rotation * Vector3.forward;
+		component._lookAtPosActual = component._pLookOrigin + component.transform.forward * 50f;
 		component.defaultMoveBehaviour = moveBehaviour;
 		component.defaultAttackBehaviour = attackBehaviour;
 		// The agent stays off until Initialise, so the pooled object does not snap to the mesh on

@@ -1061,6 +1061,7 @@ public class BattleGameplayController : MonoBehaviour
 	{
 		List<RomanActorBase> assignedActors	= new List<RomanActorBase>();
 		bool hasAssignedCato				= false;
+		int rowStart						= 0;
 
 		int unitCounter						= 0;
 
@@ -1112,11 +1113,12 @@ public class BattleGameplayController : MonoBehaviour
 			}
 			
 			// Wraps to a new row behind this one when a row fills, unless this was the last unit.
-			// Example: a target of 5 wraps after units 4, 9 and so on.
-			if ((i % rallySizeTarget) == (rallySizeTarget-1) && i != numMelee-1)
+			// Example: rows of 5 then 3 wrap after units 4 and 7.
+			if (((i - rowStart) % rallySizeTarget) == (rallySizeTarget-1) && i != numMelee-1)
 			{
 				currentNode.x 			-= 1;
 				currentNode.y 			= baseYPos;
+				rowStart				= i + 1;
 				
 				rallySizeTarget 		= maxRowLength;
 				rallySize				= Mathf.FloorToInt(gridManagerRef.GetMaxRallySize((int)currentNode.x, (int)currentNode.y) / unitSeperation);
@@ -1170,6 +1172,7 @@ public class BattleGameplayController : MonoBehaviour
 	private Vector3 AddArchersToFormation(Vector3 currentNode, int numArchers, int unitSeperation, int maxRowLength, int baseYPos, List<RomanActorBase> archers)
 	{
 		List<RomanActorBase> assignedActors	= new List<RomanActorBase>();
+		int rowStart						= 0;
 		
 		int rallySizeTarget 				= maxRowLength;
 		int rallySize						= Mathf.FloorToInt(gridManagerRef.GetMaxRallySize((int)currentNode.x, (int)currentNode.y) / unitSeperation);
@@ -1202,11 +1205,12 @@ public class BattleGameplayController : MonoBehaviour
 			
 			// Unlike melee, this also wraps after the final archer, so the returned node sits one
 			// row further back.
-			if ((i % rallySizeTarget) == (rallySizeTarget-1))
+			if (((i - rowStart) % rallySizeTarget) == (rallySizeTarget-1))
 			{
 				// Where does the archer fit into the rallySize
 				currentNode.x 			-= 1;
 				currentNode.y 			= baseYPos;
+				rowStart				= i + 1;
 				
 				rallySizeTarget 	= maxRowLength;
 				rallySize			= Mathf.FloorToInt(gridManagerRef.GetMaxRallySize((int)currentNode.x, (int)currentNode.y) / unitSeperation);

@@ -696,15 +696,6 @@ public class BattleModeHUD : ProjectScreenBase
 			return;
 		}
 
-		// The 15 gems are subtracted before the alive and dying checks below, so if one of those
-		// returns early the gems are already spent.
-		if (TimeManager.Instance.HasTimeEvent("MacroSpecial3")
-			&& !GameDefines.GlobalDefines.Gems.SubtractFromCurrency(15))
-		{
-			return;
-		}
-		if (ChallengeManager._pInstance != null && TimeManager.Instance.HasTimeEvent("MacroSpecial3")) ChallengeManager._pInstance.OnGemsSpent(15);
-
 		CancelAllExistingPlacements();
 
 		Macro currentMacro = BattleGameplayController._pInstance._pMacroRef;
@@ -712,6 +703,14 @@ public class BattleModeHUD : ProjectScreenBase
 		if (currentMacro == null) return;
 		if (!currentMacro._pIsAlive) return;
 		if (currentMacro._pIsDying) return;
+
+		// The 15 gems are subtracted only once Macro is known to be alive to spin.
+		if (TimeManager.Instance.HasTimeEvent("MacroSpecial3")
+			&& !GameDefines.GlobalDefines.Gems.SubtractFromCurrency(15))
+		{
+			return;
+		}
+		if (ChallengeManager._pInstance != null && TimeManager.Instance.HasTimeEvent("MacroSpecial3")) ChallengeManager._pInstance.OnGemsSpent(15);
 
 		if (ChallengeManager._pInstance != null)
 		{

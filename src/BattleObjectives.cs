@@ -87,7 +87,10 @@ public class BattleObjectives : ProjectScreenBase
         }
 
         SoundGUIPress();
-		Facades<TrackingFacade>.Instance.LogMetric("Level " + ChallengeManager._pInstance._pCurrentChallengeSet, "Level Start",true);
+        if (ChallengeManager._pInstance != null)
+        {
+            Facades<TrackingFacade>.Instance.LogMetric("Level " + ChallengeManager._pInstance._pCurrentChallengeSet, "Level Start",true);
+        }
 		
         if (DO_SKIP_DIALOG)
         {

@@ -117,12 +117,11 @@ public class BehaveAttackMeleeWelralia : BehaveBase
                     if (castActor._pActorType == ActorBaseProject.EActorType.BARBARIAN) {
                         boost = 0f; // barbarians ignore tribal attack bonus.
                     }
-                    // The challenge is notified whenever a praetorian strikes a living target,
-                    // before damage is applied, whether or not that hit kills it.
-                    if (ChallengeManager._pInstance != null && castActor.isPraetorian) {
+                    damageTarget.TakeDamage(castActor.baseDamage + boost, damageTarget.transform.position, damageTarget.transform.forward, castActor._pIdActor);
+                    // The challenge is notified when a praetorian's strike is the one that kills.
+                    if (ChallengeManager._pInstance != null && castActor.isPraetorian && damageTarget._pIsDying) {
                         ChallengeManager._pInstance.OnEnemyDefeatedByPraetorian();
                     }
-                    damageTarget.TakeDamage(castActor.baseDamage + boost, damageTarget.transform.position, damageTarget.transform.forward, castActor._pIdActor);
 				}
 			}
 			else

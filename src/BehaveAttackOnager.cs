@@ -128,11 +128,10 @@ public class BehaveAttackOnager : BehaveBase {
 
 
                 projectile.BeginTravel(projectile.transform.position, _rockTarget, speed, null, ownerActor.baseDamage, ownerActor);
-                // Cleared before the sound call below, so that call receives null as its object.
                 _rockObj = null;
 
                 if( SFXTriggerManager.Instance != null && ownerActor._pActorType == ActorBaseProject.EActorType.BALLISTA )
-                    SFXTriggerManager.Instance.Fire( "BallistaShoot", _rockObj );
+                    SFXTriggerManager.Instance.Fire( "BallistaShoot", projectile.gameObject );
 
                 _nextAttackTimer = DELAY_BETWEEN_ATTACKS;
                 _fired = true;

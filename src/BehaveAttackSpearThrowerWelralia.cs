@@ -46,6 +46,8 @@ public class BehaveAttackSpearThrowerWelralia : BehaveBase {
         ActorBaseProject ownerActor = (ActorBaseProject)_pOwnerBrain._pOwnerActor;
 
 		if (BattleGameplayController._pInstance._pGameplayFinished) {
+            _spearRendererRef.enabled = true;
+            ownerActor.DestroySpearProjectile();
             ownerActor._pAnimator.SetBool("IsMelee", false);
             ownerActor._pAnimator.SetBool("IsSpearMelee", false);
             ownerActor._pAnimator.SetBool("IsSpearRanged", false);

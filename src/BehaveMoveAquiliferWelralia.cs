@@ -97,9 +97,8 @@ public class BehaveMoveAquiliferWelralia : BehaveBase {
 
 				float dSqr = (ownerActor.transform.position - BattleGameplayController._pInstance.offscreenPlayerSpawnPoint.position).sqrMagnitude;
 
-				// EXIT_DISTANCE is compared with a squared distance, so removal happens within
-				// about 1.73 units.
-				bool ig1 = dSqr < EXIT_DISTANCE;
+				// Removal happens within EXIT_DISTANCE of the exit point.
+				bool ig1 = dSqr < EXIT_DISTANCE * EXIT_DISTANCE;
 				if (ig1) {
                     ownerActor._pNavMeshAgent.speed = _baseNavmeshSpeed;
 					ownerActor.SilentlyRemove();

@@ -145,9 +145,9 @@ public class BehaveMoveBurningPig : BehaveBase
 		_pathValid = flag;
 		if (flag)
 		{
-			// This version leaves updatePosition and updateRotation unchanged, so after a swirl or
-			// death stop they stay off.
 			ownerActor._pNavMeshAgent.path = navMeshPath;
+			ownerActor._pNavMeshAgent.updatePosition = true;
+			ownerActor._pNavMeshAgent.updateRotation = true;
 		}
 	}
 

@@ -127,13 +127,14 @@ public class BloodManager : MonoBehaviour
 	
 	/// <summary>
 	/// Gives the materials back their original masks so the shared assets are not left pointing at
-	/// the render textures.
+	/// the render textures, and frees those render textures.
 	/// </summary>
 	void OnDestroy()
 	{
 		for (int i = 0; i < _numMaterials; i++)
 		{
 			sceneBloodMaterials[i].material.SetTexture("_Mask",(Texture)_originalTextureReferences[i]);
+			Destroy(_renderTextures[i]);
 		}
 		
 	}

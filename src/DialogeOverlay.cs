@@ -11,7 +11,7 @@ public class DialogeOverlay : ProjectScreenBase
 	public Transform leftSideAnchor;
 	public Transform rightSideAnchor;
 	public Transform bottomAnchor;
-	private float _inYPos = 16.0f;
+	private float _inYPos = -1f;
 	private string _localisedStringToDisplay;
 	private int _currentChainIndex;
 	private DialogueState _currentState = DialogueState.OUT;

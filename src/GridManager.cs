@@ -71,7 +71,6 @@ public class GridManager : MonoBehaviour
 				{
 					int num3 = 0;
 					// Width is the unbroken run of walkable cells through this one in its column.
-					// The downward scan stops before row 0, so row 0 is never counted.
 					for (int m = l + 1; m < this._numRows; m++)
 					{
 						if (!this.IsWalkable(k, m))
@@ -81,7 +80,7 @@ public class GridManager : MonoBehaviour
 						num3++;
 					}
 					int num4 = 0;
-					for (int n = l - 1; n > 0; n--)
+					for (int n = l - 1; n >= 0; n--)
 					{
 						if (!this.IsWalkable(k, n))
 						{
@@ -92,9 +91,8 @@ public class GridManager : MonoBehaviour
 					int rallySpaceWidth = num4 + num3 + 1;
 					this._extraInfo[num2].rallySpaceWidth = rallySpaceWidth;
 					int num5 = 0;
-					// Back space is the unbroken walkable cells at lower column indices; column 0
-					// is likewise never counted.
-					for (int num6 = k - 1; num6 > 0; num6--)
+					// Back space is the unbroken walkable cells at lower column indices.
+					for (int num6 = k - 1; num6 >= 0; num6--)
 					{
 						if (!this.IsWalkable(num6, l))
 						{
@@ -219,7 +217,8 @@ public class GridManager : MonoBehaviour
 		{
 			return;
 		}
-		if (this.refreshInfo)
+		// Info built for another grid size is built again, so it covers every position.
+		if (this.refreshInfo || (this._extraInfo != null && this._extraInfo.Length != this._gridPositions.Length))
 		{
 			this.refreshInfo = false;
 			this.UpdateInfo();

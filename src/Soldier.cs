@@ -58,7 +58,7 @@ public class Soldier : RomanActorBase
 		bool flag = true;
 		// Only units named CATO or MACRO appear at the requested spot; all others start at the
 		// offscreen spawn point and walk in.
-		if (data._name == "CATO" || data._name == "MACRO")
+		if (data != null && (data._name == "CATO" || data._name == "MACRO"))
 		{
 			flag = false;
 		}
@@ -83,16 +83,15 @@ public class Soldier : RomanActorBase
 		nearestGridIndiciesToWorldPos = Soldier.FindNearestValidNode(nearestGridIndiciesToWorldPos);
 		component._pSpawnPos = gridManagerRef.getGridPosition((int)nearestGridIndiciesToWorldPos.x, (int)nearestGridIndiciesToWorldPos.y);
 		component._actorLastPos = position;
-		component._lookAtPosActual = component._pLookOrigin + component.transform.forward * 50f;
 		component.transform.forward = rotation * Vector3.forward;
+		component._lookAtPosActual = component._pLookOrigin + component.transform.forward * 50f;
 		component.defaultMoveBehaviour = moveBehaviour;
 		component.defaultAttackBehaviour = attackBehaviour;
-		component.deathSoundGroup = data._combatStats.deathSoundGroup;
-		component.takeHitSoundGroup = data._combatStats.takeHitSoundGroup;
-		component.onMeleeSoundGroup = data._combatStats.onMeleeSoundGroup;
-		// data was already used above, so a null value fails before this check.
 		if (data != null)
 		{
+			component.deathSoundGroup = data._combatStats.deathSoundGroup;
+			component.takeHitSoundGroup = data._combatStats.takeHitSoundGroup;
+			component.onMeleeSoundGroup = data._combatStats.onMeleeSoundGroup;
 			component._healthMaxBase = data._combatStats._hitPoints;
 			component._pHealth = component._healthMaxBase;
 			component.baseDamage = data._combatStats._attack;

@@ -43,8 +43,8 @@ public class WaveHudIndicator : ProjectScreenBase
 	public void Refresh()
 	{
 		// 1st thing. Get the current wave number from the battle controter
-		int numWaves = BattleGameplayController._pInstance.waveSpawnInfo.Length;
-		int numEnemiesDefeated = BattleGameplayController._pInstance._pNumEnemiesDefeated;
+		int numWaves = BattleGameplayController._pInstance != null ? BattleGameplayController._pInstance.waveSpawnInfo.Length : 0;
+		int numEnemiesDefeated = BattleGameplayController._pInstance != null ? BattleGameplayController._pInstance._pNumEnemiesDefeated : 0;
 		
 		// Spawn entries sharing one spawnAtEnemyDefeat threshold count as a single wave.
 		List<int> waveKillNumbersEncounted = new List<int>();

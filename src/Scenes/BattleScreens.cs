@@ -113,6 +113,8 @@ public static class BattleScreens
 			GameObject node = SceneKit.Node(STOCK_TROOPS[i], stock.transform);
 			node.transform.localPosition = new Vector3(120f * i, 0f, 0f);
 			TroopStockButton button = node.AddComponent<TroopStockButton>();
+			// The overlay updates its buttons by hand, so their own Update is switched off.
+			button.enabled = false;
 			button._buttonRef = SceneKit.Bind(node.AddComponent<UIButton>(), button, "OnTroopStockButtonPress", null);
 			stock._stockButtons[i] = SceneKit.Wire(button);
 		}

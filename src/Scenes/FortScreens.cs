@@ -108,6 +108,8 @@ public static class FortScreens
 		for (int i = 0; i < ids.Length; i++)
 		{
 			TroopStockButton button = SceneKit.Node("_stockButtons" + i, stock.transform).AddComponent<TroopStockButton>();
+			// As in battle, the overlay updates its buttons by hand.
+			button.enabled = false;
 			button.transform.localPosition = new Vector3(0f, 50f * i, 0f);
 			button.gameObject.AddComponent<UISprite>().height = 40;
 			button._buttonRef = SceneKit.Bind(button.gameObject.AddComponent<UIButton>(), stock, "OnTroopPressed", ids[i]);

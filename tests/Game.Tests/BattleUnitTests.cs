@@ -164,6 +164,39 @@ public class BattleUnitTests : GameTest
 		}
 	}
 
+	// A praetorian's strikes count toward its challenge only when they fell the enemy: three
+	// strikes on an enemy still standing meet no goal of one kill.
+	[Fact]
+	public void APraetoriansStrikesThatFellNoEnemyMeetNoPraetorianGoal()
+	{
+		BuildBattle();
+		Make<TroopManager>("Troops").startInitialising();
+		GameObject holder = new GameObject("Challenges");
+		holder.SetActive(false);
+		ChallengeManager challenges = holder.AddComponent<ChallengeManager>();
+		ChallengeManager.ChallengeInfo goal = new ChallengeManager.ChallengeInfo();
+		goal.challengeType = ChallengeManager.eChallengeType.DEFEAT_ENEMY_WITH_PRAETORIAN;
+		goal.param1 = 1;
+		ChallengeManager.BattleInfo level = new ChallengeManager.BattleInfo();
+		level.levelID = "Level_01";
+		level.challengeInfo = new ChallengeManager.ChallengeInfo[] { goal, goal, goal };
+		challenges.battleInfo = new ChallengeManager.BattleInfo[] { level };
+		holder.SetActive(true);
+		challenges.BeginChallenge();
+
+		TroopData data = TroopManager.Instance.getTroop("PRAETORIAN");
+		CombatSimulation.Instance.PlaceNewTroop(new Vector3(-6f, 0f, 0f), data._prefabName, data._combatStats.defaultAttackBehaviour, data._combatStats.defaultMoveBehaviour, data);
+		Barbarian enemy = (Barbarian)Barbarian.CreateActor("Barbarian", new Vector3(8f, 0f, 0f), Quaternion.LookRotation(-Vector3.right), eBehaviourProject.WELRALIA_ATTACK_BLOCKER, eBehaviourProject.WELRALIA_MOVE_BLOCKER, Troop("BARBARIAN", 100000, 0), false);
+		for (int frame = 0; frame < 25 * 30 && enemy._pHealth > 100000 - 3 * data._combatStats._attack; frame++)
+		{
+			Engine.RunFrame();
+		}
+
+		Assert.Equal(100000 - 3 * data._combatStats._attack, enemy._pHealth);
+		challenges.EndChallenge(true);
+		Assert.False(goal._pHasCompleted);
+	}
+
 	[Fact]
 	public void AUnitTakenAgainFromThePoolStartsAFreshLife()
 	{

@@ -17,9 +17,9 @@ public class LeafTests : GameTest
 		Assert.Equal(new Vector3(8f, 0f, 4f), grid.getGridPosition(8, 4));
 		Assert.Equal(new Vector2(4f, 2f), grid.getNearestGridIndiciesToWorldPos(new Vector3(0.4f, 0f, 0.3f)));
 		Assert.True(grid.IsWalkable(3, 2));
-		// The downward scan stops before row 0, and the backward scan before column 0.
-		Assert.Equal(4, grid.GetMaxRallySize(3, 2));
-		Assert.Equal(2, grid.GetBackwardsSpaceSize(3, 2));
+		// The rally space runs to row 0 and to either end of the column, the back space to column 0.
+		Assert.Equal(5, grid.GetMaxRallySize(3, 2));
+		Assert.Equal(3, grid.GetBackwardsSpaceSize(3, 2));
 		Assert.False(grid.Exists(9, 0));
 	}
 
