@@ -390,7 +390,7 @@ public class ChallengeManager : InitialisationObject {
 					int challengeCount = jdata[i]["vals"].Count;
 					// Flags are matched to challenges by position, so reordering a level's
 					// challenges moves the saved results with them.
-					for(int j=0; j<challengeCount; ++j){
+					for(int j=0; j<challengeCount && j<battleInfo.challengeInfo.Length; ++j){
 						if((bool)jdata[i]["vals"][j]==true){
 							battleInfo.challengeInfo[j].MarkAsCompleted();
 						} else {

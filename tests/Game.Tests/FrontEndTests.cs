@@ -113,8 +113,9 @@ public class FrontEndTests : PlayTest
 	[Fact]
 	public void StoryScrollsAreLockedUnreadOrReadAndAnOpenedScrollIsMarkedViewed()
 	{
+		// A saved flag past the first level's three challenges is dropped, and loading goes on.
 		ObscuredPrefs.SetString(ChallengeManager.CHALLENGE_SAVE_KEY,
-			"[{\"name\":\"Level_FO00OF\",\"vals\":[true,false,false]},{\"name\":\"Level_01\",\"vals\":[true,true,false]}]");
+			"[{\"name\":\"Level_FO00OF\",\"vals\":[true,false,false,true]},{\"name\":\"Level_01\",\"vals\":[true,true,false]}]");
 		PlayerPrefs.SetInt("Scroll_Level_FO00OF", 1);
 		ToFort(false);
 		Shown<BaseBuilding>().OnStoryPressed();
