@@ -55,6 +55,8 @@ public class TrainTroopsConfirmOverlay : ProjectScreenBase {
 			_canUpgrade = false;
 			return;
 		}
+		_canUpgrade = true;
+		_upgradeButton.setEnabled(true);
 		_troopButton.configureButton(TROOP_ID);
 		string titleString = string.Empty;
 		titleString = LocalisationFacade.Instance.GetString(TITLE_NODE);

@@ -158,7 +158,9 @@ public class FortTests : PlayTest
 
 		cards[0].OnPress();
 		FramesUntil("TrainTroopsConfirmOverlay");
-		Shown<TrainTroopsConfirmOverlay>().OnUpgradePressed();
+		// With every button enabled again, confirm is enabled too.
+		Shown<TrainTroopsConfirmOverlay>().setEnabledForAllButtons(true);
+		Click(Shown<TrainTroopsConfirmOverlay>()._upgradeButton._button);
 		FramesUntil("TrainTroopsOverlay");
 		Assert.Equal(1, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 		Assert.Equal(0, GlobalDefines.Denarii._displayValue + GlobalDefines.Food._displayValue);
