@@ -201,7 +201,7 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
 		
 		// Check our criteria
 		bool doAllowUpgrade = string.IsNullOrEmpty(BuildingManager.Instance.getNameOfBuildingUpgradeInProgress())
-					&& _data._pHaveBuildingRequirementsForNextLevelBeenMet;
+					&& _data != null && _data._pHaveBuildingRequirementsForNextLevelBeenMet;
 
 		// If this has changed then change the button
 		if(doAllowUpgrade != _upgradeButton._pIsEnabled)

@@ -49,6 +49,11 @@ public class FortTests : PlayTest
 		home.OnUpgradeBuildingPressed("Warehouse");
 		FramesUntil("UpgradeBuildingOverlay");
 		Assert.False(Shown<UpgradeBuildingOverlay>()._upgradeButton._button.isEnabled);
+		// Shown for an unknown building, its poll keeps the upgrade off.
+		UpgradeBuildingOverlay.BUILDING_ID = "Nowhere";
+		Shown<UpgradeBuildingOverlay>().ShowScreen();
+		Shown<UpgradeBuildingOverlay>().PollUpdate();
+		Assert.False(Shown<UpgradeBuildingOverlay>()._upgradeButton._button.isEnabled);
 		Shown<UpgradeBuildingOverlay>().OnBackPressed();
 		FramesUntil("BaseBuilding");
 
