@@ -4,7 +4,7 @@ using GameDefines;
 
 /// <summary>
 /// Global and friends leaderboard, paged by the number of rows. Requests are asynchronous, and all
-/// buttons stay disabled until rows come back.
+/// buttons stay disabled until the reply comes back.
 /// </summary>
 public class Leaderboard : ProjectScreenBase
 {
@@ -243,7 +243,7 @@ public class Leaderboard : ProjectScreenBase
     private void refreshRows(List<FormDataEntry[]> allPlayerData)
     {
         // Responses can arrive after the screen closed; they are ignored then. An empty response
-        // leaves the spinner running and the buttons disabled.
+        // leaves the rows cleared and gives the buttons back.
         if(!gameObject.activeInHierarchy || _rows == null || _rows.Length == 0)
         {
             return;
@@ -251,6 +251,8 @@ public class Leaderboard : ProjectScreenBase
 
         if(allPlayerData == null || allPlayerData.Count == 0)
         {
+            refreshButtons();
+            ActivateLoadingSpinner(false);
             return;
         }
 

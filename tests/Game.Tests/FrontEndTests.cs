@@ -175,12 +175,13 @@ public class FrontEndTests : PlayTest
 		Assert.Equal(new string[] { "6", FacebookFacade.LocalPlayerName, "350" }, Row(board._rows[2]));
 		Assert.True(board._topScoresButton.gameObject.activeInHierarchy);
 
-		// Offline the request fails: the rows stay cleared and the spinner keeps turning.
+		// Offline the request fails: the rows stay cleared, the spinner stops and the buttons come back.
 		Engine.Offline = true;
 		board.OnUpPressed();
 		Frames(2);
 		Assert.Null(Row(board._rows[0]));
-		Assert.True(board._spinner.gameObject.activeInHierarchy);
+		Assert.False(board._spinner.gameObject.activeInHierarchy);
+		Assert.True(board._topScoresButton.isEnabled);
 	}
 
 	private static string[] Row(LeaderboardRow row)
