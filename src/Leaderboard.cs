@@ -71,8 +71,8 @@ public class Leaderboard : ProjectScreenBase
         base.OnShowScreen();
         _isGlobal = true;
         _isTop = true;
-        OnHighScoresPressed();
         refreshButtons();
+        OnHighScoresPressed();
     }
 
     public void FlipTabs( bool isTabLeft)

@@ -158,6 +158,10 @@ public class FrontEndTests : PlayTest
 		Assert.Equal("Player 8", board._rows[0]._nameLabel.text);
 		Assert.True(board._friendsButton.isEnabled);
 		Assert.False(board._upButton.isEnabled);
+		// Shown again, its buttons wait for the rows.
+		board.ShowScreen();
+		Assert.False(board._myScoreButton.isEnabled);
+		Frames(2);
 		board.OnDownPressed();
 		Frames(2);
 		Assert.Equal("6", board._rows[0]._rankLabel.text);
