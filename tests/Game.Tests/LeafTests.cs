@@ -1,3 +1,4 @@
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
@@ -42,5 +43,15 @@ public class LeafTests : GameTest
 		Assert.Equal("legionary", row._upgradeIcon.spriteName);
 		Assert.Equal("(+3)", row._upgradeValue.text);
 		Assert.False(row._lockedValue.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void ASavedBoolRestoredIntoANewOneReadsBack()
+	{
+		ObscuredBool restored = default(ObscuredBool);
+		restored.SetEncrypted(ObscuredBool.Encrypt(true));
+		Assert.True(restored);
+		restored.SetEncrypted(ObscuredBool.Encrypt(false));
+		Assert.False(restored);
 	}
 }

@@ -32,7 +32,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         }
         public void SetEncrypted(int encrypted)
         {
+            this.currentCryptoKey = ObscuredBool.cryptoKey;
             this.hiddenValue = encrypted;
+            this.inited = true;
             if (CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector.isRunning)
             {
                 this.fakeValue = new bool?(this.InternalDecrypt());
