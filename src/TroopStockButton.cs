@@ -124,6 +124,8 @@ public class TroopStockButton : MonoBehaviour {
 
 			if (_iconSprite.transform.localScale.x <= _originalScale1.x) {
 	
+				_iconSprite.transform.localScale = _originalScale1;
+				_numberLabel.transform.localScale = _originalScale2;
 				ScaleReset();
 			}
 		}

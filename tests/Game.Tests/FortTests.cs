@@ -219,6 +219,11 @@ public class FortTests : PlayTest
 		Assert.Equal("x2", stock._stockButtons[1]._numberLabel.text);
 		Assert.False(stock._stockButtons[2].gameObject.activeInHierarchy);
 		Assert.Equal("3/15", stock._troopTotal.text);
+		// The pop of a stock rise in town ends at the icon's and label's own scale.
+		TroopManager.Instance.InstantlyAddTroop("VELITES", 1);
+		Frames(90);
+		Assert.Equal(Vector3.one, stock._stockButtons[1]._iconSprite.transform.localScale);
+		Assert.Equal(Vector3.one, stock._stockButtons[1]._numberLabel.transform.localScale);
 
 		TroopData legionary = TroopManager.Instance.getTroop("LEGIONARY");
 		TimeManager.Instance.AddTimeEvent(legionary._pTrainingTimeEvent, legionary._troopCost._trainingSeconds);
