@@ -98,6 +98,7 @@ public class BaseBuilding : ProjectScreenBase
 	private void OnDestroy()
 	{
 		_instance = null;
+		ScreenFacade._onLocationChangeComplete -= onLocationChange;
 	}
 
 	protected override void Update()

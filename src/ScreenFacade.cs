@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Screen-wide events. _onLocationChangeComplete is raised after every navigation, once the new
-/// screens have finished showing. Nobody unsubscribes, so handlers on destroyed objects are dropped.
+/// screens have finished showing. Handlers left on destroyed objects are dropped.
 /// </summary>
 public static class ScreenFacade
 {

@@ -56,6 +56,7 @@ public class TroopStockOverlayFort : ProjectScreenBase
 	private void OnDestroy()
 	{
 		_instance = null;
+		ScreenFacade._onLocationChangeComplete -= onLocationChangeComplete;
 	}
 
 	public override void PollUpdate()
