@@ -5,10 +5,9 @@ public class ThumbsButton : MonoBehaviour {
 	public UIButton			_button;
 	public UISprite			_icon;
 	/// <summary>
-	/// Static, so every ThumbsButton shares one enabled flag, and _pIsEnabled reports whichever
-	/// instance called setEnabled last.
+	/// The state this button's setEnabled last gave it.
 	/// </summary>
-	private static bool 				_isEnabled = false;
+	private bool 				_isEnabled = false;
 	public bool _pIsEnabled{
 		get{
 			return _isEnabled;
