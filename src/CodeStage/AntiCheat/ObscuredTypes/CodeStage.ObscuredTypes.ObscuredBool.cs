@@ -97,11 +97,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
                 return false;
             }
             ObscuredBool obscuredBool = (ObscuredBool)obj;
-            return this.hiddenValue == obscuredBool.hiddenValue;
+            return this.InternalDecrypt() == obscuredBool.InternalDecrypt();
         }
         public bool Equals(ObscuredBool obj)
         {
-            return this.hiddenValue == obj.hiddenValue;
+            return this.InternalDecrypt() == obj.InternalDecrypt();
         }
         public override int GetHashCode()
         {
