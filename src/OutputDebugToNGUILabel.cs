@@ -12,6 +12,11 @@ public class OutputDebugToNGUILabel : MonoBehaviour
 		_labelRef = GetComponent<UILabel>();
 		Application.RegisterLogCallback(OnLog);
 	}
+
+	void OnDestroy()
+	{
+		Application.RegisterLogCallback(null);
+	}
  
 	
 	void Update()

@@ -65,9 +65,10 @@ namespace UnityEngine
 			Console.WriteLine("[url] " + url);
 		}
 
+		// As in Unity 4, one handler at a time: a new one replaces it, null removes it.
 		public static void RegisterLogCallback(LogCallback handler)
 		{
-			_logCallbacks += handler;
+			_logCallbacks = handler;
 		}
 
 		internal static void ClearLogCallbacks()
