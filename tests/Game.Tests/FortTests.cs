@@ -49,6 +49,11 @@ public class FortTests : PlayTest
 		home.OnUpgradeBuildingPressed("Warehouse");
 		FramesUntil("UpgradeBuildingOverlay");
 		Assert.False(Shown<UpgradeBuildingOverlay>()._upgradeButton._button.isEnabled);
+		// Shown for an unknown building, its poll keeps the upgrade off.
+		UpgradeBuildingOverlay.BUILDING_ID = "Nowhere";
+		Shown<UpgradeBuildingOverlay>().ShowScreen();
+		Shown<UpgradeBuildingOverlay>().PollUpdate();
+		Assert.False(Shown<UpgradeBuildingOverlay>()._upgradeButton._button.isEnabled);
 		Shown<UpgradeBuildingOverlay>().OnBackPressed();
 		FramesUntil("BaseBuilding");
 
@@ -158,7 +163,9 @@ public class FortTests : PlayTest
 
 		cards[0].OnPress();
 		FramesUntil("TrainTroopsConfirmOverlay");
-		Shown<TrainTroopsConfirmOverlay>().OnUpgradePressed();
+		// With every button enabled again, confirm is enabled too.
+		Shown<TrainTroopsConfirmOverlay>().setEnabledForAllButtons(true);
+		Click(Shown<TrainTroopsConfirmOverlay>()._upgradeButton._button);
 		FramesUntil("TrainTroopsOverlay");
 		Assert.Equal(1, TroopManager.Instance.getTroop("LEGIONARY")._pNumStock);
 		Assert.Equal(0, GlobalDefines.Denarii._displayValue + GlobalDefines.Food._displayValue);
@@ -212,6 +219,11 @@ public class FortTests : PlayTest
 		Assert.Equal("x2", stock._stockButtons[1]._numberLabel.text);
 		Assert.False(stock._stockButtons[2].gameObject.activeInHierarchy);
 		Assert.Equal("3/15", stock._troopTotal.text);
+		// The pop of a stock rise in town ends at the icon's and label's own scale.
+		TroopManager.Instance.InstantlyAddTroop("VELITES", 1);
+		Frames(90);
+		Assert.Equal(Vector3.one, stock._stockButtons[1]._iconSprite.transform.localScale);
+		Assert.Equal(Vector3.one, stock._stockButtons[1]._numberLabel.transform.localScale);
 
 		TroopData legionary = TroopManager.Instance.getTroop("LEGIONARY");
 		TimeManager.Instance.AddTimeEvent(legionary._pTrainingTimeEvent, legionary._troopCost._trainingSeconds);

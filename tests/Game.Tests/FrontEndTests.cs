@@ -113,8 +113,9 @@ public class FrontEndTests : PlayTest
 	[Fact]
 	public void StoryScrollsAreLockedUnreadOrReadAndAnOpenedScrollIsMarkedViewed()
 	{
+		// A saved flag past the first level's three challenges is dropped, and loading goes on.
 		ObscuredPrefs.SetString(ChallengeManager.CHALLENGE_SAVE_KEY,
-			"[{\"name\":\"Level_FO00OF\",\"vals\":[true,false,false]},{\"name\":\"Level_01\",\"vals\":[true,true,false]}]");
+			"[{\"name\":\"Level_FO00OF\",\"vals\":[true,false,false,true]},{\"name\":\"Level_01\",\"vals\":[true,true,false]}]");
 		PlayerPrefs.SetInt("Scroll_Level_FO00OF", 1);
 		ToFort(false);
 		Shown<BaseBuilding>().OnStoryPressed();
@@ -157,6 +158,10 @@ public class FrontEndTests : PlayTest
 		Assert.Equal("Player 8", board._rows[0]._nameLabel.text);
 		Assert.True(board._friendsButton.isEnabled);
 		Assert.False(board._upButton.isEnabled);
+		// Shown again, its buttons wait for the rows.
+		board.ShowScreen();
+		Assert.False(board._myScoreButton.isEnabled);
+		Frames(2);
 		board.OnDownPressed();
 		Frames(2);
 		Assert.Equal("6", board._rows[0]._rankLabel.text);
@@ -174,12 +179,13 @@ public class FrontEndTests : PlayTest
 		Assert.Equal(new string[] { "6", FacebookFacade.LocalPlayerName, "350" }, Row(board._rows[2]));
 		Assert.True(board._topScoresButton.gameObject.activeInHierarchy);
 
-		// Offline the request fails: the rows stay cleared and the spinner keeps turning.
+		// Offline the request fails: the rows stay cleared, the spinner stops and the buttons come back.
 		Engine.Offline = true;
 		board.OnUpPressed();
 		Frames(2);
 		Assert.Null(Row(board._rows[0]));
-		Assert.True(board._spinner.gameObject.activeInHierarchy);
+		Assert.False(board._spinner.gameObject.activeInHierarchy);
+		Assert.True(board._topScoresButton.isEnabled);
 	}
 
 	private static string[] Row(LeaderboardRow row)

@@ -32,7 +32,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         }
         public void SetEncrypted(int encrypted)
         {
+            this.currentCryptoKey = ObscuredBool.cryptoKey;
             this.hiddenValue = encrypted;
+            this.inited = true;
             if (CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector.isRunning)
             {
                 this.fakeValue = new bool?(this.InternalDecrypt());
@@ -95,11 +97,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
                 return false;
             }
             ObscuredBool obscuredBool = (ObscuredBool)obj;
-            return this.hiddenValue == obscuredBool.hiddenValue;
+            return this.InternalDecrypt() == obscuredBool.InternalDecrypt();
         }
         public bool Equals(ObscuredBool obj)
         {
-            return this.hiddenValue == obj.hiddenValue;
+            return this.InternalDecrypt() == obj.InternalDecrypt();
         }
         public override int GetHashCode()
         {
