@@ -58,6 +58,10 @@ public class Victory_Defeat : ProjectScreenBase
         // have changed elsewhere. refreshRetyButton does nothing while the screen is hidden.
         ScreenFacade._onLocationChangeComplete += refreshRetyButton;
     }
+    void OnDestroy()
+    {
+        ScreenFacade._onLocationChangeComplete -= refreshRetyButton;
+    }
     protected override void OnShowScreen()
     {
         base.OnShowScreen();

@@ -1,5 +1,5 @@
 // Stands in for UnityEngine.Debug: messages are printed to standard output with a prefix and passed
-// to the Application.RegisterLogCallback callbacks; lines are not drawn.
+// to the Application.RegisterLogCallback callback; lines are not drawn.
 using System;
 
 namespace UnityEngine
