@@ -81,13 +81,13 @@ public abstract class ActorBase : MonoBehaviour
 
 	public static ActorBase CreateActor(string prefabName, Vector3 position, Quaternion rotation)
 	{
-		GameObject obj = PrepopulatedObjectPool.Instance.getObject(prefabName, position);
-		if (obj == null)
+		GameObject actorObject = PrepopulatedObjectPool.Instance.getObject(prefabName, position);
+		if (actorObject == null)
 		{
 			return null;
 		}
-		obj.transform.rotation = rotation;
-		return obj.GetComponent<ActorBase>();
+		actorObject.transform.rotation = rotation;
+		return actorObject.GetComponent<ActorBase>();
 	}
 
 	protected virtual void Awake()
