@@ -400,8 +400,8 @@ public class ActorBaseProject : ActorBase {
 				if( null != _pTargetActor )
 				{
 					// Point forward towards the target
-					Vector3 lerpedPos = (_pTargetActor.transform.position - _spearProjectileObj.transform.position ).normalized;
-					_spearProjectileObj.transform.forward = lerpedPos;
+					Vector3 directionToTarget = (_pTargetActor.transform.position - _spearProjectileObj.transform.position ).normalized;
+					_spearProjectileObj.transform.forward = directionToTarget;
 				}
 			}
 
@@ -730,56 +730,56 @@ public class ActorBaseProject : ActorBase {
 			// Praetorian and BarbarianAlpha has NO severed limbs
 			if(_pActorType != EActorType.CATO && _pActorType != EActorType.MACRO)
 			{
-				GameObject obj;
+				GameObject severedPart;
 
 				switch( whichType )
 				{
 					// Left Arm
 					case 1:
 						_pSkinnedMesh.material 	= missingLeftArmMaterial;
-						obj 					= PrepopulatedObjectPool.Instance.getObject( severedLeftArmPrefabName );
-						// When the pool has no limb, the break leaves obj null, so the held items
-						// are not returned and no blood is positioned, though the material already
-						// shows the missing part.
-						if( null == obj ) break;
+						severedPart 			= PrepopulatedObjectPool.Instance.getObject( severedLeftArmPrefabName );
+						// When the pool has no limb, the break leaves severedPart null, so the held
+						// items are not returned and no blood is positioned, though the material
+						// already shows the missing part.
+						if( null == severedPart ) break;
 						// Items in the lost hand are returned to the pool so they do not stay
 						// floating on the missing limb.
 						ReturnLeftHandItems();
-						obj.transform.position 	= leftArmSeverMarkerPoint.position;
-						obj.transform.rotation 	= leftArmSeverMarkerPoint.rotation;
+						severedPart.transform.position 	= leftArmSeverMarkerPoint.position;
+						severedPart.transform.rotation 	= leftArmSeverMarkerPoint.rotation;
 					break;
 
 					// Right Arm
 					case 2:
 						_pSkinnedMesh.material 	= missingRightArmMaterial;
-						obj 					= PrepopulatedObjectPool.Instance.getObject( severedRightArmPrefabName );
-						if( null == obj ) break;
+						severedPart 			= PrepopulatedObjectPool.Instance.getObject( severedRightArmPrefabName );
+						if( null == severedPart ) break;
 						ReturnRightHandItems();
-						obj.transform.position 	= rightArmSeverMarkerPoint.position;
-						obj.transform.rotation 	= rightArmSeverMarkerPoint.rotation;
+						severedPart.transform.position 	= rightArmSeverMarkerPoint.position;
+						severedPart.transform.rotation 	= rightArmSeverMarkerPoint.rotation;
 					break;
 
 					default:
 						_pSkinnedMesh.material 	= missingHeadMaterial;
-						obj 					= PrepopulatedObjectPool.Instance.getObject( severedHeadPrefabName );
-						if( null == obj ) break;
-						obj.transform.position 	= headSeverMarkerPoint.position;
-						obj.transform.rotation 	= headSeverMarkerPoint.rotation;
+						severedPart 			= PrepopulatedObjectPool.Instance.getObject( severedHeadPrefabName );
+						if( null == severedPart ) break;
+						severedPart.transform.position 	= headSeverMarkerPoint.position;
+						severedPart.transform.rotation 	= headSeverMarkerPoint.rotation;
 					break;
 				}
 
 				// Blood Particle
 				GameObject particle = PrepopulatedObjectPool.Instance.getObject( BLOOD_PARTICLE_NAME );
-				if( null != particle && null != obj )
+				if( null != particle && null != severedPart )
 				{
-					particle.transform.position = obj.transform.position;
-					particle.transform.forward = obj.transform.forward;
+					particle.transform.position = severedPart.transform.position;
+					particle.transform.forward = severedPart.transform.forward;
 				}
 				
 				// Set severd part inertia
-				if(null != obj)
+				if(null != severedPart)
 				{
-					SeveredBodypart bodyPartComponent = obj.GetComponent< SeveredBodypart >();
+					SeveredBodypart bodyPartComponent = severedPart.GetComponent< SeveredBodypart >();
 					if( null != bodyPartComponent )
 					{
 						// A small push backward relative to the facing of the dying actor.
@@ -812,8 +812,7 @@ public class ActorBaseProject : ActorBase {
 			// Check anti stuck fall back
 			if( _pIsJoiningFormation && !_pHasReachedFormationLocation )
 			{
-				bool isStuck = CheckIfUnitStuck();
-				if( isStuck )
+				if( CheckIfUnitStuck() )
 				{
 					BattleGameplayController._pInstance.OnFormationJoinerStuck( this );
 				}
@@ -855,10 +854,9 @@ public class ActorBaseProject : ActorBase {
 			// Anti stuck fall back
 			if( !_hasReachedSpawnLocation )
 			{
-				bool isStuck = CheckIfUnitStuck();
 				// Barbarians are never forced to count as arrived; other units are, so a unit
 				// stuck on its way to spawn switches to the non-spawn run.
-				if( isStuck && _pActorType != EActorType.BARBARIAN )
+				if( CheckIfUnitStuck() && _pActorType != EActorType.BARBARIAN )
 				{
 					// Forcefully mark this unit :(. He's had it :(
 					_hasReachedSpawnLocation = true;
