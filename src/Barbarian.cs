@@ -19,16 +19,16 @@ public class Barbarian : TribeActorBase
 	{
 		get
 		{
-			int num = 0;
+			int livingCount = 0;
 			for (int i = 0; i < Barbarian._barbarians.Count; i++)
 			{
 				// Destroyed entries can linger until OnDestroy runs, so null items are skipped.
 				if (!(Barbarian._barbarians[i] == null) && Barbarian._barbarians[i]._pIsAlive)
 				{
-					num++;
+					livingCount++;
 				}
 			}
-			return num;
+			return livingCount;
 		}
 	}
 
@@ -51,43 +51,43 @@ public class Barbarian : TribeActorBase
 		{
 			return null;
 		}
-		Vector3 position2 = position;
+		Vector3 startPosition = position;
 		if (spawnsOffScreen)
 		{
 			// Offscreen spawns appear at the nearest enemy offscreen point, while the spawn
 			// position stays the requested one for the walk in.
-			position2 = BattleGameplayController._pInstance.GetNearestEnemyOffscreenPoint(position);
+			startPosition = BattleGameplayController._pInstance.GetNearestEnemyOffscreenPoint(position);
 		}
-		GameObject @object = PrepopulatedObjectPool.Instance.getObject(prefabName, position2);
-		if (@object == null)
+		GameObject barbarianObject = PrepopulatedObjectPool.Instance.getObject(prefabName, startPosition);
+		if (barbarianObject == null)
 		{
 			return null;
 		}
-		Barbarian component = @object.GetComponent<Barbarian>();
-		if (component == null)
+		Barbarian barbarian = barbarianObject.GetComponent<Barbarian>();
+		if (barbarian == null)
 		{
-			UnityEngine.Object.Destroy(@object);
+			UnityEngine.Object.Destroy(barbarianObject);
 			return null;
 		}
-		component._pSpawnPos = position;
-		component._actorLastPos = position;
-		component.transform.forward = rotation * Vector3.forward;
-		component._lookAtPosActual = component._pLookOrigin + component.transform.forward * 50f;
-		component.defaultMoveBehaviour = moveBehaviour;
-		component.defaultAttackBehaviour = attackBehaviour;
+		barbarian._pSpawnPos = position;
+		barbarian._actorLastPos = position;
+		barbarian.transform.forward = rotation * Vector3.forward;
+		barbarian._lookAtPosActual = barbarian._pLookOrigin + barbarian.transform.forward * 50f;
+		barbarian.defaultMoveBehaviour = moveBehaviour;
+		barbarian.defaultAttackBehaviour = attackBehaviour;
 		// The agent stays off until Initialise, so the pooled object does not snap to the mesh on
 		// activation.
-		component._agent.enabled = false;
+		barbarian._agent.enabled = false;
 		if (data != null)
 		{
-			component._healthMaxBase = data._combatStats._hitPoints;
-			component._pHealth = component._healthMaxBase;
-			component.baseDamage = data._combatStats._attack;
-			component._pTroopData = data;
-			Debug.Log("Setting: " + component.name + " hp: " + component._pHealthMax);
+			barbarian._healthMaxBase = data._combatStats._hitPoints;
+			barbarian._pHealth = barbarian._healthMaxBase;
+			barbarian.baseDamage = data._combatStats._attack;
+			barbarian._pTroopData = data;
+			Debug.Log("Setting: " + barbarian.name + " hp: " + barbarian._pHealthMax);
 		}
-		component.gameObject.SetActive(true);
-		return component;
+		barbarian.gameObject.SetActive(true);
+		return barbarian;
 	}
 
 	protected override void OnDestroy()
