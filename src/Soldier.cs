@@ -11,16 +11,16 @@ public class Soldier : RomanActorBase
 	{
 		get
 		{
-			int num = 0;
+			int livingCount = 0;
 			for (int i = 0; i < Soldier._soliders.Count; i++)
 			{
 				// Destroyed entries can linger until OnDestroy runs, so null items are skipped.
 				if (!(Soldier._soliders[i] == null) && Soldier._soliders[i]._pIsAlive)
 				{
-					num++;
+					livingCount++;
 				}
 			}
-			return num;
+			return livingCount;
 		}
 	}
 
@@ -54,58 +54,58 @@ public class Soldier : RomanActorBase
 		{
 			return null;
 		}
-		Vector3 position2 = position;
-		bool flag = true;
+		Vector3 startPosition = position;
+		bool spawnsOffScreen = true;
 		// Only units named CATO or MACRO appear at the requested spot; all others start at the
 		// offscreen spawn point and walk in.
 		if (data != null && (data._name == "CATO" || data._name == "MACRO"))
 		{
-			flag = false;
+			spawnsOffScreen = false;
 		}
-		if (flag)
+		if (spawnsOffScreen)
 		{
-			position2 = BattleGameplayController._pInstance.offscreenPlayerSpawnPoint.position;
+			startPosition = BattleGameplayController._pInstance.offscreenPlayerSpawnPoint.position;
 		}
-		GameObject @object = PrepopulatedObjectPool.Instance.getObject(prefabName, position2);
-		if (@object == null)
+		GameObject soldierObject = PrepopulatedObjectPool.Instance.getObject(prefabName, startPosition);
+		if (soldierObject == null)
 		{
 			return null;
 		}
-		Soldier component = @object.GetComponent<Soldier>();
-		if (component == null)
+		Soldier soldier = soldierObject.GetComponent<Soldier>();
+		if (soldier == null)
 		{
-			UnityEngine.Object.Destroy(@object);
+			UnityEngine.Object.Destroy(soldierObject);
 			return null;
 		}
 		GridManager gridManagerRef = BattleGameplayController._pInstance.gridManagerRef;
 		Vector2 nearestGridIndiciesToWorldPos = gridManagerRef.getNearestGridIndiciesToWorldPos(position);
 		// The walk-in target is snapped to a walkable grid cell near the requested spot.
 		nearestGridIndiciesToWorldPos = Soldier.FindNearestValidNode(nearestGridIndiciesToWorldPos);
-		component._pSpawnPos = gridManagerRef.getGridPosition((int)nearestGridIndiciesToWorldPos.x, (int)nearestGridIndiciesToWorldPos.y);
-		component._actorLastPos = position;
-		component.transform.forward = rotation * Vector3.forward;
-		component._lookAtPosActual = component._pLookOrigin + component.transform.forward * 50f;
-		component.defaultMoveBehaviour = moveBehaviour;
-		component.defaultAttackBehaviour = attackBehaviour;
+		soldier._pSpawnPos = gridManagerRef.getGridPosition((int)nearestGridIndiciesToWorldPos.x, (int)nearestGridIndiciesToWorldPos.y);
+		soldier._actorLastPos = position;
+		soldier.transform.forward = rotation * Vector3.forward;
+		soldier._lookAtPosActual = soldier._pLookOrigin + soldier.transform.forward * 50f;
+		soldier.defaultMoveBehaviour = moveBehaviour;
+		soldier.defaultAttackBehaviour = attackBehaviour;
 		if (data != null)
 		{
-			component.deathSoundGroup = data._combatStats.deathSoundGroup;
-			component.takeHitSoundGroup = data._combatStats.takeHitSoundGroup;
-			component.onMeleeSoundGroup = data._combatStats.onMeleeSoundGroup;
-			component._healthMaxBase = data._combatStats._hitPoints;
-			component._pHealth = component._healthMaxBase;
-			component.baseDamage = data._combatStats._attack;
-			component._pTroopData = data;
-			Debug.Log("Setting: " + component.name + " hp: " + component._pHealthMax);
+			soldier.deathSoundGroup = data._combatStats.deathSoundGroup;
+			soldier.takeHitSoundGroup = data._combatStats.takeHitSoundGroup;
+			soldier.onMeleeSoundGroup = data._combatStats.onMeleeSoundGroup;
+			soldier._healthMaxBase = data._combatStats._hitPoints;
+			soldier._pHealth = soldier._healthMaxBase;
+			soldier.baseDamage = data._combatStats._attack;
+			soldier._pTroopData = data;
+			Debug.Log("Setting: " + soldier.name + " hp: " + soldier._pHealthMax);
 		}
 		// The agent stays off until Initialise, so the pooled object does not snap to the mesh on
 		// activation.
-		component._agent.enabled = false;
-		component.gameObject.SetActive(true);
+		soldier._agent.enabled = false;
+		soldier.gameObject.SetActive(true);
 		// The pool's getObject already activated it, so OnEnable ran Initialise with the last life's
 		// troop data; it runs again with this one's equipment and turns the agent back on.
-		component.Initialise();
-		return component;
+		soldier.Initialise();
+		return soldier;
 	}
 
 	protected override void OnDestroy()
@@ -125,37 +125,37 @@ public class Soldier : RomanActorBase
 		{
 			return node;
 		}
-		int num = 1;
-		while (num < 5)
+		int offset = 1;
+		while (offset < 5)
 		{
-			int num2 = (int)node.x + num;
+			int x = (int)node.x + offset;
 			int y = (int)node.y;
-			if (gridManagerRef.Exists(num2, y) && gridManagerRef.IsWalkable(num2, y))
+			if (gridManagerRef.Exists(x, y) && gridManagerRef.IsWalkable(x, y))
 			{
-				return new Vector2((float)num2, (float)y);
+				return new Vector2(x, y);
 			}
-			num2 = (int)node.x - num;
-			if (gridManagerRef.Exists(num2, y) && gridManagerRef.IsWalkable(num2, y))
+			x = (int)node.x - offset;
+			if (gridManagerRef.Exists(x, y) && gridManagerRef.IsWalkable(x, y))
 			{
-				return new Vector2((float)num2, (float)y);
+				return new Vector2(x, y);
 			}
-			num++;
+			offset++;
 		}
-		num = 1;
-		while (num < 5)
+		offset = 1;
+		while (offset < 5)
 		{
 			int x = (int)node.x;
-			int num3 = (int)node.y + num;
-			if (gridManagerRef.Exists(x, num3) && gridManagerRef.IsWalkable(x, num3))
+			int y = (int)node.y + offset;
+			if (gridManagerRef.Exists(x, y) && gridManagerRef.IsWalkable(x, y))
 			{
-				return new Vector2((float)x, (float)num3);
+				return new Vector2(x, y);
 			}
-			num3 = (int)node.y - num;
-			if (gridManagerRef.Exists(x, num3) && gridManagerRef.IsWalkable(x, num3))
+			y = (int)node.y - offset;
+			if (gridManagerRef.Exists(x, y) && gridManagerRef.IsWalkable(x, y))
 			{
-				return new Vector2((float)x, (float)num3);
+				return new Vector2(x, y);
 			}
-			num++;
+			offset++;
 		}
 		return node;
 	}
@@ -181,35 +181,35 @@ public class Soldier : RomanActorBase
 
 	protected void GenerateCircle(float range)
 	{
-		float num = 0.5f;
+		float step = 0.5f;
 		// With a 0.5 rad step, 2π/0.5 ≈ 12.57 gives 13 points, and one extra vertex closes the
 		// loop back to the first.
-		int num2 = (int)(6.2831855f / num) + 1;
-		float d = range;
+		int vertexMax = (int)(Mathf.PI * 2f / step) + 1;
+		float radius = range;
 		this._pLineRenderer.enabled = true;
 		this._pLineRenderer.useWorldSpace = false;
 		this._pLineRenderer.SetColors(Color.white, Color.white);
 		this._pLineRenderer.SetWidth(0.2f, 0.2f);
-		this._pLineRenderer.SetVertexCount(num2 + 1);
-		Vector3 zero = Vector3.zero;
+		this._pLineRenderer.SetVertexCount(vertexMax + 1);
+		Vector3 startingPoint = Vector3.zero;
 		int i = 0;
-		for (float num3 = 0f; num3 < 6.2831855f; num3 += num)
+		for (float angle = 0f; angle < Mathf.PI * 2f; angle += step)
 		{
-			if (i >= num2)
+			if (i >= vertexMax)
 			{
 				break;
 			}
-			float x = d * Mathf.Cos(num3);
-			float z = d * Mathf.Sin(num3);
-			Vector3 vector = new Vector3(x, 0.1f, z);
+			float x = radius * Mathf.Cos(angle);
+			float z = radius * Mathf.Sin(angle);
+			Vector3 point = new Vector3(x, 0.1f, z);
 			if (i == 0)
 			{
-				zero = vector;
+				startingPoint = point;
 			}
-			this._pLineRenderer.SetPosition(i, vector);
+			this._pLineRenderer.SetPosition(i, point);
 			i++;
 		}
-		this._pLineRenderer.SetPosition(i, zero);
+		this._pLineRenderer.SetPosition(i, startingPoint);
 	}
 
 	protected static int _nextIdSoldier = 0;
