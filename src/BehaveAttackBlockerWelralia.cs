@@ -56,7 +56,7 @@ public class BehaveAttackBlockerWelralia : BehaveBase
 			return;
 		}
 		
-		ActorBaseProject castActor = (ActorBaseProject)(object)_pOwnerBrain._pOwnerActor;
+		ActorBaseProject castActor = (ActorBaseProject)_pOwnerBrain._pOwnerActor;
 		
 		if(BattleGameplayController._pInstance._pGameplayFinished)
 		{

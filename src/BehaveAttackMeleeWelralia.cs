@@ -53,7 +53,7 @@ public class BehaveAttackMeleeWelralia : BehaveBase
 			return;
 		}
 		
-		ActorBaseProject castActor = (ActorBaseProject)(object)_pOwnerBrain._pOwnerActor;
+		ActorBaseProject castActor = (ActorBaseProject)_pOwnerBrain._pOwnerActor;
 		
 		if(BattleGameplayController._pInstance._pGameplayFinished)
 		{
