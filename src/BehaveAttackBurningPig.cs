@@ -57,7 +57,7 @@ public class BehaveAttackBurningPig : BehaveBase
 			return;
 		}
 		
-		ActorBaseProject castActor = (ActorBaseProject)(object)_pOwnerBrain._pOwnerActor;
+		ActorBaseProject castActor = (ActorBaseProject)_pOwnerBrain._pOwnerActor;
 		
 		if(BattleGameplayController._pInstance._pGameplayFinished)
 		{
@@ -115,17 +115,17 @@ public class BehaveAttackBurningPig : BehaveBase
 
     private void CreateExplosionFX()
     {
-        ActorBaseProject castActor = (ActorBaseProject)(object)_pOwnerBrain._pOwnerActor;
-        GameObject obj = PrepopulatedObjectPool.Instance.getObject(PIG_DEATH_PREFAB);
+        ActorBaseProject castActor = (ActorBaseProject)_pOwnerBrain._pOwnerActor;
+        GameObject explosion = PrepopulatedObjectPool.Instance.getObject(PIG_DEATH_PREFAB);
         Vector3 pos = castActor.transform.position;
         // The effect is placed at ground height, whatever the pig's own height.
         pos.y = 0f;
-        obj.transform.position = pos;
-        obj.transform.rotation = castActor.transform.rotation;
+        explosion.transform.position = pos;
+        explosion.transform.rotation = castActor.transform.rotation;
 
         if (SFXTriggerManager.Instance != null)
         {
-            SFXTriggerManager.Instance.Fire("BurningPigExplode", obj);
+            SFXTriggerManager.Instance.Fire("BurningPigExplode", explosion);
         }
     }
 	//------------------------------------------------------------------------
