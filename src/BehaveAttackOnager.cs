@@ -93,9 +93,9 @@ public class BehaveAttackOnager : BehaveBase {
 		
 		ActorBaseProject ownerActor = (ActorBaseProject)_pOwnerBrain._pOwnerActor;
 		
-		bool ig1 = !ownerActor._pHasReachedSpawnLocation;
-		ig1 = ig1 && !BattleGameplayController._pInstance._pGameplayFinished;
-        if (ig1) { return; }
+		bool stillWalkingToSpawn = !ownerActor._pHasReachedSpawnLocation;
+		stillWalkingToSpawn = stillWalkingToSpawn && !BattleGameplayController._pInstance._pGameplayFinished;
+        if (stillWalkingToSpawn) { return; }
 
 
         // Fire step. It releases the held projectile a fixed delay after the "Fire" animation
