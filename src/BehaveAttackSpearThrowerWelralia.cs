@@ -102,11 +102,11 @@ public class BehaveAttackSpearThrowerWelralia : BehaveBase {
 
 		
 		
-		bool ig2 = ownerActor._pInAttackRange;
-		ig2 = ig2 && !ownerActor._pTargetActor._pIsDying;
+		bool targetInReach = ownerActor._pInAttackRange;
+		targetInReach = targetInReach && !ownerActor._pTargetActor._pIsDying;
 		
 		
-		if (ig2) {
+		if (targetInReach) {
 			
 			
 			// Melee and ranged animator flags are exclusive opposites, so exactly one of them is
@@ -139,11 +139,11 @@ public class BehaveAttackSpearThrowerWelralia : BehaveBase {
 
                         // Every unit type except barbarians gets the match-wide attack bonus added
                         // to its damage.
-                        float randomBonus = BattleGameplayController._pInstance._pCurrentAttackBonus;
+                        float attackBonus = BattleGameplayController._pInstance._pCurrentAttackBonus;
                         if (ownerActor._pActorType == ActorBaseProject.EActorType.BARBARIAN)
-                            randomBonus = 0f;
+                            attackBonus = 0f;
 
-						targetActor.TakeDamage(ownerActor.baseDamage + randomBonus, targetActor.transform.position,
+						targetActor.TakeDamage(ownerActor.baseDamage + attackBonus, targetActor.transform.position,
                                             targetActor.transform.forward, ownerActor._pIdActor);
 
 						// The flag is consumed only when damage actually lands, so a dying target
