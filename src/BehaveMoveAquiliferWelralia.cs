@@ -74,8 +74,8 @@ public class BehaveMoveAquiliferWelralia : BehaveBase {
         if (!ownerActor._pAutomaticRetarget)
             return;
 	    
-		bool im1 = !ownerActor._pHasReachedSpawnLocation || _headingToExit;
-        ownerActor._pAnimator.SetBool("IsMoving", im1);
+		bool isMoving = !ownerActor._pHasReachedSpawnLocation || _headingToExit;
+        ownerActor._pAnimator.SetBool("IsMoving", isMoving);
 		
 		
 		if (ownerActor._pHasReachedSpawnLocation) {
@@ -98,8 +98,7 @@ public class BehaveMoveAquiliferWelralia : BehaveBase {
 				float dSqr = (ownerActor.transform.position - BattleGameplayController._pInstance.offscreenPlayerSpawnPoint.position).sqrMagnitude;
 
 				// Removal happens within EXIT_DISTANCE of the exit point.
-				bool ig1 = dSqr < EXIT_DISTANCE * EXIT_DISTANCE;
-				if (ig1) {
+				if (dSqr < EXIT_DISTANCE * EXIT_DISTANCE) {
                     ownerActor._pNavMeshAgent.speed = _baseNavmeshSpeed;
 					ownerActor.SilentlyRemove();
                     _active = false;
@@ -152,23 +151,23 @@ public class BehaveMoveAquiliferWelralia : BehaveBase {
     /// </summary>
     private void TryPathToDestination(ActorBaseProject ownerActor, Vector3 pos) {
 
-        NavMeshPath p = new NavMeshPath();
-        bool test = false;
-		test = ownerActor._pNavMeshAgent.CalculatePath(pos, p);
+        NavMeshPath path = new NavMeshPath();
+        bool pathFound = false;
+		pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, path);
 
-        if (!test)
+        if (!pathFound)
         {
             ownerActor._pNavMeshAgent.enabled = true;
             Debug.Log("Ensuring the agent is on the navmesh....");
             PlaceOnNavmesh();
-            test = ownerActor._pNavMeshAgent.CalculatePath(pos, p);
+            pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, path);
         }
 
-        _pathValid = test;
+        _pathValid = pathFound;
 
-        if (test)
+        if (pathFound)
         {
-            ownerActor._pNavMeshAgent.path = p;
+            ownerActor._pNavMeshAgent.path = path;
         }
         else
         {
@@ -185,9 +184,7 @@ public class BehaveMoveAquiliferWelralia : BehaveBase {
         // Sampling is limited to the "Default" and "PlayerSideOnly" areas, within 5 units. If no
         // point is found, the actor stays where it is.
         int mask = (1 << NavMesh.GetNavMeshLayerFromName("Default")) | (1 << NavMesh.GetNavMeshLayerFromName("PlayerSideOnly"));
-        bool result = NavMesh.SamplePosition(toPos, out hit, 5.0f, mask);
-
-        if (result)
+        if (NavMesh.SamplePosition(toPos, out hit, 5.0f, mask))
         {
             toPos = hit.position;
             ownerActor._pNavMeshAgent.Warp(toPos);
