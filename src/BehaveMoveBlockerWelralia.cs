@@ -70,13 +70,13 @@ public class BehaveMoveBlockerWelralia : BehaveBase
 		{
 			// && binds tighter than ||, so this means (joining formation and not yet at the slot)
 			// or not yet at spawn.
-			bool pIsMoving = ownerActor._pIsJoiningFormation && !ownerActor._pHasReachedFormationLocation || !ownerActor._pHasReachedSpawnLocation;
-			pIsMoving = pIsMoving && !ownerActor._pHoldingFormation;
-			pIsMoving = pIsMoving && !BattleGameplayController._pInstance._pGameplayFinished;
+			bool isMoving = ownerActor._pIsJoiningFormation && !ownerActor._pHasReachedFormationLocation || !ownerActor._pHasReachedSpawnLocation;
+			isMoving = isMoving && !ownerActor._pHoldingFormation;
+			isMoving = isMoving && !BattleGameplayController._pInstance._pGameplayFinished;
 			// Without a valid path the walk animation is not played, so a stranded unit does not
 			// appear to run on the spot.
-			pIsMoving = pIsMoving && _pathValid;
-			ownerActor._pAnimator.SetBool("IsMoving", pIsMoving);
+			isMoving = isMoving && _pathValid;
+			ownerActor._pAnimator.SetBool("IsMoving", isMoving);
 			if (_targetUpdateTime < 0f)
 			{
 				ownerActor.FindNearestTarget();
@@ -129,8 +129,7 @@ public class BehaveMoveBlockerWelralia : BehaveBase
 				}
 				else
 				{
-					Vector3 normalized = (ownerActor._pFormationLocation - ownerActor.transform.position).normalized;
-					ownerActor._pLookAtDir = normalized;
+					ownerActor._pLookAtDir = (ownerActor._pFormationLocation - ownerActor.transform.position).normalized;
 				}
 			}
 			else if (ownerActor._pTargetActor != null && ownerActor._pHasReachedSpawnLocation)
@@ -187,32 +186,32 @@ public class BehaveMoveBlockerWelralia : BehaveBase
 			// Rotation is taken from the agent here so that _pLookAtDir controls facing;
 			// TryPathToDestination turns it back on with each new path.
 			ownerActor._pNavMeshAgent.updateRotation = false;
-			Vector3 normalized = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
+			Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
 			// Y is zeroed after normalising, so a height difference makes the vector shorter than
 			// 1; it still gives the right horizontal heading.
-			normalized.y = 0f;
-			ownerActor._pLookAtDir = normalized;
+			toTarget.y = 0f;
+			ownerActor._pLookAtDir = toTarget;
 		}
 	}
 
 	private void TryPathToDestination(ActorBaseProject ownerActor, Vector3 pos)
 	{
 		NavMeshPath navMeshPath = new NavMeshPath();
-		bool flag = false;
+		bool pathFound = false;
 		// CalculatePath fails when the agent is off the navmesh, so the agent is snapped back onto
 		// it and one more attempt is made.
-		flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
-		if (!flag)
+		pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+		if (!pathFound)
 		{
 			ownerActor._pNavMeshAgent.enabled = true;
 			Debug.Log("Ensuring the agent is on the navmesh....");
 			PlaceOnNavmesh();
-			flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+			pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
 		}
 		// Kept whether or not the path succeeded, because OnUpdate uses it to decide whether the
 		// walk animation plays.
-		_pathValid = flag;
-		if (flag)
+		_pathValid = pathFound;
+		if (pathFound)
 		{
 			ownerActor._pNavMeshAgent.path = navMeshPath;
 			ownerActor._pNavMeshAgent.updatePosition = true;
@@ -238,6 +237,6 @@ public class BehaveMoveBlockerWelralia : BehaveBase
 
 	private void resetUpdateTime()
 	{
-		_targetUpdateTime = 1f + Random.Range(0f, 1f);
+		_targetUpdateTime = TARGET_UPDATE_TIME_BASE + Random.Range(0f, TARGET_UPDATE_TIME_RANDOM);
 	}
 }

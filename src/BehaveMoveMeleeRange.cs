@@ -88,13 +88,13 @@ public class BehaveMoveMeleeRange : BehaveBase
 		}
 		// Here too && binds first: (has target, not holding formation and path valid) or not yet
 		// at spawn.
-		bool flag = ownerActor._pTargetActor != null && !ownerActor._pHoldingFormation && _pathValid || !ownerActor._pHasReachedSpawnLocation;
+		bool isMoving = ownerActor._pTargetActor != null && !ownerActor._pHoldingFormation && _pathValid || !ownerActor._pHasReachedSpawnLocation;
 		if (ownerActor._pIsJoiningFormation)
 		{
-			flag = flag && !ownerActor._pHasReachedFormationLocation;
+			isMoving = isMoving && !ownerActor._pHasReachedFormationLocation;
 		}
-		flag = flag && !BattleGameplayController._pInstance._pGameplayFinished;
-		ownerActor._pAnimator.SetBool("IsMoving", flag);
+		isMoving = isMoving && !BattleGameplayController._pInstance._pGameplayFinished;
+		ownerActor._pAnimator.SetBool("IsMoving", isMoving);
 		// In attack range the unit stops and turns to the target. This branch assumes
 		// _pTargetActor is set whenever _pInAttackRange is true.
 		if (ownerActor._pInAttackRange && !ownerActor._pIsJoiningFormation && ownerActor._pHasReachedSpawnLocation)
@@ -104,9 +104,9 @@ public class BehaveMoveMeleeRange : BehaveBase
 				ownerActor._pNavMeshAgent.Stop();
 				ownerActor._pNavMeshAgent.velocity = Vector3.zero;
 			}
-			Vector3 normalized = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
-			normalized.y = 0f;
-			ownerActor._pLookAtDir = normalized;
+			Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
+			toTarget.y = 0f;
+			ownerActor._pLookAtDir = toTarget;
 		}
 		else
 		{
@@ -161,17 +161,16 @@ public class BehaveMoveMeleeRange : BehaveBase
 				}
 				else
 				{
-					Vector3 normalized2 = (ownerActor._pFormationLocation - ownerActor.transform.position).normalized;
-					ownerActor._pLookAtDir = normalized2;
+					ownerActor._pLookAtDir = (ownerActor._pFormationLocation - ownerActor.transform.position).normalized;
 				}
 			}
 			else if (!ownerActor._pHasReachedSpawnLocation)
 			{
 				// While walking to spawn the unit faces the spawn point, flattened to the
 				// horizontal.
-				Vector3 normalized3 = (ownerActor._pSpawnPos - ownerActor.transform.position).normalized;
-				normalized3.y = 0f;
-				ownerActor._pLookAtDir = normalized3;
+				Vector3 toSpawn = (ownerActor._pSpawnPos - ownerActor.transform.position).normalized;
+				toSpawn.y = 0f;
+				ownerActor._pLookAtDir = toSpawn;
 			}
 			else if (ownerActor._pTargetActor != null)
 			{
@@ -225,15 +224,15 @@ public class BehaveMoveMeleeRange : BehaveBase
 		if (!(ownerActor._pTargetActor == null))
 		{
 			ownerActor._pNavMeshAgent.updateRotation = false;
-			Vector3 normalized = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
-			normalized.y = 0f;
-			ownerActor._pLookAtDir = normalized;
+			Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
+			toTarget.y = 0f;
+			ownerActor._pLookAtDir = toTarget;
 		}
 	}
 
 	private void resetUpdateTime()
 	{
-		_targetUpdateTime = 1f + Random.Range(0f, 1f);
+		_targetUpdateTime = TARGET_UPDATE_TIME_BASE + Random.Range(0f, TARGET_UPDATE_TIME_RANDOM);
 	}
 
 	private void TryPathToDestination(ActorBaseProject ownerActor, Vector3 pos)
@@ -241,15 +240,15 @@ public class BehaveMoveMeleeRange : BehaveBase
 		NavMeshPath navMeshPath = new NavMeshPath();
 		// On failure the agent is snapped back onto the navmesh once and the path is calculated
 		// again; _pathValid keeps the result.
-		bool flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
-		if (!flag)
+		bool pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+		if (!pathFound)
 		{
 			ownerActor._pNavMeshAgent.enabled = true;
 			PlaceOnNavmesh();
-			flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+			pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
 		}
-		_pathValid = flag;
-		if (flag)
+		_pathValid = pathFound;
+		if (pathFound)
 		{
 			ownerActor._pNavMeshAgent.path = navMeshPath;
 			ownerActor._pNavMeshAgent.updatePosition = true;
