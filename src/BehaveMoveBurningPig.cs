@@ -133,17 +133,17 @@ public class BehaveMoveBurningPig : BehaveBase
 	private void TryPathToDestination(ActorBaseProject ownerActor, Vector3 pos)
 	{
 		NavMeshPath navMeshPath = new NavMeshPath();
-		bool flag = false;
-		flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
-		if (!flag)
+		bool pathFound = false;
+		pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+		if (!pathFound)
 		{
 			ownerActor._pNavMeshAgent.enabled = true;
 			Debug.Log("Ensuring the agent is on the navmesh....");
 			PlaceOnNavmesh();
-			flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+			pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
 		}
-		_pathValid = flag;
-		if (flag)
+		_pathValid = pathFound;
+		if (pathFound)
 		{
 			ownerActor._pNavMeshAgent.path = navMeshPath;
 			ownerActor._pNavMeshAgent.updatePosition = true;
@@ -169,14 +169,14 @@ public class BehaveMoveBurningPig : BehaveBase
 		if (!(ownerActor._pTargetActor == null))
 		{
 			ownerActor._pNavMeshAgent.updateRotation = false;
-			Vector3 normalized = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
-			normalized.y = 0f;
-			ownerActor._pLookAtDir = normalized;
+			Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
+			toTarget.y = 0f;
+			ownerActor._pLookAtDir = toTarget;
 		}
 	}
 
 	private void resetUpdateTime()
 	{
-		_targetUpdateTime = 1f + Random.Range(0f, 0.5f);
+		_targetUpdateTime = TARGET_UPDATE_TIME_BASE + Random.Range(0f, TARGET_UPDATE_TIME_RANDOM);
 	}
 }

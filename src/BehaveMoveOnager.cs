@@ -68,13 +68,13 @@ public class BehaveMoveOnager : BehaveBase
 		}
 		else
 		{
-			bool flag = !ownerActor._pHasReachedSpawnLocation;
-			flag = flag && !BattleGameplayController._pInstance._pGameplayFinished;
+			bool headingToSpawn = !ownerActor._pHasReachedSpawnLocation;
+			headingToSpawn = headingToSpawn && !BattleGameplayController._pInstance._pGameplayFinished;
 			// Move sound plays only while heading to spawn, and _moveAudioSrc stops a second sound
 			// from starting.
 			if (SFXTriggerManager.Instance != null)
 			{
-				if (flag && _moveAudioSrc == null)
+				if (headingToSpawn && _moveAudioSrc == null)
 				{
 					// Every type other than ONAGER gets the ballista sound.
 					if (ownerActor._pActorType == ActorBaseProject.EActorType.ONAGER)
@@ -86,7 +86,7 @@ public class BehaveMoveOnager : BehaveBase
 						_moveAudioSrc = SFXTriggerManager.Instance.Fire("BallistaMove", ownerActor.gameObject);
 					}
 				}
-				if (!flag && _moveAudioSrc != null)
+				if (!headingToSpawn && _moveAudioSrc != null)
 				{
 					if (_moveAudioSrc.isPlaying)
 					{
@@ -155,9 +155,9 @@ public class BehaveMoveOnager : BehaveBase
 		if (!(ownerActor._pTargetActor == null))
 		{
 			ownerActor._pNavMeshAgent.updateRotation = false;
-			Vector3 normalized = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
-			normalized.y = 0f;
-			ownerActor._pLookAtDir = normalized;
+			Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
+			toTarget.y = 0f;
+			ownerActor._pLookAtDir = toTarget;
 		}
 	}
 
