@@ -25,11 +25,11 @@ public class BehaveMoveSpearThrower : BehaveBase
 		// A random first countdown in [0, 1) seconds spreads the first retarget across units
 		// spawned in the same frame.
 		this._targetUpdateTime = UnityEngine.Random.Range(0f, BehaveMoveSpearThrower.TARGET_UPDATE_TIME_BASE);
-		ActorBaseProject actorBaseProject = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
-		this._baseNavmeshSpeed = actorBaseProject._pNavMeshAgent.speed;
+		ActorBaseProject ownerActor = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
+		this._baseNavmeshSpeed = ownerActor._pNavMeshAgent.speed;
 		// High acceleration lets the agent reach its set speed almost at once, so the 4x and 2x
 		// speed boosts below take effect quickly.
-		actorBaseProject._pNavMeshAgent.acceleration = 100f;
+		ownerActor._pNavMeshAgent.acceleration = 100f;
 		// The actor may spawn slightly off the mesh; snapping it first lets the first
 		// CalculatePath succeed.
 		this.PlaceOnNavmesh();
@@ -49,115 +49,115 @@ public class BehaveMoveSpearThrower : BehaveBase
 		{
 			return;
 		}
-		ActorBaseProject actorBaseProject = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
-		if (!actorBaseProject._pAutomaticRetarget)
+		ActorBaseProject ownerActor = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
+		if (!ownerActor._pAutomaticRetarget)
 		{
 			return;
 		}
 		if (InGameTutorial._pInstance != null && !InGameTutorial._pInstance._pEnemiesCanMove)
 		{
 			// During the tutorial, enemy movement is frozen until the tutorial allows it.
-			actorBaseProject._pNavMeshAgent.Stop();
+			ownerActor._pNavMeshAgent.Stop();
 			return;
 		}
-		if (actorBaseProject._pTargetActor != null && !actorBaseProject._pTargetActor.gameObject.activeInHierarchy)
+		if (ownerActor._pTargetActor != null && !ownerActor._pTargetActor.gameObject.activeInHierarchy)
 		{
-			actorBaseProject.FindNearestTarget();
+			ownerActor.FindNearestTarget();
 		}
 		if (!this._pathValid)
 		{
-			actorBaseProject._pNavMeshAgent.Stop();
+			ownerActor._pNavMeshAgent.Stop();
 		}
 		// Dead, dying, swirling or post-game units stop driving the transform so death and other
 		// animations are not fought by the agent.
-		if (!actorBaseProject._pIsAlive || actorBaseProject._pIsDying || actorBaseProject._pSwirlAttack || BattleGameplayController._pInstance._pGameplayFinished)
+		if (!ownerActor._pIsAlive || ownerActor._pIsDying || ownerActor._pSwirlAttack || BattleGameplayController._pInstance._pGameplayFinished)
 		{
-			if (actorBaseProject._pNavMeshAgent.enabled)
+			if (ownerActor._pNavMeshAgent.enabled)
 			{
-				actorBaseProject._pNavMeshAgent.updatePosition = false;
-				actorBaseProject._pNavMeshAgent.updateRotation = false;
-				actorBaseProject._pNavMeshAgent.Stop();
-				actorBaseProject._pAnimator.SetBool("IsMoving", false);
+				ownerActor._pNavMeshAgent.updatePosition = false;
+				ownerActor._pNavMeshAgent.updateRotation = false;
+				ownerActor._pNavMeshAgent.Stop();
+				ownerActor._pAnimator.SetBool("IsMoving", false);
 			}
 			return;
 		}
 		// Being in attack or melee range means this unit should stand and attack rather than move.
-		bool flag = actorBaseProject._pInAttackRange || actorBaseProject.IsInMeleeRange();
+		bool inRange = ownerActor._pInAttackRange || ownerActor.IsInMeleeRange();
 		// Move when there is a target, when the formation spot is still unreached (unless in range
 		// or holding), or when the spawn point is not yet reached.
-		bool flag2 = actorBaseProject._pTargetActor != null || (!actorBaseProject._pHasReachedFormationLocation && !flag && !actorBaseProject._pHoldingFormation) || !actorBaseProject._pHasReachedSpawnLocation;
+		bool isMoving = ownerActor._pTargetActor != null || (!ownerActor._pHasReachedFormationLocation && !inRange && !ownerActor._pHoldingFormation) || !ownerActor._pHasReachedSpawnLocation;
 		// A failed path forces the idle state so the walk animation never plays on the spot.
-		flag2 = (flag2 && this._pathValid);
-		if (actorBaseProject._pHoldingFormation)
+		isMoving = (isMoving && this._pathValid);
+		if (ownerActor._pHoldingFormation)
 		{
-			flag2 = false;
+			isMoving = false;
 		}
-		else if (actorBaseProject._pIsJoiningFormation && actorBaseProject._pHasReachedFormationLocation)
+		else if (ownerActor._pIsJoiningFormation && ownerActor._pHasReachedFormationLocation)
 		{
-			flag2 = false;
+			isMoving = false;
 		}
-		flag2 = (flag2 && !BattleGameplayController._pInstance._pGameplayFinished);
-		if (flag2)
+		isMoving = (isMoving && !BattleGameplayController._pInstance._pGameplayFinished);
+		if (isMoving)
 		{
-			actorBaseProject._pNavMeshAgent.updatePosition = true;
-			actorBaseProject._pNavMeshAgent.updateRotation = true;
+			ownerActor._pNavMeshAgent.updatePosition = true;
+			ownerActor._pNavMeshAgent.updateRotation = true;
 		}
-		actorBaseProject._pAnimator.SetBool("IsMoving", flag2);
+		ownerActor._pAnimator.SetBool("IsMoving", isMoving);
 		// In range the unit stops and only turns; units still heading to spawn or formation keep
 		// moving even if an enemy is close.
-		if (flag && !actorBaseProject._pIsJoiningFormation && actorBaseProject._pHasReachedSpawnLocation)
+		if (inRange && !ownerActor._pIsJoiningFormation && ownerActor._pHasReachedSpawnLocation)
 		{
-			if (actorBaseProject._pNavMeshAgent.enabled)
+			if (ownerActor._pNavMeshAgent.enabled)
 			{
-				actorBaseProject._pNavMeshAgent.Stop();
+				ownerActor._pNavMeshAgent.Stop();
 			}
-			Vector3 normalized = (actorBaseProject._pTargetActor.transform.position - actorBaseProject.transform.position).normalized;
+			Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
 			// Flattened so the look direction stays horizontal when the target stands higher or
 			// lower.
-			normalized.y = 0f;
-			actorBaseProject._pLookAtDir = normalized;
+			toTarget.y = 0f;
+			ownerActor._pLookAtDir = toTarget;
 			return;
 		}
-		if (!actorBaseProject._pIsJoiningFormation)
+		if (!ownerActor._pIsJoiningFormation)
 		{
 			this._startedJoiningFormation = false;
 		}
-		if (!this._startedJoiningFormation && actorBaseProject._pIsJoiningFormation)
+		if (!this._startedJoiningFormation && ownerActor._pIsJoiningFormation)
 		{
 			// A negative countdown forces an immediate re-path on the frame formation joining
 			// starts.
 			this._targetUpdateTime = -1f;
 			// Joining a formation counts as having left spawn, so the spawn-walk branch is
 			// skipped.
-			actorBaseProject._pHasReachedSpawnLocation = true;
+			ownerActor._pHasReachedSpawnLocation = true;
 		}
 		// Re-path when the countdown runs out or the target is gone or dying.
-		if (this._targetUpdateTime < 0f || actorBaseProject._pTargetActor == null || actorBaseProject._pTargetActor._pIsDying)
+		if (this._targetUpdateTime < 0f || ownerActor._pTargetActor == null || ownerActor._pTargetActor._pIsDying)
 		{
-			actorBaseProject.FindNearestTarget();
+			ownerActor.FindNearestTarget();
 			this.resetUpdateTime();
-			if (!actorBaseProject._pHasReachedSpawnLocation)
+			if (!ownerActor._pHasReachedSpawnLocation)
 			{
 				// Walking to the spawn point at 4x base speed and to the formation at 2x; normal
 				// chasing returns to base speed.
-				actorBaseProject._pNavMeshAgent.speed = this._baseNavmeshSpeed * 4f;
-				this.TryPathToDestination(actorBaseProject, actorBaseProject._pSpawnPos);
+				ownerActor._pNavMeshAgent.speed = this._baseNavmeshSpeed * 4f;
+				this.TryPathToDestination(ownerActor, ownerActor._pSpawnPos);
 			}
-			else if (actorBaseProject._pIsJoiningFormation)
+			else if (ownerActor._pIsJoiningFormation)
 			{
-				if (!actorBaseProject._pHasReachedFormationLocation)
+				if (!ownerActor._pHasReachedFormationLocation)
 				{
-					actorBaseProject._pNavMeshAgent.speed = this._baseNavmeshSpeed * 2f;
-					this.TryPathToDestination(actorBaseProject, actorBaseProject._pFormationLocation);
+					ownerActor._pNavMeshAgent.speed = this._baseNavmeshSpeed * 2f;
+					this.TryPathToDestination(ownerActor, ownerActor._pFormationLocation);
 					this._startedJoiningFormation = true;
 				}
 			}
 			else
 			{
-				actorBaseProject._pNavMeshAgent.speed = this._baseNavmeshSpeed;
-				if (actorBaseProject._pTargetActor != null && actorBaseProject._pNavMeshAgent != null)
+				ownerActor._pNavMeshAgent.speed = this._baseNavmeshSpeed;
+				if (ownerActor._pTargetActor != null && ownerActor._pNavMeshAgent != null)
 				{
-					this.TryPathToDestination(actorBaseProject, actorBaseProject._pTargetActor._pTargetPos);
+					this.TryPathToDestination(ownerActor, ownerActor._pTargetActor._pTargetPos);
 				}
 			}
 		}
@@ -165,30 +165,29 @@ public class BehaveMoveSpearThrower : BehaveBase
 		{
 			this._targetUpdateTime -= Time.deltaTime;
 		}
-		if (actorBaseProject._pIsJoiningFormation)
+		if (ownerActor._pIsJoiningFormation)
 		{
-			actorBaseProject._pHasReachedSpawnLocation = true;
-			if (actorBaseProject._pHasReachedFormationLocation && !actorBaseProject._pHoldingFormation)
+			ownerActor._pHasReachedSpawnLocation = true;
+			if (ownerActor._pHasReachedFormationLocation && !ownerActor._pHoldingFormation)
 			{
 				// Units settled in formation face along +X until told to hold.
-				actorBaseProject._pLookAtDir = Vector3.right;
-				BattleGameplayController._pInstance.OnUnitJoinedFormation(actorBaseProject);
+				ownerActor._pLookAtDir = Vector3.right;
+				BattleGameplayController._pInstance.OnUnitJoinedFormation(ownerActor);
 			}
-			else if (actorBaseProject._pHoldingFormation)
+			else if (ownerActor._pHoldingFormation)
 			{
-				this.FaceTarget(actorBaseProject);
+				this.FaceTarget(ownerActor);
 			}
 			else
 			{
-				Vector3 normalized2 = (actorBaseProject._pFormationLocation - actorBaseProject.transform.position).normalized;
-				actorBaseProject._pLookAtDir = normalized2;
+				ownerActor._pLookAtDir = (ownerActor._pFormationLocation - ownerActor.transform.position).normalized;
 			}
 		}
-		else if (!actorBaseProject._pHasReachedSpawnLocation)
+		else if (!ownerActor._pHasReachedSpawnLocation)
 		{
-			Vector3 normalized3 = (actorBaseProject._pSpawnPos - actorBaseProject.transform.position).normalized;
-			normalized3.y = 0f;
-			actorBaseProject._pLookAtDir = normalized3;
+			Vector3 toSpawn = (ownerActor._pSpawnPos - ownerActor.transform.position).normalized;
+			toSpawn.y = 0f;
+			ownerActor._pLookAtDir = toSpawn;
 		}
 	}
 
@@ -204,10 +203,10 @@ public class BehaveMoveSpearThrower : BehaveBase
 	{
 		if (this._pOwnerBrain != null)
 		{
-			ActorBaseProject actorBaseProject = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
+			ActorBaseProject ownerActor = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
 			// Restores the base speed so a boosted speed does not stay on the agent after this
 			// behaviour ends.
-			actorBaseProject._pNavMeshAgent.speed = this._baseNavmeshSpeed;
+			ownerActor._pNavMeshAgent.speed = this._baseNavmeshSpeed;
 		}
 	}
 
@@ -221,10 +220,10 @@ public class BehaveMoveSpearThrower : BehaveBase
 
 	public override void OnDrawGizmos()
 	{
-		ActorBaseProject actorBaseProject = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
-		if (actorBaseProject._pNavMeshAgent != null)
+		ActorBaseProject ownerActor = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
+		if (ownerActor._pNavMeshAgent != null)
 		{
-			Gizmos.DrawLine(actorBaseProject.transform.position, actorBaseProject._pNavMeshAgent.destination);
+			Gizmos.DrawLine(ownerActor.transform.position, ownerActor._pNavMeshAgent.destination);
 		}
 	}
 
@@ -233,16 +232,16 @@ public class BehaveMoveSpearThrower : BehaveBase
 		NavMeshPath navMeshPath = new NavMeshPath();
 		// If the first attempt fails, the agent is re-enabled and snapped to the mesh, then the
 		// path is tried once more.
-		bool flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
-		if (!flag)
+		bool pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+		if (!pathFound)
 		{
 			ownerActor._pNavMeshAgent.enabled = true;
 			this.PlaceOnNavmesh();
-			flag = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
+			pathFound = ownerActor._pNavMeshAgent.CalculatePath(pos, navMeshPath);
 		}
 		// Read each frame in OnUpdate to stop the agent while no path exists.
-		this._pathValid = flag;
-		if (flag)
+		this._pathValid = pathFound;
+		if (pathFound)
 		{
 			ownerActor._pNavMeshAgent.path = navMeshPath;
 		}
@@ -250,18 +249,17 @@ public class BehaveMoveSpearThrower : BehaveBase
 
 	private void PlaceOnNavmesh()
 	{
-		ActorBaseProject actorBaseProject = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
-		Vector3 position = actorBaseProject.transform.position;
+		ActorBaseProject ownerActor = (ActorBaseProject)this._pOwnerBrain._pOwnerActor;
+		Vector3 position = ownerActor.transform.position;
 		NavMeshHit navMeshHit;
 		// Samples only the shared layer and the player-side layer so the unit never lands on
 		// enemy-only mesh.
 		int maskOwnSide = 1 << NavMesh.GetNavMeshLayerFromName("Default") | 1 << NavMesh.GetNavMeshLayerFromName("PlayerSideOnly");
 		// Searches up to 5 units away; if nothing is found the actor is left where it is.
-		bool flag = NavMesh.SamplePosition(position, out navMeshHit, 5f, maskOwnSide);
-		if (flag)
+		if (NavMesh.SamplePosition(position, out navMeshHit, 5f, maskOwnSide))
 		{
 			position = navMeshHit.position;
-			actorBaseProject._pNavMeshAgent.Warp(position);
+			ownerActor._pNavMeshAgent.Warp(position);
 		}
 	}
 
@@ -273,9 +271,9 @@ public class BehaveMoveSpearThrower : BehaveBase
 		}
 		// Turning rotation off keeps the agent from overwriting the look direction set here.
 		ownerActor._pNavMeshAgent.updateRotation = false;
-		Vector3 normalized = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
-		normalized.y = 0f;
-		ownerActor._pLookAtDir = normalized;
+		Vector3 toTarget = (ownerActor._pTargetActor.transform.position - ownerActor.transform.position).normalized;
+		toTarget.y = 0f;
+		ownerActor._pLookAtDir = toTarget;
 	}
 
 	private void resetUpdateTime()
