@@ -100,16 +100,16 @@ public class BloodManager : MonoBehaviour
 		
 		for (int i = 0; i < _numMaterials; i++)
 		{
-			Texture texture1 = sceneBloodMaterials[i].material.GetTexture("_Mask");
-			Vector4 vector1 = sceneBloodMaterials[i].material.GetVector("_SceneExtents");
+			Texture maskTexture = sceneBloodMaterials[i].material.GetTexture("_Mask");
+			Vector4 sceneExtents = sceneBloodMaterials[i].material.GetVector("_SceneExtents");
 			
-			_extentRects[i] = new Rect(vector1.x, vector1.y, vector1.z, vector1.w);
+			_extentRects[i] = new Rect(sceneExtents.x, sceneExtents.y, sceneExtents.z, sceneExtents.w);
 	
-			_originalTextureReferences[i] = texture1;
+			_originalTextureReferences[i] = maskTexture;
 			
 			// The render texture matches the size of the mask, so the UV mapping stays the same as
 			// the original.
-			_renderTextures[i] = new RenderTexture(texture1.width,texture1.height,16);
+			_renderTextures[i] = new RenderTexture(maskTexture.width,maskTexture.height,16);
 			
 			_renderTextures[i].Create();
 			sceneBloodMaterials[i].material.SetTexture("_Mask",_renderTextures[i]);
@@ -133,7 +133,7 @@ public class BloodManager : MonoBehaviour
 	{
 		for (int i = 0; i < _numMaterials; i++)
 		{
-			sceneBloodMaterials[i].material.SetTexture("_Mask",(Texture)_originalTextureReferences[i]);
+			sceneBloodMaterials[i].material.SetTexture("_Mask",_originalTextureReferences[i]);
 			Destroy(_renderTextures[i]);
 		}
 		
@@ -443,9 +443,9 @@ public class BloodManager : MonoBehaviour
 			pos2D.y /= _extentRects[materialIndex].height;
 			
 			// The world radius of each splat is between 0.1 and 0.35.
-			float smallestScene = 0.1f + Random.Range(0.0f, 0.25f);
+			float splatRadius = 0.1f + Random.Range(0.0f, 0.25f);
 				
-			float falloff = RadiusAtPositionToShaderFalloff(materialIndex, smallestScene);
+			float falloff = RadiusAtPositionToShaderFalloff(materialIndex, splatRadius);
 			
 			Vector4 playerPos = new Vector4 (pos2D.x,pos2D.y,falloff,maxMowDepth);
 			
