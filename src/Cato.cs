@@ -51,14 +51,14 @@ public class Cato : Soldier
 
 	public override void TakeDamage(float amount, Vector3 pos, Vector3 normal, int damagerActorId, bool quiet, int damageType)
 	{
-		bool flag = false;
+		bool blocked = false;
 		// In the tutorial, damage is ignored once health is at or below a quarter, so the
 		// commander cannot die there.
 		if (InGameTutorial._pInstance != null && this._pHealthNormalised <= 0.25f)
 		{
-			flag = true;
+			blocked = true;
 		}
-		if (!flag)
+		if (!blocked)
 		{
 			base.TakeDamage(amount, pos, normal, damagerActorId, quiet, damageType);
 		}
