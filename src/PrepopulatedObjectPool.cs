@@ -30,9 +30,9 @@ public class PrepopulatedObjectPool : MonoBehaviour
 			_freeByName[_prefabs[i].name] = free;
 			for (int j = 0; j < _amounts[i]; j++)
 			{
-				GameObject obj = (GameObject)Instantiate(_prefabs[i]);
-				_homes[obj] = free;
-				disposeOfObject(obj);
+				GameObject pooled = (GameObject)Instantiate(_prefabs[i]);
+				_homes[pooled] = free;
+				disposeOfObject(pooled);
 			}
 		}
 	}
@@ -50,24 +50,24 @@ public class PrepopulatedObjectPool : MonoBehaviour
 	/// </summary>
 	public GameObject getObject(string prefabName)
 	{
-		GameObject obj = takeFree(prefabName);
-		if (obj != null)
+		GameObject pooled = takeFree(prefabName);
+		if (pooled != null)
 		{
-			obj.SetActive(true);
+			pooled.SetActive(true);
 		}
-		return obj;
+		return pooled;
 	}
 
 	// The position is set before activation, so OnEnable already sees it.
 	public GameObject getObject(string prefabName, Vector3 position)
 	{
-		GameObject obj = takeFree(prefabName);
-		if (obj != null)
+		GameObject pooled = takeFree(prefabName);
+		if (pooled != null)
 		{
-			obj.transform.position = position;
-			obj.SetActive(true);
+			pooled.transform.position = position;
+			pooled.SetActive(true);
 		}
-		return obj;
+		return pooled;
 	}
 
 	// Repeated calls for the same object are harmless.
@@ -93,8 +93,8 @@ public class PrepopulatedObjectPool : MonoBehaviour
 		{
 			return null;
 		}
-		GameObject obj = free[free.Count - 1];
+		GameObject pooled = free[free.Count - 1];
 		free.RemoveAt(free.Count - 1);
-		return obj;
+		return pooled;
 	}
 }
