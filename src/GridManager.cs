@@ -21,23 +21,23 @@ public class GridManager : MonoBehaviour
 			return;
 		}
 		this._gridPositions = new Vector3[this._numColoums * this._numRows];
-		Vector3 zero = Vector3.zero;
-		float num = this.bottomRight.position.x - this.topLeft.position.x;
+		Vector3 cellPosition = Vector3.zero;
+		float gridWidth = this.bottomRight.position.x - this.topLeft.position.x;
 		// Spacing divides by (count - 1), so the corners are the first and last cells; a count of
 		// 1 divides by zero.
-		float num2 = num / (float)(this._numColoums - 1);
-		float num3 = this.topLeft.position.z - this.bottomRight.position.z;
-		float num4 = num3 / (float)(this._numRows - 1);
+		float columnSpacing = gridWidth / (this._numColoums - 1);
+		float gridDepth = this.topLeft.position.z - this.bottomRight.position.z;
+		float rowSpacing = gridDepth / (this._numRows - 1);
 		for (int i = 0; i < this._numColoums; i++)
 		{
 			for (int j = 0; j < this._numRows; j++)
 			{
-				zero.x = this.topLeft.position.x + num2 * (float)i;
+				cellPosition.x = this.topLeft.position.x + columnSpacing * i;
 				// Rows start at bottomRight's z, so row 0 is the bottom edge even though the
 				// corner is named topLeft.
-				zero.z = this.bottomRight.position.z + num4 * (float)j;
+				cellPosition.z = this.bottomRight.position.z + rowSpacing * j;
 				// Cells are stored row-major: index = row * columns + column.
-				this._gridPositions[Mathf.Clamp(j * this._numColoums + i, 0, this._gridPositions.Length - 1)] = zero;
+				this._gridPositions[Mathf.Clamp(j * this._numColoums + i, 0, this._gridPositions.Length - 1)] = cellPosition;
 			}
 		}
 	}
@@ -50,57 +50,55 @@ public class GridManager : MonoBehaviour
 			for (int j = 0; j < this._numRows; j++)
 			{
 				GridManager.ExtraInfo extraInfo = new GridManager.ExtraInfo();
-				int num = Mathf.Clamp(j * this._numColoums + i, 0, this._gridPositions.Length - 1);
+				int cellIndex = Mathf.Clamp(j * this._numColoums + i, 0, this._gridPositions.Length - 1);
 				NavMeshHit navMeshHit;
 				// A cell is walkable if the Default navmesh layer lies within 0.1 of its point.
-				bool isWalkable = NavMesh.SamplePosition(this._gridPositions[num], out navMeshHit, 0.1f, 1 << NavMesh.GetNavMeshLayerFromName("Default"));
-				extraInfo.isWalkable = isWalkable;
-				this._extraInfo[num] = extraInfo;
+				extraInfo.isWalkable = NavMesh.SamplePosition(this._gridPositions[cellIndex], out navMeshHit, 0.1f, 1 << NavMesh.GetNavMeshLayerFromName("Default"));
+				this._extraInfo[cellIndex] = extraInfo;
 			}
 		}
-		for (int k = 0; k < this._numColoums; k++)
+		for (int column = 0; column < this._numColoums; column++)
 		{
-			for (int l = 0; l < this._numRows; l++)
+			for (int row = 0; row < this._numRows; row++)
 			{
-				int num2 = Mathf.Clamp(l * this._numColoums + k, 0, this._gridPositions.Length - 1);
-				if (!this.IsWalkable(k, l))
+				int cellIndex = Mathf.Clamp(row * this._numColoums + column, 0, this._gridPositions.Length - 1);
+				if (!this.IsWalkable(column, row))
 				{
-					this._extraInfo[num2].rallySpaceWidth = 0;
+					this._extraInfo[cellIndex].rallySpaceWidth = 0;
 				}
 				else
 				{
-					int num3 = 0;
+					int walkableRowsAbove = 0;
 					// Width is the unbroken run of walkable cells through this one in its column.
-					for (int m = l + 1; m < this._numRows; m++)
+					for (int rowAbove = row + 1; rowAbove < this._numRows; rowAbove++)
 					{
-						if (!this.IsWalkable(k, m))
+						if (!this.IsWalkable(column, rowAbove))
 						{
 							break;
 						}
-						num3++;
+						walkableRowsAbove++;
 					}
-					int num4 = 0;
-					for (int n = l - 1; n >= 0; n--)
+					int walkableRowsBelow = 0;
+					for (int rowBelow = row - 1; rowBelow >= 0; rowBelow--)
 					{
-						if (!this.IsWalkable(k, n))
+						if (!this.IsWalkable(column, rowBelow))
 						{
 							break;
 						}
-						num4++;
+						walkableRowsBelow++;
 					}
-					int rallySpaceWidth = num4 + num3 + 1;
-					this._extraInfo[num2].rallySpaceWidth = rallySpaceWidth;
-					int num5 = 0;
+					this._extraInfo[cellIndex].rallySpaceWidth = walkableRowsBelow + walkableRowsAbove + 1;
+					int walkableColumnsBehind = 0;
 					// Back space is the unbroken walkable cells at lower column indices.
-					for (int num6 = k - 1; num6 >= 0; num6--)
+					for (int columnBehind = column - 1; columnBehind >= 0; columnBehind--)
 					{
-						if (!this.IsWalkable(num6, l))
+						if (!this.IsWalkable(columnBehind, row))
 						{
 							break;
 						}
-						num5++;
+						walkableColumnsBehind++;
 					}
-					this._extraInfo[num2].rallySpaceBack = num5;
+					this._extraInfo[cellIndex].rallySpaceBack = walkableColumnsBehind;
 				}
 			}
 		}
@@ -110,8 +108,8 @@ public class GridManager : MonoBehaviour
 	{
 		// Indices are clamped, not range-checked, so out-of-range coordinates read a cell at the
 		// array end instead of throwing; use Exists to check bounds.
-		int num = Mathf.Clamp(z * this._numColoums + x, 0, this._gridPositions.Length - 1);
-		return this._extraInfo[num].isWalkable;
+		int cellIndex = Mathf.Clamp(z * this._numColoums + x, 0, this._gridPositions.Length - 1);
+		return this._extraInfo[cellIndex].isWalkable;
 	}
 
 	public bool Exists(int x, int z)
@@ -121,14 +119,14 @@ public class GridManager : MonoBehaviour
 
 	public int GetMaxRallySize(int x, int z)
 	{
-		int num = Mathf.Clamp(z * this._numColoums + x, 0, this._gridPositions.Length - 1);
-		return this._extraInfo[num].rallySpaceWidth;
+		int cellIndex = Mathf.Clamp(z * this._numColoums + x, 0, this._gridPositions.Length - 1);
+		return this._extraInfo[cellIndex].rallySpaceWidth;
 	}
 
 	public int GetBackwardsSpaceSize(int x, int z)
 	{
-		int num = Mathf.Clamp(z * this._numColoums + x, 0, this._gridPositions.Length - 1);
-		return this._extraInfo[num].rallySpaceBack;
+		int cellIndex = Mathf.Clamp(z * this._numColoums + x, 0, this._gridPositions.Length - 1);
+		return this._extraInfo[cellIndex].rallySpaceBack;
 	}
 
 	public Vector3 getGridPosition(int x, int y)
@@ -141,8 +139,8 @@ public class GridManager : MonoBehaviour
 				return Vector3.zero;
 			}
 		}
-		int num = Mathf.Clamp(y * this._numColoums + x, 0, this._gridPositions.Length - 1);
-		return this._gridPositions[num];
+		int cellIndex = Mathf.Clamp(y * this._numColoums + x, 0, this._gridPositions.Length - 1);
+		return this._gridPositions[cellIndex];
 	}
 
 	public Vector2 getNearestGridIndiciesToWorldPos(Vector3 worldPos)
@@ -153,20 +151,20 @@ public class GridManager : MonoBehaviour
 		}
 		// Linear scan over every cell. A point farther than 999999 squared distance from all cells
 		// returns cell 0.
-		float num = 999999f;
-		int num2 = this._gridPositions.Length;
-		int num3 = 0;
-		for (int i = 0; i < num2; i++)
+		float nearestSqrDistance = 999999f;
+		int cellCount = this._gridPositions.Length;
+		int nearestIndex = 0;
+		for (int i = 0; i < cellCount; i++)
 		{
 			float sqrMagnitude = (worldPos - this._gridPositions[i]).sqrMagnitude;
-			if (sqrMagnitude < num)
+			if (sqrMagnitude < nearestSqrDistance)
 			{
-				num = sqrMagnitude;
-				num3 = i;
+				nearestSqrDistance = sqrMagnitude;
+				nearestIndex = i;
 			}
 		}
 		// Returns (column, row), the reverse of the row-major index.
-		return new Vector2((float)(num3 % this._numColoums), (float)(num3 / this._numColoums));
+		return new Vector2(nearestIndex % this._numColoums, nearestIndex / this._numColoums);
 	}
 
 	public Vector3 getNearestGridPositionToWorldPos(Vector3 worldPos)
@@ -175,15 +173,15 @@ public class GridManager : MonoBehaviour
 		{
 			this.setGridPositions();
 		}
-		float num = 999999f;
-		int num2 = this._gridPositions.Length;
+		float nearestSqrDistance = 999999f;
+		int cellCount = this._gridPositions.Length;
 		Vector3 result = worldPos;
-		for (int i = 0; i < num2; i++)
+		for (int i = 0; i < cellCount; i++)
 		{
 			float sqrMagnitude = (worldPos - this._gridPositions[i]).sqrMagnitude;
-			if (sqrMagnitude < num)
+			if (sqrMagnitude < nearestSqrDistance)
 			{
-				num = sqrMagnitude;
+				nearestSqrDistance = sqrMagnitude;
 				result = this._gridPositions[i];
 			}
 		}
