@@ -160,14 +160,14 @@ public class BattleModeHUD : ProjectScreenBase
 
 		for (int i = 0; i < PARTICLE_POOL_SIZE; i++)
 		{
-			GameObject obj = Instantiate(particleRefCoins) as GameObject;
-			_particlesCoins[i] = obj.GetComponent<ParticleSystem>();
+			GameObject particleObject = Instantiate(particleRefCoins) as GameObject;
+			_particlesCoins[i] = particleObject.GetComponent<ParticleSystem>();
 
-			obj = Instantiate(particleRefFood) as GameObject;
-			_particlesFood[i] = obj.GetComponent<ParticleSystem>();
+			particleObject = Instantiate(particleRefFood) as GameObject;
+			_particlesFood[i] = particleObject.GetComponent<ParticleSystem>();
 
-			obj = Instantiate(particleRefWood) as GameObject;
-			_particlesWood[i] = obj.GetComponent<ParticleSystem>();
+			particleObject = Instantiate(particleRefWood) as GameObject;
+			_particlesWood[i] = particleObject.GetComponent<ParticleSystem>();
 		}
 
 		_tutorialBoxWidget.SetToTweenInStartPos();
@@ -355,7 +355,7 @@ public class BattleModeHUD : ProjectScreenBase
 			return base.ExitScreen(flowLinkOnComplete, additionalDelay);
 		}
 		
-		const float exitDelay = 3f;
+		const float exitDelay = END_GAME_DELAY_TIME;
 		base.ExitScreen(flowLinkOnComplete, exitDelay);
 		return exitDelay;
 	}
@@ -364,7 +364,7 @@ public class BattleModeHUD : ProjectScreenBase
 	{
 		return Facades<FlowFacade>.Instance.CurrentLocation != HUD_LOCATION
 			? base.getExitTime()
-			: 3f;
+			: END_GAME_DELAY_TIME;
 	}
 
 	public void OnTutorialDismiss()
