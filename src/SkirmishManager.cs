@@ -189,11 +189,9 @@ public class SkirmishManager : InitialisationObject
 			
 			// e.g. difficulty 20 gives 0.5, so Lerp(5,50,0.5) = 27.5, truncated to 27; 40 or more
 			// gives 50.
-			float diffPrc = (float) gemDiffuclty / 40.0f;
+			float diffPrc = gemDiffuclty / 40.0f;
 			
-			int result = (int) Mathf.Lerp( minAmount, maxAmount, diffPrc );
-			
-			reward._ammount = result;
+			reward._ammount = (int) Mathf.Lerp( minAmount, maxAmount, diffPrc );
 		}
 		else
 		{
@@ -204,7 +202,7 @@ public class SkirmishManager : InitialisationObject
 			
 			// e.g. difficulty 15 with multiplier 1 gives 210; 30 or more gives 400 times the
 			// multiplier.
-			float diffPrc = (float) resourceDiff / 30.0f;
+			float diffPrc = resourceDiff / 30.0f;
 			
 			int hardResult = (int) (Mathf.Lerp( minAmount, maxAmount, diffPrc ) * lootMultipler);
 			
