@@ -43,9 +43,9 @@ public class TutorialArrow : MonoBehaviour {
         // Targets above _flipArrowWidget get an arrow flipped to point up from below; others get
         // one pointing down from above.
         _isPointingUp = (corners[0].y > _flipArrowWidget.transform.position.y);
-        float height = _isPointingUp ? corners[0].y : corners[1].y;
+        float edgeY = _isPointingUp ? corners[0].y : corners[1].y;
         // Adds half the widget's width to its left edge.
-        float width = corners[0].x + ((corners[3].x - corners[1].x) / 2f);
-        return new Vector3(width, height, widget.transform.position.z);
+        float centerX = corners[0].x + ((corners[3].x - corners[1].x) / 2f);
+        return new Vector3(centerX, edgeY, widget.transform.position.z);
     }
 }
