@@ -116,7 +116,7 @@ public class BaseBuilding : ProjectScreenBase
 			{
 				_battleButtonSheen.Play();
 				_battleSwordsSheen.Play();
-				_sheenTime = 3f;
+				_sheenTime = DELAY_BETWEEN_BATTLE_SHEENS;
 			}
 			else
 			{
@@ -149,7 +149,7 @@ public class BaseBuilding : ProjectScreenBase
 	{
 		// Taps on buildings are ignored for half a second, so a touch that closed an overlay does
 		// not also select the building under it.
-		_raycastSuspendTimer = 0.5f;
+		_raycastSuspendTimer = RAYCAST_SUSPEND_TIME;
 	}
 
 	protected override void OnShowScreen()
@@ -462,8 +462,7 @@ public class BaseBuilding : ProjectScreenBase
 		{
 			if (_wasRaycasting)
 			{
-				float moveThreshold = MOVE_THRESHOLD;
-				if (Vector2.Distance(_interactionStartPos, _interactionLastPos) < moveThreshold)
+				if (Vector2.Distance(_interactionStartPos, _interactionLastPos) < MOVE_THRESHOLD)
 				{
 					if (_lastRayHit != "NoHit")
 					{
@@ -485,8 +484,7 @@ public class BaseBuilding : ProjectScreenBase
 		_wasRaycasting = true;
 		Ray ray = BuildingGameObjects.Instance._buildingCam.ScreenPointToRay(Input.touches[0].position);
 		RaycastHit hitInfo;
-		bool hasHit = Physics.Raycast(ray, out hitInfo, 100f, BuildingGameObjects.Instance._buildingRaycastMask);
-		if (hasHit)
+		if (Physics.Raycast(ray, out hitInfo, 100f, BuildingGameObjects.Instance._buildingRaycastMask))
 		{
 			BuildingCollider buildingCollider = hitInfo.collider.gameObject.GetComponent<BuildingCollider>();
 			// A hit on a collider without BuildingCollider leaves _lastRayHit holding the building
