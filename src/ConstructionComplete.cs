@@ -38,7 +38,7 @@ public class ConstructionComplete : ProjectScreenBase
 
 		// Level 1 means a fresh build; higher levels show an upgrade from the previous level to
 		// this one.
-		bool isNewBuilding = (int)building._buildingLevel == 1;
+		bool isNewBuilding = building._buildingLevel == 1;
 
 		ensureBaseStrings();
 		string subTitle = isNewBuilding ? _baseBuildingSubtitle : _baseUpgradeingSubtitle;
@@ -63,7 +63,7 @@ public class ConstructionComplete : ProjectScreenBase
 		{
 			return;
 		}
-		_oldLevelLabel.text = "Lvl " + ((int)building._buildingLevel - 1).ToString();
+		_oldLevelLabel.text = "Lvl " + (building._buildingLevel - 1).ToString();
 		_newLevelLabel.text = "Lvl " + building._buildingLevel.ToString();
 	}
 

@@ -207,7 +207,7 @@ public class TrainTroopButton : MonoBehaviour {
 			requirementBuilding = BuildingManager.Instance.getBuilding(_troopData._buildingRequirements[i]._buildingId);
 			// A required building that is missing from BuildingManager is skipped; only the first
 			// unmet requirement is written into the label.
-			if (requirementBuilding != null && (int)requirementBuilding._buildingLevel < _troopData._buildingRequirements[i]._buildingLevelNeeded) {
+			if (requirementBuilding != null && requirementBuilding._buildingLevel < _troopData._buildingRequirements[i]._buildingLevelNeeded) {
 				string requirementsString = LocalisationFacade.Instance.GetString(REQUIREMENTS_NODE);
 				string requirementsBuilding = requirementBuilding._pLocalisedName;
 				_denialTextLabel.text = requirementsString.Replace(REQUIREMENTS_BUILDING, requirementsBuilding).Replace(REQUIREMENTS_LEVEL, _troopData._buildingRequirements[i]._buildingLevelNeeded.ToString());

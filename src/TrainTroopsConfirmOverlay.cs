@@ -97,7 +97,7 @@ public class TrainTroopsConfirmOverlay : ProjectScreenBase {
 
 		var data = new System.Collections.Generic.Dictionary<string, string>();
 		// The level is reported one-based, so a _lastTrainingIndex of 2 logs "3".
-		data.Add("Level", ((int)_data._lastTrainingIndex + 1).ToString());
+		data.Add("Level", (_data._lastTrainingIndex + 1).ToString());
 		Facades<TrackingFacade>.Instance.LogParameterMetric("Troops: " + _data._name, data);
 
 		// Adds one troop straight to stock, with no training timer.
