@@ -92,7 +92,7 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
 		
 		// Level 0 means the building does not exist yet, so the title uses the "build" wording
 		// instead of the "upgrade" wording.
-		if( (int) _data._buildingLevel == 0 )
+		if( _data._buildingLevel == 0 )
 		{
 			upgradeLabel = LocalisationFacade.Instance.GetString(TITLE_NODE_BUILD);
 		}
@@ -153,7 +153,7 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
 			Dictionary<string, string> buildingExtraData = new Dictionary<string, string>();
 			// The tracked level is the one being upgraded to, e.g. 2 for a building now at level
 			// 1.
-			buildingExtraData.Add("Level", (((int) _data._buildingLevel)+1).ToString());
+			buildingExtraData.Add("Level", (_data._buildingLevel+1).ToString());
 			
 			Facades<TrackingFacade>.Instance.LogParameterMetric("Building: " + _data._name, buildingExtraData);
 
@@ -320,11 +320,11 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
 
                 // A troop counts as unlocked when its first building requirement equals the next
                 // level. Only one of the two artillery troops is shown.
-                if (ballista != null && ballista._buildingRequirements[0]._buildingLevelNeeded == ((int)_data._buildingLevel) + 1)
+                if (ballista != null && ballista._buildingRequirements[0]._buildingLevelNeeded == _data._buildingLevel + 1)
                 {
                     _upgradeEffects[1].setUpgradeIconAndText(IconManager.Instance._ballistaTroopIcon, TroopManager.Instance.getLocalisedTroopName("BALLISTA"));
                 }
-                else if (onager != null && onager._buildingRequirements[0]._buildingLevelNeeded == ((int)_data._buildingLevel) + 1)
+                else if (onager != null && onager._buildingRequirements[0]._buildingLevelNeeded == _data._buildingLevel + 1)
                 {
                     _upgradeEffects[1].setUpgradeIconAndText(IconManager.Instance._onagerTroopIcon, TroopManager.Instance.getLocalisedTroopName("ONAGER"));
                 }
@@ -354,14 +354,14 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
     /// </summary>
     private void setUpTroopCap(TroopData.eTroopDisplayStatus troopType)
     {
-        TroopManager.TroopCapacity troopRTCapType = null;
+        TroopManager.TroopCapacity troopCapacity = null;
         for (int i = 0; i < TroopManager.Instance._troopCaps.Length; i++)
         {
             if (TroopManager.Instance._troopCaps[i]._troopType != troopType)
             {
                 continue;
             }
-            troopRTCapType = TroopManager.Instance._troopCaps[i];
+            troopCapacity = TroopManager.Instance._troopCaps[i];
             break;
         }
 
@@ -369,26 +369,26 @@ public class UpgradeBuildingOverlay :  ProjectScreenBase
 
         // The last qualifying entry wins, so _levels are expected in ascending requirement order.
         // Example: requirements 1, 3, 5 with caps 10, 20, 30 and building level 3 gives 20.
-        for (int i = 0; i < troopRTCapType._levels.Length; i++)
+        for (int i = 0; i < troopCapacity._levels.Length; i++)
         {
-            if (troopRTCapType._levels[i]._requirements[0]._buildingLevelNeeded > ((int)_data._buildingLevel))
+            if (troopCapacity._levels[i]._requirements[0]._buildingLevelNeeded > _data._buildingLevel)
             {
                 continue;
             }
-            currentTroops = troopRTCapType._levels[i]._capacity;
+            currentTroops = troopCapacity._levels[i]._capacity;
         }
 
         int nextTroops = 0;
 
         // Same scan for level + 1. In the example above, level 4 still gives 20, so the row shows
         // no change.
-        for (int i = 0; i < troopRTCapType._levels.Length; i++)
+        for (int i = 0; i < troopCapacity._levels.Length; i++)
         {
-            if (troopRTCapType._levels[i]._requirements[0]._buildingLevelNeeded > ((int)_data._buildingLevel) + 1)
+            if (troopCapacity._levels[i]._requirements[0]._buildingLevelNeeded > _data._buildingLevel + 1)
             {
                 continue;
             }
-            nextTroops = troopRTCapType._levels[i]._capacity;
+            nextTroops = troopCapacity._levels[i]._capacity;
         }
 
         string title = troopType == TroopData.eTroopDisplayStatus.STANDARD ? LocalisationFacade.Instance.GetString("BuildingUpgrade.MaxTroops") : LocalisationFacade.Instance.GetString("BuildingUpgrade.MaxArtillery");
