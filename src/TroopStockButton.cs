@@ -35,13 +35,13 @@ public class TroopStockButton : MonoBehaviour {
 	private bool _isScaling = false;
 	public bool _pIsScaling { get { return _isScaling; }}
 
-	private Vector3 _originalScale1;
-	private Vector3 _originalScale2;
+	private Vector3 _originalIconScale;
+	private Vector3 _originalLabelScale;
 
 	public void configureButton(string troopId) {
 		
-		_originalScale1 = _iconSprite.transform.localScale;
-		_originalScale2 = _numberLabel.transform.localScale;
+		_originalIconScale = _iconSprite.transform.localScale;
+		_originalLabelScale = _numberLabel.transform.localScale;
 
 
 		_troopIdShown = troopId;
@@ -56,8 +56,7 @@ public class TroopStockButton : MonoBehaviour {
 		}
 		if (_troopToDisplay._pNumStock == 0) {
 			// Have we just trained any? If so let them remain on screen until we stop trying to animate the +x number
-			bool stillTrainingOneExtraThatNsdoesntInformUsAbout = TimeManager.Instance.HasTimeEventEndingWith(_troopToDisplay._name);
-			if (!stillTrainingOneExtraThatNsdoesntInformUsAbout) {
+			if (!TimeManager.Instance.HasTimeEventEndingWith(_troopToDisplay._name)) {
 				this.gameObject.SetActive(false);
 				return;
 			}
@@ -122,10 +121,10 @@ public class TroopStockButton : MonoBehaviour {
 
 
 
-			if (_iconSprite.transform.localScale.x <= _originalScale1.x) {
+			if (_iconSprite.transform.localScale.x <= _originalIconScale.x) {
 	
-				_iconSprite.transform.localScale = _originalScale1;
-				_numberLabel.transform.localScale = _originalScale2;
+				_iconSprite.transform.localScale = _originalIconScale;
+				_numberLabel.transform.localScale = _originalLabelScale;
 				ScaleReset();
 			}
 		}
@@ -205,7 +204,7 @@ public class TroopStockButton : MonoBehaviour {
 		
 		_trainingProgress.gameObject.SetActive(true);
 		// Example: a width of 200 and progress 0.37 gives 74.
-		_trainingProgressBar.width = Mathf.FloorToInt((float)_initalTrainingProgressWidth * decimalProgress);
+		_trainingProgressBar.width = Mathf.FloorToInt(_initalTrainingProgressWidth * decimalProgress);
 	}
 	
 	private void ScaleReset() {
