@@ -14,9 +14,8 @@ public class UpgradeUnlocks : MonoBehaviour {
 			gameObject.SetActive(true);
 		}
 		setText(_lockedValue, localisedName);
-		setTexture(_upgradeIcon, icon);
-		// true shows the locked label and value and hides the upgrade pair; the parameter name is
-		// the reverse of this.
+		setIcon(_upgradeIcon, icon);
+		// true shows the locked label and value and hides the upgrade pair.
 		displayPadlock(true);
 	}
 	
@@ -24,33 +23,33 @@ public class UpgradeUnlocks : MonoBehaviour {
 		if (!gameObject.activeInHierarchy) {
 			gameObject.SetActive(true);
 		}
-		setTexture(_upgradeIcon, icon);
+		setIcon(_upgradeIcon, icon);
 		// Shows the gain as a difference; 5 to 8 shows "(+3)".
 		setText(_upgradeValue, "(+" + (newValue - oldValue) + ")");
 		displayPadlock(false);
 	}
 	
-	private void displayPadlock(bool isUpgraded) {
-		_upgradeLabel.gameObject.SetActive(!isUpgraded);
-		_upgradeValue.gameObject.SetActive(!isUpgraded);
-		_lockedLabel.gameObject.SetActive(isUpgraded);
-		_lockedValue.gameObject.SetActive(isUpgraded);
+	private void displayPadlock(bool showLocked) {
+		_upgradeLabel.gameObject.SetActive(!showLocked);
+		_upgradeValue.gameObject.SetActive(!showLocked);
+		_lockedLabel.gameObject.SetActive(showLocked);
+		_lockedValue.gameObject.SetActive(showLocked);
 	}
 	
-	private void setTexture(UISprite uiTexture, string tex) {
-		if (uiTexture == null) {
+	private void setIcon(UISprite sprite, string icon) {
+		if (sprite == null) {
 			return;
 		}
 		// A null icon hides the sprite object.
-		if (tex == null) {
-			uiTexture.gameObject.SetActive(false);
+		if (icon == null) {
+			sprite.gameObject.SetActive(false);
 			return;
 		}
-		if (!uiTexture.gameObject.activeInHierarchy) {
-			uiTexture.gameObject.SetActive(true);
+		if (!sprite.gameObject.activeInHierarchy) {
+			sprite.gameObject.SetActive(true);
 		}
-        uiTexture.atlas = IconManager.Instance.GetSpriteAtlas(tex);
-        uiTexture.spriteName = IconManager.Instance.GetSpriteName(tex);
+        sprite.atlas = IconManager.Instance.GetSpriteAtlas(icon);
+        sprite.spriteName = IconManager.Instance.GetSpriteName(icon);
 	}
 	
 	private void setText(UILabel uiLabel, string text) {
