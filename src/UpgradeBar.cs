@@ -32,7 +32,7 @@ public class UpgradeBar : MonoBehaviour
 				_updateTimer -= RealTime.deltaTime;
 				return;
 			}
-			_updateTimer = 0.5f;
+			_updateTimer = POLL_TIME;
 			updateProgress();
 		}
 	}
@@ -58,10 +58,10 @@ public class UpgradeBar : MonoBehaviour
 	{
 		if (!(_groupTracked == null))
 		{
-			Vector3 position = BuildingGameObjects.Instance._buildingCam.WorldToViewportPoint(_groupTracked._objectBounds.center);
-			Vector3 position2 = BaseBuilding.Instance._baseBuildingUICam.ViewportToWorldPoint(position);
-			position2.z = 0f;
-			base.transform.position = position2;
+			Vector3 viewportPoint = BuildingGameObjects.Instance._buildingCam.WorldToViewportPoint(_groupTracked._objectBounds.center);
+			Vector3 worldPosition = BaseBuilding.Instance._baseBuildingUICam.ViewportToWorldPoint(viewportPoint);
+			worldPosition.z = 0f;
+			base.transform.position = worldPosition;
 		}
 	}
 
