@@ -189,20 +189,20 @@ public class TimeManager : InitialisationObject
 			}
 			return string.Format("{0:00}:{1:00}", minutes, rest);
 		}
-		string text = string.Empty;
+		string formatted = string.Empty;
 		if (hours > 0 || !skipZeroParts)
 		{
-			text += hours + "h ";
+			formatted += hours + "h ";
 		}
 		if (minutes > 0 || !skipZeroParts)
 		{
-			text += minutes + "m ";
+			formatted += minutes + "m ";
 		}
-		if (rest > 0 || !skipZeroParts || text.Length == 0)
+		if (rest > 0 || !skipZeroParts || formatted.Length == 0)
 		{
-			text += rest + "s";
+			formatted += rest + "s";
 		}
-		return text.Trim();
+		return formatted.Trim();
 	}
 
 	private TimeEvent getRunningEvent(string id)
