@@ -248,16 +248,16 @@ public class TroopStockOverlay : ProjectScreenBase
         // The buttons are laid out from the left edge of the background in world space, so the
         // background width must be set first.
         float leftEdge = transform.position.x - ((_overlayBackground.width * transform.localScale.x) * 0.5f);
-        int render = 0;
+        int slot = 0;
         for (int i = 0; i < _stockButtons.Length; i++)
         {
             if (_stockButtons[i] == null || !_stockButtons[i].gameObject.activeInHierarchy)
                 continue;
 
             Vector3 pos = _stockButtons[i].gameObject.transform.position;
-            pos.x = leftEdge + _endPadding + ((_buttonWidth * render) + (_buttonGap * render));
+            pos.x = leftEdge + _endPadding + ((_buttonWidth * slot) + (_buttonGap * slot));
             _stockButtons[i].gameObject.transform.position = pos;
-            render++;
+            slot++;
         }
     }
 
