@@ -284,7 +284,7 @@ public class NotEnoughResourcesOverlay : ProjectScreenBase
     {
         // Units still missing of this resource; the per-resource gem price is passed in separately
         // as cost.
-        int extraCost = Mathf.Max( 0, requiredResource - currentResource );
+        int shortfall = Mathf.Max( 0, requiredResource - currentResource );
         // A resource the item does not need hides its whole row.
         if(requiredResource <= 0)
         {
@@ -313,8 +313,8 @@ public class NotEnoughResourcesOverlay : ProjectScreenBase
         }
         baseLabel.text = requiredResource.ToString();
         extraLabel.text = cost.ToString();
-        diffLabel.text = extraCost.ToString();
-        baseLabel.color = extraCost <= 0 ? GlobalDefines.COLOR_NORMAL : GlobalDefines.COLOR_ERROR;
+        diffLabel.text = shortfall.ToString();
+        baseLabel.color = shortfall <= 0 ? GlobalDefines.COLOR_NORMAL : GlobalDefines.COLOR_ERROR;
     }
 
     private void deductFromCurrency( Currency currency, int ammount)
