@@ -211,7 +211,7 @@ public class FinishBuildingOverlay : ProjectScreenBase
 			int totalCost = buildingLevel._levelCost._denariiCost + buildingLevel._levelCost._foodCost + buildingLevel._levelCost._woodCost;
 
 			// Calculate the cost value base on the total cost. We use 10% of total to define a value of one gem.
-			float totalGemValue = (float)totalCost / 10.0f;
+			float totalGemValue = totalCost / 10.0f;
 
 			// The total gem cost is the gem cost times the percentageTimeRemaining. Rounding it up ensures that there is a minimum cost to finish the upgrade. Then we clamp.
 			_gemCost = Mathf.Clamp( Mathf.CeilToInt(totalGemValue * (1.0f - percentageTimeRemaining) ), 0, 100 );
