@@ -36,7 +36,7 @@ public class TroopStockOverlayFort : ProjectScreenBase
 
 	public UILabel _troopTotalShadow;
 
-	private int _troopAnim = -1;
+	private int _animatingButtonIndex = -1;
 
 	public static TroopStockOverlayFort Instance
 	{
@@ -77,19 +77,19 @@ public class TroopStockOverlayFort : ProjectScreenBase
 			{
 				if (_stockButtons[i].gameObject.activeInHierarchy)
 				{
-					// Only one button animates at a time: _troopAnim holds the index of the
+					// Only one button animates at a time: _animatingButtonIndex holds the index of the
 					// scaling button, and it is reset to -1 once that button stops scaling.
-					if (_troopAnim < 0)
+					if (_animatingButtonIndex < 0)
 					{
 						_stockButtons[i].StartUpdateAnimation();
 						if (_stockButtons[i]._pIsScaling)
 						{
-							_troopAnim = i;
+							_animatingButtonIndex = i;
 						}
 					}
-					if (_troopAnim == i && !_stockButtons[i]._pIsScaling)
+					if (_animatingButtonIndex == i && !_stockButtons[i]._pIsScaling)
 					{
-						_troopAnim = -1;
+						_animatingButtonIndex = -1;
 					}
 				}
 				_stockButtons[i].Update();
