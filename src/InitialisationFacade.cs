@@ -20,9 +20,9 @@ public class InitialisationFacade : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				GameObject obj = new GameObject("InitialisationFacade");
-				DontDestroyOnLoad(obj);
-				_instance = obj.AddComponent<InitialisationFacade>();
+				GameObject facadeObject = new GameObject("InitialisationFacade");
+				DontDestroyOnLoad(facadeObject);
+				_instance = facadeObject.AddComponent<InitialisationFacade>();
 			}
 			return _instance;
 		}
@@ -36,17 +36,17 @@ public class InitialisationFacade : MonoBehaviour
 		get { return _queue.Count == 0; }
 	}
 
-	public void addToQueue(InitialisationObject obj)
+	public void addToQueue(InitialisationObject step)
 	{
-		_queue.Add(obj);
+		_queue.Add(step);
 	}
 
 	/// <summary>
 	/// Drops the step whether it is waiting, running or done, so the queue goes on without it.
 	/// </summary>
-	public void removeFromQueue(InitialisationObject obj)
+	public void removeFromQueue(InitialisationObject step)
 	{
-		int index = _queue.IndexOf(obj);
+		int index = _queue.IndexOf(step);
 		if (index < 0)
 		{
 			return;
