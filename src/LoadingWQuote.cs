@@ -124,9 +124,9 @@ public class LoadingWQuote : ProjectScreenBase
 		// from the initialisation queue.
 		if(DO_PAUSE_LOADING)
 		{
-			GameObject temp = new GameObject("InitilaisationPauser");
-			DontDestroyOnLoad(temp);
-			_pauser = temp.AddComponent<LoadingInitialisationPauser>();
+			GameObject pauserObject = new GameObject("InitilaisationPauser");
+			DontDestroyOnLoad(pauserObject);
+			_pauser = pauserObject.AddComponent<LoadingInitialisationPauser>();
 		}
 
 		_continueButton.gameObject.SetActive(false);
