@@ -50,9 +50,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             {
                 key = ObscuredBool.cryptoKey;
             }
-            int num = (!value) ? 181 : 213;
-            num ^= (int)key;
-            return num;
+            int encrypted = (!value) ? 181 : 213;
+            encrypted ^= (int)key;
+            return encrypted;
         }
         public static bool Decrypt(int value)
         {
@@ -81,14 +81,14 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             {
                 key = this.currentCryptoKey;
             }
-            int num = this.hiddenValue;
-            num ^= (int)key;
-            bool flag = num != 181;
-            if (CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector.isRunning && this.fakeValue != null && flag != this.fakeValue && this.fakeValue != null)
+            int decrypted = this.hiddenValue;
+            decrypted ^= (int)key;
+            bool value = decrypted != 181;
+            if (CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector.isRunning && this.fakeValue != null && value != this.fakeValue && this.fakeValue != null)
             {
                 CodeStage.AntiCheat.Detectors.ObscuredCheatingDetector.Instance.OnCheatingDetected();
             }
-            return flag;
+            return value;
         }
         public override bool Equals(object obj)
         {
@@ -96,8 +96,8 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             {
                 return false;
             }
-            ObscuredBool obscuredBool = (ObscuredBool)obj;
-            return this.InternalDecrypt() == obscuredBool.InternalDecrypt();
+            ObscuredBool other = (ObscuredBool)obj;
+            return this.InternalDecrypt() == other.InternalDecrypt();
         }
         public bool Equals(ObscuredBool obj)
         {
