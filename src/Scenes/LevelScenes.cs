@@ -129,8 +129,7 @@ public static class LevelScenes
 
 		// The pool, holding the units, is torn down before the controller: a fallen Roman frees its backup
 		// slot as it goes, so leaving a battle refunds only the Romans still standing.
-		PrepopulatedObjectPool pool = SceneKit.Add<PrepopulatedObjectPool>("Pool", parent);
-		Prefabs.Fill(pool);
+		Prefabs.Fill(SceneKit.Add<PrepopulatedObjectPool>("Pool", parent));
 
 		BattleGameplayController battle = SceneKit.Node("BattleGameplayController", parent).AddComponent<BattleGameplayController>();
 		battle.numEnemiesToClearLevel = level._killTarget;
