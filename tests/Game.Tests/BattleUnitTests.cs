@@ -94,8 +94,7 @@ public class BattleUnitTests : GameTest
 
 		GameObject poolObj = new GameObject("Pool");
 		poolObj.SetActive(false);
-		PrepopulatedObjectPool pool = poolObj.AddComponent<PrepopulatedObjectPool>();
-		Prefabs.Fill(pool);
+		Prefabs.Fill(poolObj.AddComponent<PrepopulatedObjectPool>());
 		poolObj.SetActive(true);
 		Frames(1);
 		battle._pGameplayStarted = true;
