@@ -61,10 +61,10 @@ public class SoundManager : MonoBehaviour
 		return Play(source, clip, loop, volume, pitch);
 	}
 
-	public static void StopSFXObject(GameObject obj)
+	public static void StopSFXObject(GameObject target)
 	{
-		Stop(Instance()._pooledSources, obj);
-		Stop(_instance._objectSources, obj);
+		Stop(Instance()._pooledSources, target);
+		Stop(_instance._objectSources, target);
 	}
 
 	static SoundManager Instance()
@@ -88,11 +88,11 @@ public class SoundManager : MonoBehaviour
 		return source;
 	}
 
-	static void Stop(List<AudioSource> sources, GameObject obj)
+	static void Stop(List<AudioSource> sources, GameObject target)
 	{
 		for (int i = 0; i < sources.Count; i++)
 		{
-			if (sources[i] != null && sources[i].gameObject == obj)
+			if (sources[i] != null && sources[i].gameObject == target)
 			{
 				sources[i].Stop();
 			}
