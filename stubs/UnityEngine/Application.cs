@@ -24,7 +24,7 @@ namespace UnityEngine
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
-		private static LogCallback _logCallbacks;
+		private static LogCallback _logCallback;
 		internal static string _loadedLevelName = "";
 
 		public static bool isEditor
@@ -68,23 +68,23 @@ namespace UnityEngine
 		// As in Unity 4, one handler at a time: a new one replaces it, null removes it.
 		public static void RegisterLogCallback(LogCallback handler)
 		{
-			_logCallbacks = handler;
+			_logCallback = handler;
 		}
 
 		internal static void ClearLogCallbacks()
 		{
-			_logCallbacks = null;
+			_logCallback = null;
 		}
 
 		internal static void SendLog(string condition, string stackTrace, LogType type)
 		{
-			if (_logCallbacks == null)
+			if (_logCallback == null)
 			{
 				return;
 			}
 			try
 			{
-				_logCallbacks(condition, stackTrace, type);
+				_logCallback(condition, stackTrace, type);
 			}
 			catch (Exception exception)
 			{
