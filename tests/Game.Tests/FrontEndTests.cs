@@ -202,7 +202,8 @@ public class FrontEndTests : PlayTest
 		Debug.Log("A message for the screen");
 		Debug.Log("A message for the screen");
 		Frames(1);
+		UILabel label = Engine.FindAll<OutputDebugToNGUILabel>()[0].GetComponent<UILabel>();
 		// A repeat of the newest message is dropped.
-		Assert.StartsWith("Touches: 0\nA message for the screen\nAn older message\n", Engine.FindAll<OutputDebugToNGUILabel>()[0].GetComponent<UILabel>().text);
+		Assert.StartsWith("Touches: 0\nA message for the screen\nAn older message\n", label.text);
 	}
 }
