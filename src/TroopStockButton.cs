@@ -56,7 +56,8 @@ public class TroopStockButton : MonoBehaviour {
 		}
 		if (_troopToDisplay._pNumStock == 0) {
 			// Have we just trained any? If so let them remain on screen until we stop trying to animate the +x number
-			if (!TimeManager.Instance.HasTimeEventEndingWith(_troopToDisplay._name)) {
+			bool stillTrainingOneExtraThatNsdoesntInformUsAbout = TimeManager.Instance.HasTimeEventEndingWith(_troopToDisplay._name);
+			if (!stillTrainingOneExtraThatNsdoesntInformUsAbout) {
 				this.gameObject.SetActive(false);
 				return;
 			}
