@@ -25,12 +25,12 @@ public class ActorBaseProject : ActorBase {
 	public const float SPAWN_NEAR_DISTANCE			= 3.0f;
 	public const float FORMATION_NEAR_DISTANCE		= 3.0f;
 	/// <summary>
-	/// All *_SQR constants and the spear throw range are squared distances compared with
+	/// All *_SQR constants are squared distances compared with
 	/// sqrMagnitude: 20 is about 4.5 units, 80 about 8.9, 1000 about 31.6, 2500 is 50.
 	/// </summary>
 	public const float MELEE_RANGE_SQR				= 20.0f;
 	public const float SPEAR_MELEE_RANGE_SQR		= 80.0f;
-	public const float WELRALIA_ATTACK_SPEAR_THROW	= 1000f;
+	public const float SPEAR_THROW_RANGE_SQR		= 1000f;
 	public const float RANGED_RANGE_SQR				= 2500f;
 	public const string	BLOOD_PARTICLE_NAME			= "Blood1";
 
@@ -988,7 +988,7 @@ public class ActorBaseProject : ActorBase {
 					// units) against squared 20 (about 4.5 units).
 					return _pUsesSpear ? SPEAR_MELEE_RANGE_SQR : MELEE_RANGE_SQR;
 				case eBehaviourProject.WELRALIA_ATTACK_SPEAR_THROWER:
-					return WELRALIA_ATTACK_SPEAR_THROW;
+					return SPEAR_THROW_RANGE_SQR;
 			}
 
 			Debug.Log( "Unknown attack to determine range for: "+behaviour );
