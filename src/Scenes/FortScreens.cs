@@ -84,11 +84,6 @@ public static class FortScreens
 	}
 
 	/// <summary>
-	/// One stock button per trainable troop, stacked 50 apart (40 high), each its own UIButton calling
-	/// TroopStockOverlayFort.OnTroopPressed with its troop: the overlay configures button i with the
-	/// i-th trainable troop of the data, which lists the core troops, then the special ones.
-	/// </summary>
-	/// <summary>
 	/// The trainable troops as the data lists them: the core troops, then the special ones.
 	/// </summary>
 	public static string[] TrainableTroops()
@@ -99,6 +94,11 @@ public static class FortScreens
 		return ids;
 	}
 
+	/// <summary>
+	/// One stock button per trainable troop, stacked 50 apart (40 high), each its own UIButton calling
+	/// TroopStockOverlayFort.OnTroopPressed with its troop: the overlay configures button i with the
+	/// i-th trainable troop of the data, which lists the core troops, then the special ones.
+	/// </summary>
 	private static void TroopStock(Transform uiRoot)
 	{
 		TroopStockOverlayFort stock = Screen<TroopStockOverlayFort>(uiRoot);
