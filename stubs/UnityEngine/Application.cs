@@ -71,7 +71,7 @@ namespace UnityEngine
 			_logCallback = handler;
 		}
 
-		internal static void ClearLogCallbacks()
+		internal static void ClearLogCallback()
 		{
 			_logCallback = null;
 		}
