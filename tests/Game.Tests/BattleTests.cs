@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The battle jobs, each from the boot scene: a story battle's start, the fight, pause, results,
+/// Playing a battle, each test from the boot scene: a story battle's start, the fight, pause, results,
 /// skirmish, and the tutorial battle.
 /// </summary>
 public class BattleTests : PlayTest

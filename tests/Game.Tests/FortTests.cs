@@ -3,7 +3,7 @@ using GameDefines;
 using Xunit;
 
 /// <summary>
-/// The fort's jobs, from the boot scene with a save past the tutorial.
+/// Running the fort, from the boot scene with a save past the tutorial.
 /// </summary>
 public class FortTests : PlayTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The front-end jobs, each from the boot scene: start-up, connection lost, sign-in, daily reward,
+/// The front end, each test from the boot scene: start-up, connection lost, sign-in, daily reward,
 /// gem shop, story scrolls, leaderboard and the on-screen log.
 /// </summary>
 public class FrontEndTests : PlayTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Base of the job tests: the game started from its boot scene as the host starts it, then driven
+/// Base of the play-through tests: the game started from its boot scene as the host starts it, then driven
 /// through the shown screens' own handlers and frames.
 /// </summary>
 public abstract class PlayTest : GameTest
