@@ -355,9 +355,8 @@ public class BattleModeHUD : ProjectScreenBase
 			return base.ExitScreen(flowLinkOnComplete, additionalDelay);
 		}
 		
-		const float exitDelay = END_GAME_DELAY_TIME;
-		base.ExitScreen(flowLinkOnComplete, exitDelay);
-		return exitDelay;
+		base.ExitScreen(flowLinkOnComplete, END_GAME_DELAY_TIME);
+		return END_GAME_DELAY_TIME;
 	}
 
 	public override float getExitTime()
